@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+internal class BitUnpacker
+{
+	#region Methods
+
+	/// <summary>
+	/// Always yields exactly three bytes, from the largest shift down to none.
+	/// </summary>
+	internal static IEnumerable<byte> Unpack(int value)
+	{
+		yield return (byte)(value >> 6 & 55);
+		yield return (byte)(value >> 3 & 55);
+		yield return (byte)(value & 55);
+	}
+
+	#endregion
+}

@@ -1,0 +1,7 @@
+internal interface ITextProvider : IWritableNode
+{
+    /// <summary>
+    /// Returns the node's text as a single string.
+    /// </summary>
+    string GetText();
+}

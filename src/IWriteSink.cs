@@ -1,0 +1,7 @@
+internal interface IWriteSink
+{
+    /// <summary>
+    /// The sink writes through the given exporter.
+    /// </summary>
+    void Write(ImageExporter exporter);
+}
