@@ -1,8 +1,12 @@
 using System.Collections.Generic;
 
-internal class BitUnpacker
+internal class BitUnpacker : ByteSink
 {
 	#region Methods
+
+	internal BitUnpacker(System.IO.Stream stream) : base(stream)
+	{
+	}
 
 	/// <summary>
 	/// Always yields exactly three bytes, from the largest shift down to none.

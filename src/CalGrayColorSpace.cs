@@ -10,7 +10,7 @@ using SautinSoft.Pdf.Objects;
 /// </summary>
 internal sealed class CalGrayColorSpace : PdfColorSpace
 {
-	private static readonly double[] DefaultDecode;
+	private static readonly double[] defaultDecode;
 
 	#region Constructors, Destructors, Dispose
 
@@ -21,7 +21,7 @@ internal sealed class CalGrayColorSpace : PdfColorSpace
 	{
 		// Decode range 0 to 1 for the single gray component. One array is shared by every
 		// instance, so callers must not write to it.
-		DefaultDecode = new double[] { 0, 1 };
+		defaultDecode = new double[] { 0, 1 };
 	}
 
 	/// <summary>
@@ -49,7 +49,7 @@ internal sealed class CalGrayColorSpace : PdfColorSpace
 
 	/// <inheritdoc/>
 	[System.Runtime.CompilerServices.SpecialName]
-	internal override double[] DefaultColorValues => DefaultDecode;
+	internal override double[] DefaultDecode => defaultDecode;
 
 	#endregion
 
@@ -57,7 +57,7 @@ internal sealed class CalGrayColorSpace : PdfColorSpace
 
 	/// <inheritdoc/>
 	[System.Runtime.CompilerServices.SpecialName]
-	internal override PdfColor CreateInitialColor() =>
+	internal override PdfColor InitialColor =>
 		new PdfColor(this, null, Enumerable.Repeat(0d, ColorantCount).ToArray());
 
 	/// <inheritdoc/>

@@ -33,15 +33,9 @@ internal sealed class CmykColorSpace : PdfColorSpace
         }
     }
 
-    internal override PdfColor GetBlackColor()
-    {
-        return blackColor;
-    }
+    internal override PdfColor InitialColor => blackColor;
 
-    internal override double[] GetDecodeRange()
-    {
-        return decodeRange;
-    }
+    internal override double[] DefaultDecode => decodeRange;
 
     /// <summary>
     /// Only exactly four components are accepted; otherwise all outputs are NaN and the result is

@@ -20,7 +20,7 @@ internal abstract partial class SimpleFont : PdfBasicFont
         : base(dictionary, module) { }
 
     internal override FontDescriptor2 FontDescriptor =>
-        DictionaryChain.GetEntryResolved(PdfObjectExtensions.GetDictionary(this), PdfName.FontDescriptor, true, PdfBasicObjectType.Dictionary) is PdfDictionary fontDescDict
+        DictionaryChain.GetEntryResolved(PdfObjectExtensions.GetDictionary(this), PdfName.FontDescriptor, true, new[] { PdfBasicObjectType.Dictionary }) is PdfDictionary fontDescDict
         ? FontDescriptor2.FromDictionary(fontDescDict)
         : null;
 
@@ -46,19 +46,19 @@ internal abstract partial class SimpleFont : PdfBasicFont
             ? FontDescriptor.IsSymbolic()
             : FontInfo.IsSymbolic();
         if (PdfName.WinAnsiEncoding.Equals(encodingName))
-            chars = PdfEncoding.WinAnsi.GetString(Enumerable.Range(0, 256).Select(a => (byte)a).ToArray()).ToCharArray();
+            chars = DecodeAll(PdfEncoding.WinAnsi);
         else if (PdfName.MacRomanEncoding.Equals(encodingName))
-            chars = PdfEncoding.GetMacRoman().GetString(Enumerable.Range(0, 256).Select(a => (byte)a).ToArray()).ToCharArray();
+            chars = DecodeAll(PdfEncoding.GetMacRoman());
         else if (PdfName.MacExpertEncoding.Equals(encodingName))
-            chars = PdfEncoding.GetMacExpert().GetString(Enumerable.Range(0, 256).Select(a => (byte)a).ToArray()).ToCharArray();
+            chars = DecodeAll(PdfEncoding.GetMacExpert());
         else
-            chars = isSymbolic ? null : PdfEncoding.GetStandard().GetString(Enumerable.Range(0, 256).Select(a => (byte)a).ToArray()).ToCharArray();
+            chars = isSymbolic ? null : DecodeAll(PdfEncoding.GetStandard());
 
         // A symbolic font without a named encoding gets WinAnsi text but keeps its own code as
         // lookup key.
         if (chars == null)
         {
-            chars = PdfEncoding.WinAnsi.GetString(Enumerable.Range(0, 256).Select(a => (byte)a).ToArray()).ToCharArray();
+            chars = DecodeAll(PdfEncoding.WinAnsi);
             for (int i = 0; i < 256; i++)
                 glyphTable[i] = (i, new char[] { chars[i] }, 0, 0);
         }
@@ -69,15 +69,37 @@ internal abstract partial class SimpleFont : PdfBasicFont
     }
 
     /// <summary>
+    /// Reads a Differences array: an integer sets the current code, and each glyph name gives that
+    /// code its text and then advances it. Names without a known Unicode value keep the code's text.
+    /// </summary>
+    private protected virtual void ApplyDifferences(PdfArray array)
+    {
+        int code = 0;
+        for (int i = 0; i < array.Count; i++)
+        {
+            PdfBasicObject item = ObjectEnumerations.GetResolvedItem(array, i, new[] { PdfBasicObjectType.Number, PdfBasicObjectType.Name });
+            if (item is PdfInteger integer)
+            {
+                code = integer.Value;
+                continue;
+            }
+            int unicode = CharCodeMap.GetCode(((PdfName)item).ToText());
+            if (unicode != 0 && glyphTable.TryGetValue(code, out var current))
+                glyphTable[code] = (current.Item1, ByteParser.Z(new[] { unicode }).ToArray(), current.Item3, current.Item4);
+            code++;
+        }
+    }
+
+    /// <summary>
     /// All three entries must be present or widths stay 0. LastChar is only checked for presence;
     /// the array length sets the range. Example: FirstChar 32 and Widths [278 556] give code 32
     /// width 0.278 and code 33 width 0.556.
     /// </summary>
     private protected virtual void LoadWidths()
     {
-        var widthsArray = (PdfArray)DictionaryChain.GetEntryResolved(PdfObjectExtensions.GetDictionary(this), PdfName.Widths, true, PdfBasicObjectType.Array);
-        var firstChar = (PdfInteger)DictionaryChain.GetEntryResolved(PdfObjectExtensions.GetDictionary(this), PdfName.FirstChar, true, PdfBasicObjectType.Number);
-        var lastChar = (PdfInteger)DictionaryChain.GetEntryResolved(PdfObjectExtensions.GetDictionary(this), PdfName.LastChar, true, PdfBasicObjectType.Number);
+        var widthsArray = (PdfArray)DictionaryChain.GetEntryResolved(PdfObjectExtensions.GetDictionary(this), PdfName.Widths, true, new[] { PdfBasicObjectType.Array });
+        var firstChar = (PdfInteger)DictionaryChain.GetEntryResolved(PdfObjectExtensions.GetDictionary(this), PdfName.FirstChar, true, new[] { PdfBasicObjectType.Number });
+        var lastChar = (PdfInteger)DictionaryChain.GetEntryResolved(PdfObjectExtensions.GetDictionary(this), PdfName.LastChar, true, new[] { PdfBasicObjectType.Number });
 
         if (widthsArray != null && firstChar != null && lastChar != null)
         {
@@ -93,7 +115,7 @@ internal abstract partial class SimpleFont : PdfBasicFont
                     current.Item1,
                     current.Item2,
                     current.Item3,
-                    ((PdfNumber)ObjectEnumerations.GetResolvedItem(widthsArray, i, PdfBasicObjectType.Number)).Value / 1000.0
+                    ((PdfNumber)ObjectEnumerations.GetResolvedItem(widthsArray, i, new[] { PdfBasicObjectType.Number })).Value / 1000.0
                     );
                 }
             }
@@ -159,7 +181,7 @@ internal abstract partial class SimpleFont : PdfBasicFont
             // byte per char.
             var mappedChars = Enumerable.Range(0, 256).Select(GetMappedChar).ToArray();
 
-            byte[] charDataMacCoded = PdfEncoding.GetMacRoman().GetBytes(new string(mappedChars));
+            byte[] charDataMacCoded = mappedChars.Select(c => PdfEncoding.GetMacRoman().GetBytes(c.ToString()).FirstOrDefault()).ToArray();
             for (int i = 0; i < charDataMacCoded.Length; i++)
             {
                 if (glyphTable.TryGetValue(i, out var val))
@@ -182,7 +204,7 @@ internal abstract partial class SimpleFont : PdfBasicFont
 
         glyphTable = new Dictionary<int, (int?, char[], int, double)>();
 
-        var encObject = DictionaryChain.GetEntryResolved(PdfObjectExtensions.GetDictionary(this), PdfName.Encoding, true, PdfBasicObjectType.Name, PdfBasicObjectType.Dictionary);
+        var encObject = DictionaryChain.GetEntryResolved(PdfObjectExtensions.GetDictionary(this), PdfName.Encoding, true, new[] { PdfBasicObjectType.Name, PdfBasicObjectType.Dictionary });
         var encDict = encObject as PdfDictionary;
         if (encDict != null)
         {
@@ -191,7 +213,7 @@ internal abstract partial class SimpleFont : PdfBasicFont
             ApplyEncoding(DictionaryChain.GetEntryOrDefault<PdfName>(encDict, PdfName.BaseEncoding, PdfName.Empty));
 
             if (DictionaryChain.GetEntryResolved(encDict, PdfName.Differences,
-                true, PdfBasicObjectType.Array) is PdfArray diffArray)
+                true, new[] { PdfBasicObjectType.Array }) is PdfArray diffArray)
                 ApplyDifferences(diffArray);
         }
         else
@@ -200,7 +222,7 @@ internal abstract partial class SimpleFont : PdfBasicFont
         var toUnicode = DictionaryChain.GetEntryResolved(
             PdfObjectExtensions.GetDictionary(this),
             PdfName.ToUnicode, true,
-            PdfBasicObjectType.Stream) as PdfStream;
+            new[] { PdfBasicObjectType.Stream }) as PdfStream;
         if (toUnicode != null)
         {
             Stream stream = toUnicode.Open(PdfStreamDataMode.Read, PdfStreamDataState.Decoded);
@@ -216,12 +238,12 @@ internal abstract partial class SimpleFont : PdfBasicFont
                 string fontName = FontFaceSelector.ExtractStyleAndWeight(BaseFontName, out PdfFontStyle? _, out PdfFontWeight? _);
                 if (string.Equals(fontName, PdfFontFace.Symbol.Family.Name, System.StringComparison.OrdinalIgnoreCase))
                     expectedExoticEncoding = PdfEncoding.GetSymbol();
-                else if (fontName.IndexOf(PdfFontFace.Wingdings.Family.Name, System.StringComparison.OrdinalIgnoreCase) >= 0)
+                else if (fontName.IndexOf("Wingdings", System.StringComparison.OrdinalIgnoreCase) >= 0)
                     expectedExoticEncoding = PdfEncoding.GetWingdings();
 
                 if (expectedExoticEncoding != null)
                 {
-                    foreach (var cmapEntry in parser.GetMappings().Where(entry => entry.Item2 <= 4))
+                    foreach (var cmapEntry in parser.ReadMappings().Where(entry => entry.Item2 <= 4))
                     {
                         var unicodes = ByteParser.ToChars(cmapEntry.Item3).ToArray();
 
@@ -229,14 +251,14 @@ internal abstract partial class SimpleFont : PdfBasicFont
                             continue;
 
                         // Encode our unicodes under the expected Exotic encoding to obtain original character code.
-                        byte origCode = expectedExoticEncoding.GetBytes(new string(unicodes))[0];
+                        byte origCode = expectedExoticEncoding.GetBytes(new string(unicodes)).FirstOrDefault();
 
                         // Glyph index and width are kept; only the code and text change.
                         glyphTable[cmapEntry.Item1] = (origCode == 0 ? null : (int?)origCode, unicodes, cw.Item3, cw.Item4);
                     }
                 }
                 else {
-                    foreach (var cmapEntry in parser.GetMappings().Where(entry => entry.Item2 <= 4))
+                    foreach (var cmapEntry in parser.ReadMappings().Where(entry => entry.Item2 <= 4))
                     {
                         // Only codes already in the table are updated; code, glyph and width are
                         // kept.
@@ -290,6 +312,21 @@ internal abstract partial class SimpleFont : PdfBasicFont
         }
 
         return mapped;
+    }
+
+    /// <summary>
+    /// Decodes each of the 256 codes on its own, so code i stays at index i; a code that the
+    /// encoding leaves undefined gives '\0'.
+    /// </summary>
+    private static char[] DecodeAll(PdfEncoding encoding)
+    {
+        char[] chars = new char[256];
+        for (int i = 0; i < 256; i++)
+        {
+            string text = encoding.GetString(new byte[] { (byte)i });
+            chars[i] = text.Length == 0 ? '\0' : text[0];
+        }
+        return chars;
     }
 
     /// <summary>

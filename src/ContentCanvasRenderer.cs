@@ -45,18 +45,18 @@ internal sealed partial class ContentCanvasRenderer : IContentRenderer
     /// The pending clip is applied before Save, so it belongs to the outer state and stays in force
     /// after the matching Restore.
     /// </summary>
-    void IContentRenderer.IVFgZ(PdfContentGroup group)
+    void IContentRenderer.Visit(PdfContentGroup group)
     {
         ApplyPendingClip();
         canvas.Save();
     }
 
-    void IContentRenderer.IVFgZ()
+    void IContentRenderer.Visit()
     {
         canvas.Restore();
     }
 
-    void IContentRenderer.IVFgZ(PdfTextContent text, PdfMatrix transform)
+    void IContentRenderer.Visit(PdfTextContent text, PdfMatrix transform)
     {
         // Text that is neither painted nor used as a clip draws nothing.
         if (!(text.Format.Text.IsStroked || text.Format.Text.IsFilled || text.Format.Text.IsClipped))
@@ -209,7 +209,7 @@ internal sealed partial class ContentCanvasRenderer : IContentRenderer
         }
     }
 
-    void IContentRenderer.IVFgZ(PdfImageContent image, PdfMatrix transform)
+    void IContentRenderer.Visit(PdfImageContent image, PdfMatrix transform)
     {
         ApplyPendingClip();
         BitmapSource bitmap;
@@ -247,7 +247,7 @@ internal sealed partial class ContentCanvasRenderer : IContentRenderer
         }
     }
 
-    void IContentRenderer.IVFgZ(PdfPathContent path, PdfMatrix transform)
+    void IContentRenderer.Visit(PdfPathContent path, PdfMatrix transform)
     {
         ApplyPendingClip();
         using (SKPath skPath = PathHelpers.ToSkiaPath(path))
@@ -290,7 +290,7 @@ internal sealed partial class ContentCanvasRenderer : IContentRenderer
         }
     }
 
-    void IContentRenderer.IVFgZ(PdfShadingContent shadingContent, PdfMatrix transform)
+    void IContentRenderer.Visit(PdfShadingContent shadingContent, PdfMatrix transform)
     {
         ApplyPendingClip();
 
@@ -335,7 +335,7 @@ internal sealed partial class ContentCanvasRenderer : IContentRenderer
         }
     }
 
-    void IContentRenderer.IVFgZ(PdfFormContent form, PdfMatrix transform)
+    void IContentRenderer.Visit(PdfFormContent form, PdfMatrix transform)
     {
         ApplyPendingClip();
         PdfContent content = form.Content;

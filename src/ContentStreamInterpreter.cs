@@ -1313,4 +1313,9 @@ internal sealed partial class ContentStreamInterpreter
     private PdfPoint _currentPoint;
     private readonly
         PdfDocument _document;
+
+    /// <summary>
+    /// Font dictionary used when a Tf operand names no font of the resources.
+    /// </summary>
+    private readonly PdfDictionary ekr;
 }

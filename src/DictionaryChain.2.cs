@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using SautinSoft.Pdf.Objects;
 
-internal static class DictionaryChain
+internal static partial class DictionaryChain
 {
     /// <summary>
     /// Lazily yields the dictionaries returned by selector, stopping only when it returns null. A

@@ -13,7 +13,7 @@ static partial class DictionaryChain {
     /// match. An absent entry, a Null entry, or a reference that resolves to Null counts as
     /// missing: the result is null when optional is true, otherwise an exception is thrown.
     /// </summary>
-    public static SautinSoft.Pdf.Objects.PdfBasicObject GetResolvedEntry(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, bool optional, SautinSoft.Pdf.Objects.PdfBasicObjectType[] types) {
+    public static SautinSoft.Pdf.Objects.PdfBasicObject GetResolvedEntry(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, bool optional, params SautinSoft.Pdf.Objects.PdfBasicObjectType[] types) {
         if (dictionary.TryGetValue(name, out var value) && value != PdfBasicObject.Null) {
             if (!(value is PdfIndirectObject)) {
                 throw InvalidPdfDictionaryEntryException.CreateUnexpectedType(dictionary, name, value, new PdfBasicObjectType[] { PdfBasicObjectType.IndirectObject });
@@ -35,7 +35,7 @@ static partial class DictionaryChain {
         return null;
     }
 
-    public static SautinSoft.Pdf.Objects.PdfBasicObject GetResolvedEntry(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, SautinSoft.Pdf.Objects.PdfBasicObjectType[] types) {
+    public static SautinSoft.Pdf.Objects.PdfBasicObject GetResolvedEntry(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, params SautinSoft.Pdf.Objects.PdfBasicObjectType[] types) {
         return dictionary.GetResolvedEntry(name, false, types);
     }
 
@@ -43,7 +43,7 @@ static partial class DictionaryChain {
     /// The opposite rule from GetResolvedEntry: an indirect reference throws, and only direct
     /// values are returned, unchanged.
     /// </summary>
-    public static SautinSoft.Pdf.Objects.PdfBasicObject GetDirectEntry(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, bool optional, SautinSoft.Pdf.Objects.PdfBasicObjectType[] types) {
+    public static SautinSoft.Pdf.Objects.PdfBasicObject GetDirectEntry(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, bool optional, params SautinSoft.Pdf.Objects.PdfBasicObjectType[] types) {
         if (dictionary.TryGetValue(name, out var value) && value != SautinSoft.Pdf.Objects.PdfBasicObject.Null) {
             if (value is PdfIndirectObject) {
                 throw SautinSoft.Pdf.InvalidPdfDictionaryEntryException.CreateMissingValue(dictionary, name, value, types);
@@ -61,7 +61,7 @@ static partial class DictionaryChain {
         return null;
     }
 
-    public static SautinSoft.Pdf.Objects.PdfBasicObject GetDirectEntry(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, SautinSoft.Pdf.Objects.PdfBasicObjectType[] types) {
+    public static SautinSoft.Pdf.Objects.PdfBasicObject GetDirectEntry(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, params SautinSoft.Pdf.Objects.PdfBasicObjectType[] types) {
         return dictionary.GetDirectEntry(name, false, types);
     }
 
@@ -69,7 +69,7 @@ static partial class DictionaryChain {
     /// Accepts a direct value and an indirect reference alike, and type-checks whatever value
     /// results. A Null entry is also passed through before the missing check.
     /// </summary>
-    public static SautinSoft.Pdf.Objects.PdfBasicObject GetEntryResolved(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, bool optional, SautinSoft.Pdf.Objects.PdfBasicObjectType[] types) {
+    public static SautinSoft.Pdf.Objects.PdfBasicObject GetEntryResolved(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, bool optional, params SautinSoft.Pdf.Objects.PdfBasicObjectType[] types) {
         if (dictionary.TryGetValue(name, out var value)) {
             if ((value = value.jpa2yjrzqjz5kytp4eapd96x4jb8lab7FgZ()) != SautinSoft.Pdf.Objects.PdfBasicObject.Null) {
                 if (types.Length != 0 && !System.Linq.Enumerable.Any<SautinSoft.Pdf.Objects.PdfBasicObjectType>(types, delegate (SautinSoft.Pdf.Objects.PdfBasicObjectType type) {
@@ -86,7 +86,7 @@ static partial class DictionaryChain {
         return null;
     }
 
-    public static SautinSoft.Pdf.Objects.PdfBasicObject GetEntryResolved(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, SautinSoft.Pdf.Objects.PdfBasicObjectType[] types) {
+    public static SautinSoft.Pdf.Objects.PdfBasicObject GetEntryResolved(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, params SautinSoft.Pdf.Objects.PdfBasicObjectType[] types) {
         return dictionary.GetEntryResolved(name, false, types);
     }
 
@@ -96,10 +96,6 @@ static partial class DictionaryChain {
     /// </summary>
     public static T GetEntryOrDefault<T>(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, T defaultValue) where T : SautinSoft.Pdf.Objects.PdfBasicObject {
         return (dictionary.GetEntryResolved(name, true, new PdfBasicObjectType[] { defaultValue.ObjectType }) as T) ?? defaultValue;
-    }
-
-    public static System.Collections.Generic.IEnumerable<PdfDictionary> SelectChain(this PdfDictionary dictionary, bool includeSelf, System.Func<PdfDictionary, PdfDictionary> selector) {
-        return new DictionaryChain.AncestorIterator(-2){fwr = dictionary, D = includeSelf, M = selector};
     }
 
     public static System.Collections.Generic.IEnumerable<PdfDictionary> EnumerateParents(this PdfDictionary dictionary, bool includeSelf) {

@@ -78,6 +78,34 @@ internal sealed partial class ExtGStateSnapshot : IEquatable<ExtGStateSnapshot>
 
     public PdfBoolean TextKnockout;
 
+    /// <summary>
+    /// Dash pattern as [array phase].
+    /// </summary>
+    public PdfArray cla;
+
+    /// <summary>
+    /// Font as [font-dictionary size].
+    /// </summary>
+    public PdfArray cld;
+
+    public PdfArray DashArray { get => cla; set => cla = value; }
+
+    public PdfNumber ckw { get => LineWidth; set => LineWidth = value; }
+
+    public PdfInteger ckx { get => LineCap; set => LineCap = value; }
+
+    public PdfInteger cky { get => LineJoin; set => LineJoin = value; }
+
+    public PdfNumber ckz { get => MiterLimit; set => MiterLimit = value; }
+
+    public PdfBoolean clp { get => StrokeAdjustment; set => StrokeAdjustment = value; }
+
+    public PdfNumber G { get => StrokeAlpha; set => StrokeAlpha = value; }
+
+    public PdfNumber K { get => FillAlpha; set => FillAlpha = value; }
+
+    public PdfArray J { get => cld; set => cld = value; }
+
     public ExtGStateSnapshot()
     {
     }

@@ -9,19 +9,18 @@ internal static class FontCatalog
     static readonly string[] UnixFontPaths =
         new string[]
         {
-            "/usr/libexec/dxc/bin/dxc",
-            "/usr/bin/dxc",
-            "/usr/local/bin/dxc",
-            "/opt/homebrew/bin/dxc",
-            "/usr/local/opt/dxc/bin/dxc"
+            "/usr/share/fonts",
+            "/usr/local/share/fonts",
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".fonts"),
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".local", "share", "fonts")
         };
 
     static readonly string[] MacFontPaths =
         new string[]
         {
-            "/Library/Frameworks/Mono.framework/Versions/Current/lib/mono/Microsoft.NET/Windows PowerShell/v1.0/fxc.exe",
-            "/Library/Frameworks/Mono.framework/Versions/Current/lib/mono/Microsoft SDKs/Windows/v7.0A/Bin/fxc.exe",
-            "/Library/Frameworks/Mono.framework/Versions/Current/lib/mono/Microsoft SDKs/Windows/v6.0A/Bin/fxc.exe"
+            "/System/Library/Fonts",
+            "/Library/Fonts",
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Library", "Fonts")
         };
 
     /// <summary>
@@ -44,12 +43,12 @@ internal static class FontCatalog
                         "serif", StringComparison.OrdinalIgnoreCase)))
                 {
                     var font = FontDescriptor3.Create(
-                        () => ResourceUtils.OpenStream(
+                        () => OpenBundled(
                             "pdf.LINVLIBM.ttf"),
                         (Uri)null, false);
-                    // Flagged as built-in, unlike the scanned fonts.
-                    font.SetBuiltIn(true);
-                    tmp.Add(font);
+                    // Flagged as built-in, unlike the scanned fonts. A resource that is not
+                    // bundled gives no font.
+                    AddBuiltIn(tmp, font);
                 }
 
                 // Likewise, when no "arial" family was found, four bundled files are added.
@@ -58,26 +57,45 @@ internal static class FontCatalog
                         "arial", StringComparison.OrdinalIgnoreCase)))
                 {
                     var font = FontDescriptor3.Create(
-                        () => ResourceUtils.OpenStream("pdf.LINLibertine_R.ttf"), (Uri)null, false);
-                    font.SetBuiltIn(true);
-                    tmp.Add(font);
+                        () => OpenBundled("pdf.LINLibertine_R.ttf"), (Uri)null, false);
+                    AddBuiltIn(tmp, font);
                     font = FontDescriptor3.Create(
-                        () => ResourceUtils.OpenStream("pdf.LINLibertine_RB.ttf"), (Uri)null, false);
-                    font.SetBuiltIn(true);
-                    tmp.Add(font);
+                        () => OpenBundled("pdf.LINLibertine_RB.ttf"), (Uri)null, false);
+                    AddBuiltIn(tmp, font);
                     font = FontDescriptor3.Create(
-                        () => ResourceUtils.OpenStream("pdf.LINLibertine_RBI.ttf"), (Uri)null, false);
-                    font.SetBuiltIn(true);
-                    tmp.Add(font);
+                        () => OpenBundled("pdf.LINLibertine_RBI.ttf"), (Uri)null, false);
+                    AddBuiltIn(tmp, font);
                     font = FontDescriptor3.Create(
-                        () => ResourceUtils.OpenStream("pdf.LINLibertine_RI.ttf"), (Uri)null, false);
-                    font.SetBuiltIn(true);
-                    tmp.Add(font);
+                        () => OpenBundled("pdf.LINLibertine_RI.ttf"), (Uri)null, false);
+                    AddBuiltIn(tmp, font);
                 }
 
                 return tmp.AsReadOnly();
             },
             System.Threading.LazyThreadSafetyMode.ExecutionAndPublication);
+
+    /// <summary>
+    /// A bundled font program, or null when the resource is not part of the build.
+    /// </summary>
+    static Stream OpenBundled(string name)
+    {
+        try
+        {
+            return ResourceUtils.OpenStream(name);
+        }
+        catch (FileNotFoundException)
+        {
+            return null;
+        }
+    }
+
+    static void AddBuiltIn(List<FontDescriptor3> fonts, FontDescriptor3 font)
+    {
+        if (font == null)
+            return;
+        font.SetBuiltIn(true);
+        fonts.Add(font);
+    }
 
     public static IReadOnlyList<FontDescriptor3> GetFonts()
         => fonts.Value;

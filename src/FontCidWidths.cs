@@ -9,7 +9,7 @@ using System.Linq;
 
 internal sealed partial class FontCidWidths : PdfBasicFont
 {
-	internal override FontDescriptor2 Descriptor
+	internal override FontDescriptor2 FontDescriptor
 	{
 		get
 		{
@@ -25,7 +25,7 @@ internal sealed partial class FontCidWidths : PdfBasicFont
 		}
 	}
 
-	internal override string FontName
+	internal override string BaseFontName
 	{
 		get
 		{
@@ -75,7 +75,7 @@ internal sealed partial class FontCidWidths : PdfBasicFont
 				{
 					this.encodingMap = new ItemSource();
 					TextRangeReader cmapReader = new TextRangeReader(stream);
-					foreach (ValueTuple<int, int, long> valueTuple in cmapReader.Z())
+					foreach (ValueTuple<int, int, long> valueTuple in cmapReader.ReadMappings())
 					{
 						this.encodingMap[valueTuple.Item1] = (int)valueTuple.Item3;
 						this.minCodeLength = Math.Min(this.minCodeLength, valueTuple.Item2);
@@ -172,12 +172,12 @@ internal sealed partial class FontCidWidths : PdfBasicFont
 				PdfFontWeight? pdfFontWeight;
 				// For symbolic faces, each ToUnicode string is also re-encoded into that face's
 				// single-byte encoding. A resulting zero byte is stored as no byte code.
-				string text = FontFaceSelector.ExtractStyleAndWeight(this.FontName, out pdfFontStyle, out pdfFontWeight);
+				string text = FontFaceSelector.ExtractStyleAndWeight(this.BaseFontName, out pdfFontStyle, out pdfFontWeight);
 				if (string.Equals(text, PdfFontFace.Symbol.Family.Name, StringComparison.OrdinalIgnoreCase))
 				{
 					pdfEncoding = PdfEncoding.y();
 				}
-				else if (text.IndexOf(PdfFontFace.Zapfdingbats.Family.Name, StringComparison.OrdinalIgnoreCase) >= 0)
+				else if (text.IndexOf(PdfFontFace.ZapfDingbats.Family.Name, StringComparison.OrdinalIgnoreCase) >= 0)
 				{
 					pdfEncoding = PdfEncoding.b();
 				}
@@ -188,17 +188,17 @@ internal sealed partial class FontCidWidths : PdfBasicFont
 				if (pdfEncoding != null)
 				{
 					// Only code lengths up to 4 are kept, matching the size of unicodeMaps.
-					foreach (ValueTuple<int, int, long> valueTuple2 in cmapReader2.Z().Where(entry => entry.Item2 <= 4))
+					foreach (ValueTuple<int, int, long> valueTuple2 in cmapReader2.ReadMappings().Where(entry => entry.Item2 <= 4))
 					{
 						char[] array2 = Enumerable.ToArray<char>(ByteParser.hxb(valueTuple2.Item3));
-						byte b = PdfEncodingExtensions.GetBytes(pdfEncoding, new string(array2))[0];
+						byte b = PdfEncodingExtensions.GetBytes(pdfEncoding, new string(array2)).FirstOrDefault();
 						this.unicodeMaps[valueTuple2.Item2][valueTuple2.Item1] = new ValueTuple<int?, char[]>((b == 0) ? null : new int?((int)b), array2);
 					}
 					// A ToUnicode stream, when present, is the only text source; the font-cmap
 					// fallback below is skipped.
 					return;
 				}
-				foreach (ValueTuple<int, int, long> valueTuple3 in cmapReader2.Z().Where(entry => entry.Item2 <= 4))
+				foreach (ValueTuple<int, int, long> valueTuple3 in cmapReader2.ReadMappings().Where(entry => entry.Item2 <= 4))
 				{
 					this.unicodeMaps[valueTuple3.Item2][valueTuple3.Item1] = new ValueTuple<int?, char[]>(null, Enumerable.ToArray<char>(ByteParser.hxb(valueTuple3.Item3)));
 				}
@@ -241,12 +241,14 @@ internal sealed partial class FontCidWidths : PdfBasicFont
 			{
 				if (flag)
 				{
+					// Codes are glyph ids here, so each cmap entry (character code C to glyph esm)
+					// gives the text of its glyph.
 					foreach (ItemSource.ChildNode cmapItem in pdfCMap.ipl())
 					{
 						// Values above 255 do not fit a single byte, so they get no byte code.
-						this.unicodeMaps[2][cmapItem.C] = new ValueTuple<int?, char[]>((cmapItem.esm > 255) ? null : new int?(cmapItem.esm), new char[]
+						this.unicodeMaps[2][cmapItem.esm] = new ValueTuple<int?, char[]>((cmapItem.C > 255) ? null : new int?(cmapItem.C), new char[]
 						{
-							(char)cmapItem.esm
+							(char)cmapItem.C
 						});
 					}
 				}
@@ -254,9 +256,9 @@ internal sealed partial class FontCidWidths : PdfBasicFont
 				{
 					foreach (ItemSource.ChildNode cmapItem2 in pdfCMap.ipl())
 					{
-						this.unicodeMaps[2][cmapItem2.C] = new ValueTuple<int?, char[]>(null, new char[]
+						this.unicodeMaps[2][cmapItem2.esm] = new ValueTuple<int?, char[]>(null, new char[]
 						{
-							(char)cmapItem2.esm
+							(char)cmapItem2.C
 						});
 					}
 				}
@@ -334,6 +336,48 @@ internal sealed partial class FontCidWidths : PdfBasicFont
 	}
 
 	/// <summary>
+	/// Splits the bytes into codes: (byte offset, code, byte length, CID). Without an embedded
+	/// CMap every two bytes are one code and the code is the CID. With one, the shortest length
+	/// whose code the CMap maps is taken; an unmapped code takes the shortest length and CID 0. A
+	/// trailing byte too short for a code becomes a code of its own.
+	/// </summary>
+	private IEnumerable<ValueTuple<int, int, int, int>> EnumerateCodes(byte[] bytes)
+	{
+		int offset = 0;
+		while (offset < bytes.Length)
+		{
+			int length = Math.Min(this.minCodeLength, bytes.Length - offset);
+			int code = 0;
+			for (int i = 0; i < length; i++)
+			{
+				code = (code << 8) + bytes[offset + i];
+			}
+			int cid = code;
+			if (this.encodingMap != null)
+			{
+				cid = 0;
+				int candidate = code;
+				for (int candidateLength = length; candidateLength <= this.maxCodeLength && offset + candidateLength <= bytes.Length; candidateLength++)
+				{
+					if (candidateLength > length)
+					{
+						candidate = (candidate << 8) + bytes[offset + candidateLength - 1];
+					}
+					if (this.encodingMap.TryGetGlyph(candidate, out int mapped))
+					{
+						length = candidateLength;
+						code = candidate;
+						cid = mapped;
+						break;
+					}
+				}
+			}
+			yield return new ValueTuple<int, int, int, int>(offset, code, length, cid);
+			offset += length;
+		}
+	}
+
+	/// <summary>
 	/// Builds a code point to glyph id map, using only single-code-point entries. Maps are visited
 	/// in code-length order 0 to 4, and glyph 0 is never stored.
 	/// </summary>
@@ -373,7 +417,7 @@ internal sealed partial class FontCidWidths : PdfBasicFont
 		PdfDictionary pdfDictionary = PdfDictionary.Create();
 		pdfDictionary[PdfName.Type] = PdfName.Font;
 		pdfDictionary[PdfName.Subtype] = (subset.GetSource().Source().jdf() ? PdfName.CIDFontType0 : PdfName.CIDFontType2);
-		pdfDictionary[PdfName.BaseFont] = PdfName.Create(subset.GetSource().lqFgy());
+		pdfDictionary[PdfName.BaseFont] = PdfName.Create(subset.GetSource().GetPostScriptName());
 		pdfDictionary[PdfName.FontDescriptor] = subset.GetResource().GetDictionary().MakeIndirect(true);
 		// DW is written only when it differs from the implied 1000. For example, a scale of 0.5
 		// gives DW 500.
@@ -391,7 +435,7 @@ internal sealed partial class FontCidWidths : PdfBasicFont
 		((PdfBasicContainer)pdfDictionary3).xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ();
 		pdfDictionary3[PdfName.Type] = PdfName.Font;
 		pdfDictionary3[PdfName.Subtype] = PdfName.Type0;
-		pdfDictionary3[PdfName.BaseFont] = PdfName.Create(subset.GetSource().lqFgy());
+		pdfDictionary3[PdfName.BaseFont] = PdfName.Create(subset.GetSource().GetPostScriptName());
 		pdfDictionary3[PdfName.Encoding] = PdfName.IdentityH;
 		// The Type0 font has exactly one descendant, which GetDescendantFont reads as element 0.
 		pdfDictionary3[PdfName.DescendantFonts] = PdfArray.Create<PdfBasicContainer>(new PdfBasicContainer[]

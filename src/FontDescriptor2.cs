@@ -23,10 +23,13 @@ sealed class FontDescriptor2 : PdfObject
     FontDescriptor2(PdfDictionary dictionary)
     {
         Dictionary = dictionary;
+        dictionary.SetOwner(this);
     }
 
+    internal PdfDictionary Dictionary { get; }
+
     /// <inheritdoc/>
-    internal override PdfBasicCollection Collection
+    internal override PdfBasicCollection GetCollection()
         => Dictionary;
 
     public string GetFontName()
@@ -132,6 +135,12 @@ sealed class FontDescriptor2 : PdfObject
     public bool IsSymbolic()
         => (DictionaryChain.GetEntryOrDefault(Dictionary, PdfName.Flags,
             PdfInteger.Zero2).Value & 1 << 2) != 0;
+
+    /// <summary>
+    /// A symbolic font uses the encoding built into its program.
+    /// </summary>
+    public bool HasBuiltInEncoding()
+        => IsSymbolic();
 
     /// <summary>
     /// Flags bit 4 (value 8).

@@ -134,20 +134,20 @@ internal static class FontFaceSelector
         // A null fixedPitch leaves both scores at 0, so pitch never decides.
         if (fixedPitch != null)
         {
-            num = ((fixedPitch.Value == first.lqFgy()) ? 1 : 0);
-            num2 = ((fixedPitch.Value == second.lqFgy()) ? 1 : 0);
+            num = ((fixedPitch.Value == first.IsFixedPitch()) ? 1 : 0);
+            num2 = ((fixedPitch.Value == second.IsFixedPitch()) ? 1 : 0);
         }
         if (num == num2)
         {
             if (style > PdfFontStyle.Normal)
             {
-                num = ((first.lqFgZ() > PdfFontStyle.Normal) ? 1 : 0);
-                num2 = ((second.lqFgZ() > PdfFontStyle.Normal) ? 1 : 0);
+                num = ((first.GetStyle() > PdfFontStyle.Normal) ? 1 : 0);
+                num2 = ((second.GetStyle() > PdfFontStyle.Normal) ? 1 : 0);
             }
             else
             {
-                num = ((first.lqFgZ() == PdfFontStyle.Normal) ? 1 : 0);
-                num2 = ((second.lqFgZ() == PdfFontStyle.Normal) ? 1 : 0);
+                num = ((first.GetStyle() == PdfFontStyle.Normal) ? 1 : 0);
+                num2 = ((second.GetStyle() == PdfFontStyle.Normal) ? 1 : 0);
             }
             if (num == num2)
             {
@@ -156,35 +156,35 @@ internal static class FontFaceSelector
                 // this stage.
                 if (weight < PdfFontWeight.Normal)
                 {
-                    num = ((first.lqFgZ() < PdfFontWeight.Normal) ? 1 : 0);
-                    num2 = ((second.lqFgZ() < PdfFontWeight.Normal) ? 1 : 0);
+                    num = ((first.GetWeight() < PdfFontWeight.Normal) ? 1 : 0);
+                    num2 = ((second.GetWeight() < PdfFontWeight.Normal) ? 1 : 0);
                 }
                 else if (weight > PdfFontWeight.Medium)
                 {
-                    num = ((first.lqFgZ() > PdfFontWeight.Medium) ? 1 : 0);
-                    num2 = ((second.lqFgZ() > PdfFontWeight.Medium) ? 1 : 0);
+                    num = ((first.GetWeight() > PdfFontWeight.Medium) ? 1 : 0);
+                    num2 = ((second.GetWeight() > PdfFontWeight.Medium) ? 1 : 0);
                 }
                 else
                 {
-                    num = ((first.lqFgZ() >= PdfFontWeight.Normal && first.lqFgZ() <= PdfFontWeight.Medium) ? 1 : 0);
-                    num2 = ((second.lqFgZ() >= PdfFontWeight.Normal && second.lqFgZ() <= PdfFontWeight.Medium) ? 1 : 0);
+                    num = ((first.GetWeight() >= PdfFontWeight.Normal && first.GetWeight() <= PdfFontWeight.Medium) ? 1 : 0);
+                    num2 = ((second.GetWeight() >= PdfFontWeight.Normal && second.GetWeight() <= PdfFontWeight.Medium) ? 1 : 0);
                 }
                 if (num == num2)
                 {
                     if (stretch < PdfFontStretch.Normal)
                     {
-                        num = ((first.lqFgZ() < PdfFontStretch.Normal) ? 1 : 0);
-                        num2 = ((second.lqFgZ() < PdfFontStretch.Normal) ? 1 : 0);
+                        num = ((first.GetStretch() < PdfFontStretch.Normal) ? 1 : 0);
+                        num2 = ((second.GetStretch() < PdfFontStretch.Normal) ? 1 : 0);
                     }
                     else if (stretch > PdfFontStretch.Normal)
                     {
-                        num = ((first.lqFgZ() > PdfFontStretch.Normal) ? 1 : 0);
-                        num2 = ((second.lqFgZ() > PdfFontStretch.Normal) ? 1 : 0);
+                        num = ((first.GetStretch() > PdfFontStretch.Normal) ? 1 : 0);
+                        num2 = ((second.GetStretch() > PdfFontStretch.Normal) ? 1 : 0);
                     }
                     else
                     {
-                        num = ((first.lqFgZ() == PdfFontStretch.Normal) ? 1 : 0);
-                        num2 = ((second.lqFgZ() == PdfFontStretch.Normal) ? 1 : 0);
+                        num = ((first.GetStretch() == PdfFontStretch.Normal) ? 1 : 0);
+                        num2 = ((second.GetStretch() == PdfFontStretch.Normal) ? 1 : 0);
                     }
                 }
             }
@@ -199,8 +199,8 @@ internal static class FontFaceSelector
         }
         // The band scores are equal here, so the face nearer the requested style wins, then nearer
         // weight, then nearer stretch.
-        num = Math.Abs((int)style - (int)first.lqFgZ());
-        num2 = Math.Abs((int)style - (int)second.lqFgZ());
+        num = Math.Abs((int)style - (int)first.GetStyle());
+        num2 = Math.Abs((int)style - (int)second.GetStyle());
         if (num < num2)
         {
             return 1;
@@ -209,8 +209,8 @@ internal static class FontFaceSelector
         {
             return -1;
         }
-        num = Math.Abs((int)weight - (int)first.lqFgZ());
-        num2 = Math.Abs((int)weight - (int)second.lqFgZ());
+        num = Math.Abs((int)weight - (int)first.GetWeight());
+        num2 = Math.Abs((int)weight - (int)second.GetWeight());
         if (num < num2)
         {
             return 1;
@@ -219,8 +219,8 @@ internal static class FontFaceSelector
         {
             return -1;
         }
-        num = Math.Abs((int)stretch - (int)first.lqFgZ());
-        num2 = Math.Abs((int)stretch - (int)second.lqFgZ());
+        num = Math.Abs((int)stretch - (int)first.GetStretch());
+        num2 = Math.Abs((int)stretch - (int)second.GetStretch());
         if (num < num2)
         {
             return 1;
@@ -332,7 +332,7 @@ internal static class FontFaceSelector
     private static bool MatchesFaceOrFamily(PdfFontFace face, string name)
     {
         // Matches when either the face name or the family name equals the target, ignoring case.
-        return name.Equals(face.Z().lqFgu().Replace(StringLookup.Z(-1718199544), string.Empty), StringComparison.InvariantCultureIgnoreCase) || name.Equals(face.Family.Name.Replace(StringLookup.Z(-1718199544), string.Empty), StringComparison.InvariantCultureIgnoreCase);
+        return name.Equals(face.Z().GetFullName().Replace(StringLookup.Z(-1718199544), string.Empty), StringComparison.InvariantCultureIgnoreCase) || name.Equals(face.Family.Name.Replace(StringLookup.Z(-1718199544), string.Empty), StringComparison.InvariantCultureIgnoreCase);
     }
 
     private static bool MatchesFamilyList(PdfFontFace face, string[] families)

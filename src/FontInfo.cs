@@ -49,6 +49,38 @@ internal class FontInfo
 		return this.glyphMap;
 	}
 
+	public FontDescriptor3 Z()
+	{
+		return this.source;
+	}
+
+	public FontDescriptor3 GetDescriptor()
+	{
+		return this.source;
+	}
+
+	/// <summary>
+	/// True for the standard 14 fonts, which a reader supplies itself, so no program is embedded.
+	/// </summary>
+	public virtual bool IsStandard()
+	{
+		return false;
+	}
+
+	public string Name => this.GetFamilyName();
+
+	public string FamilyName => this.GetFamilyName();
+
+	public string lqFgu()
+	{
+		return this.GetFullName();
+	}
+
+	public string lqFgC()
+	{
+		return this.GetFamilyName();
+	}
+
 	/// <summary>
 	/// The name getters share one order: the source's non-empty value, then the fallback, then an
 	/// empty string. Full and family names fall back to the font family; PostScript and unique

@@ -109,13 +109,17 @@ internal sealed class LabColorSpace : PdfColorSpace
 		return true;
 	}
 
-	internal override PdfColor CreateInitialColor()
+	internal override PdfColor InitialColor => CreateInitialColor();
+
+	private PdfColor CreateInitialColor()
 	{
 		double[] values = Enumerable.ToArray<double>(Enumerable.Repeat<double>(0.0, ColorantCount));
 		return new PdfColor((PdfColorSpace)this, (PdfPattern)null, values);
 	}
 
-	internal override double[] GetDecodeArray()
+	internal override double[] DefaultDecode => GetDecodeArray();
+
+	private double[] GetDecodeArray()
 	{
 		double[] second = GetRange();
 		// L* is fixed to 0..100 ahead of the a* and b* range. The default range yields {0, 100,

@@ -8,6 +8,24 @@ using SautinSoft.Pdf.Text;
 
 internal sealed class NameTreeStore<T0> : PdfTree<PdfString, T0>, IList, ICollection, IEnumerable
 {
+    private readonly Func<PdfBasicContainer, T0> valueReader;
+
+    private readonly Func<T0, PdfBasicContainer> valueWriter;
+
+    /// <summary>
+    /// A tree stored under the treeName entry of the document's Names dictionary; the two
+    /// functions turn a stored object into a value and a value into the object to store.
+    /// </summary>
+    internal NameTreeStore(PdfDocument document, PdfName treeName, Func<PdfBasicContainer, T0> valueReader, Func<T0, PdfBasicContainer> valueWriter) : base(document, treeName)
+    {
+        this.valueReader = valueReader;
+        this.valueWriter = valueWriter;
+    }
+
+    private T0 gha(PdfBasicContainer container) => valueReader(container);
+
+    private PdfBasicContainer ghb(T0 value) => valueWriter(value);
+
     /// <summary>
     /// Walks the subtree depth first and yields key/value pairs in stored order; a null node yields
     /// nothing.
@@ -77,7 +95,7 @@ internal sealed class NameTreeStore<T0> : PdfTree<PdfString, T0>, IList, ICollec
         }
     }
 
-    private protected override IEnumerable<KeyValuePair<PdfString, T0>> zynhq4sqmp5ammsb3terjy7ntwa35g33Fgt()
+    private protected override IEnumerable<KeyValuePair<PdfString, T0>> EnumerateEntries()
     {
         return EnumerateEntries(PdfObjectExtensions.GetDictionary(this));
     }
@@ -121,7 +139,7 @@ internal sealed class NameTreeStore<T0> : PdfTree<PdfString, T0>, IList, ICollec
         return false;
     }
 
-    private protected override bool ContainsKey(PdfString key)
+    private protected override bool RemoveKey(PdfString key)
     {
         if (ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ() == null)
         {
@@ -131,11 +149,11 @@ internal sealed class NameTreeStore<T0> : PdfTree<PdfString, T0>, IList, ICollec
         return RemoveEntry(PdfObjectExtensions.GetDictionary(this), key);
     }
 
-    private protected override void SetEntry(PdfString key, T0 value)
+    private protected override void InsertEntry(PdfString key, T0 value)
     {
         // ToArray finishes reading every entry before Kids are removed and Names is cleared below;
         // a lazy walk would read the emptied tree.
-        var array = zynhq4sqmp5ammsb3terjy7ntwa35g33Fgt().Concat(new KeyValuePair<PdfString, T0>[1]
+        var array = EnumerateEntries().Concat(new KeyValuePair<PdfString, T0>[1]
         {
             new KeyValuePair<PdfString, T0>(key, value)
         }).Select(entry => (text: entry.Key.ToString(PdfEncoding.Byte), key: entry.Key, value: entry.Value)).ToArray();
@@ -177,8 +195,8 @@ internal sealed class NameTreeStore<T0> : PdfTree<PdfString, T0>, IList, ICollec
         // Existing entries come first, so Distinct keeps the stored value when a merged key
         // already exists.
         var array = (mergeEntries
-                ? zynhq4sqmp5ammsb3terjy7ntwa35g33Fgt().Concat(entries).Distinct(new KeyEqualityComparer())
-                : zynhq4sqmp5ammsb3terjy7ntwa35g33Fgt())
+                ? EnumerateEntries().Concat(entries).Distinct(new KeyEqualityComparer())
+                : EnumerateEntries())
             .Select(entry => (text: entry.Key.ToString(PdfEncoding.Byte), key: entry.Key, value: entry.Value)).ToArray();
         Array.Sort(array, (first, second) => string.Compare(first.text, second.text, StringComparison.Ordinal));
         PdfDictionary pdfDictionary = ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ() as PdfDictionary;

@@ -17,16 +17,16 @@ internal sealed class NamedReference : NavigableNode
         return this.name;
     }
 
-    public override Category Kind => Category.NamedReference;
+    public override Category GetElementKind() => Category.NamedReference;
 
-    protected override Document2 Clone(bool deep)
+    protected override Document2 CloneElement(bool deep)
     {
         NamedReference copy = new NamedReference(base.Z(), this.GetName());
         copy.Z(jpr()?.gzg());
         return copy;
     }
 
-    public NamedReference Copy() => (NamedReference)Clone(true);
+    public NamedReference Copy() => (NamedReference)CloneElement(true);
 
     internal override bool IsDeferred => false;
 
@@ -34,7 +34,7 @@ internal sealed class NamedReference : NavigableNode
     /// Within one CloneContext each name is mapped once. The cached result in hlj ensures every
     /// reference with the same name gets the same mapped name.
     /// </summary>
-    internal override Document2 Resolve(CloneContext context, bool deep)
+    internal override Document2 CloneWithContext(CloneContext context, bool deep)
     {
         string mappedName;
         if (!context.hlj().TryGetValue(this.GetName(), out mappedName))

@@ -8,7 +8,7 @@ internal sealed partial class NodeChain : ContainerNode2, IChildProvider, FontCo
     /// </summary>
     internal new IEnumerable<NodeChain> EnumerateBackward(bool includeSelf, bool deep)
     {
-        for (NodeChain node = includeSelf ? this : PreviousLeaf(deep); node != null; node = node.PreviousLeaf(deep))
+        for (NodeChain node = includeSelf ? this : PreviousLeaf(deep) as NodeChain; node != null; node = node.PreviousLeaf(deep) as NodeChain)
         {
             yield return node;
         }
@@ -19,7 +19,7 @@ internal sealed partial class NodeChain : ContainerNode2, IChildProvider, FontCo
     /// </summary>
     internal new IEnumerable<NodeChain> EnumerateForward(bool includeSelf, bool deep)
     {
-        for (NodeChain node = includeSelf ? this : NextLeaf(deep); node != null; node = node.NextLeaf(deep))
+        for (NodeChain node = includeSelf ? this : NextLeaf(deep) as NodeChain; node != null; node = node.NextLeaf(deep) as NodeChain)
         {
             yield return node;
         }

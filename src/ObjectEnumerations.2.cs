@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using SautinSoft.Pdf.Objects;
 
-internal static class ObjectEnumerations
+internal static partial class ObjectEnumerations
 {
     /// <summary>
     /// A null array yields nothing. The selector is called once per index, and only as the sequence

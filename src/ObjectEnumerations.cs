@@ -8,15 +8,15 @@ using SautinSoft.Pdf.Objects;
 /// Checked reads of PdfArray items. An empty validObjectTypes array accepts any type.
 /// checkIndirectReference true makes a missing or Null item return null instead of throwing.
 /// </summary>
-internal static class ObjectEnumerations
+internal static partial class ObjectEnumerations
 {
     public static PdfBasicObject GetIndirectItem(this PdfArray array, int index,
-        bool checkIndirectReference, PdfBasicObjectType[] validObjectTypes)
+        bool checkIndirectReference, params PdfBasicObjectType[] validObjectTypes)
     {
         // An item counts as missing when the index is past the end or when the item resolves to
         // Null.
         if (index < array.Count &&
-            array[index].GetDirectObject() != PdfBasicObject.Null)
+            array[index].Deref() != PdfBasicObject.Null)
         {
             var directItem = array[index];
 
@@ -26,7 +26,7 @@ internal static class ObjectEnumerations
                 throw InvalidPdfArrayItemException.CreateUnexpectedType(
                     array, index, directItem, new PdfBasicObjectType[] { PdfBasicObjectType.IndirectObject });
 
-            directItem = directItem.GetDirectObject();
+            directItem = directItem.Deref();
 
             if (directItem != PdfBasicObject.Null)
             {
@@ -54,16 +54,16 @@ internal static class ObjectEnumerations
     }
 
     public static PdfBasicObject GetIndirectItem(this PdfArray array, int index,
-        PdfBasicObjectType[] validObjectTypes)
+        params PdfBasicObjectType[] validObjectTypes)
     {
         return array.GetIndirectItem(index, false, validObjectTypes);
     }
 
     public static PdfBasicObject GetDirectItem(this PdfArray array, int index,
-        bool checkIndirectReference, PdfBasicObjectType[] validObjectTypes)
+        bool checkIndirectReference, params PdfBasicObjectType[] validObjectTypes)
     {
         if (index < array.Count &&
-            array[index].GetDirectObject() != PdfBasicObject.Null)
+            array[index].Deref() != PdfBasicObject.Null)
         {
             var directItem = array[index];
             // This is the opposite rule to GetIndirectItem: a reference found where a direct value
@@ -93,20 +93,20 @@ internal static class ObjectEnumerations
     }
 
     public static PdfBasicObject GetDirectItem(this PdfArray array, int index,
-        PdfBasicObjectType[] validObjectTypes)
+        params PdfBasicObjectType[] validObjectTypes)
     {
         return array.GetDirectItem(index, false, validObjectTypes);
     }
 
     public static PdfBasicObject GetResolvedItem(this PdfArray array, int index,
-        bool checkIndirectReference, PdfBasicObjectType[] validObjectTypes)
+        bool checkIndirectReference, params PdfBasicObjectType[] validObjectTypes)
     {
         if (index < array.Count &&
-            array[index].GetDirectObject() != PdfBasicObject.Null)
+            array[index].Deref() != PdfBasicObject.Null)
         {
             // Accepts either a direct value or a reference, and always validates the resolved
             // target.
-            var directItem = array[index].GetDirectObject();
+            var directItem = array[index].Deref();
 
             if (validObjectTypes.Length > 0 &&
                 !validObjectTypes.Any(
@@ -129,7 +129,7 @@ internal static class ObjectEnumerations
     }
 
     public static PdfBasicObject GetResolvedItem(this PdfArray array, int index,
-        PdfBasicObjectType[] validObjectTypes)
+        params PdfBasicObjectType[] validObjectTypes)
     {
         return array.GetResolvedItem(index, false, validObjectTypes);
     }
@@ -146,22 +146,5 @@ internal static class ObjectEnumerations
             return defaultValue;
 
         return result;
-    }
-
-    /// <summary>
-    /// Lazily evaluated, so selector exceptions surface during enumeration. Items equal to
-    /// PdfBasicObject.Null are skipped.
-    /// </summary>
-    public static IEnumerable<PdfBasicObject> SelectItems(this PdfArray array,
-        Func<PdfArray, int, PdfBasicObject> selector)
-    {
-        for (int i = 0; i < array.Count; i++)
-        {
-            var directItem = selector(array, i);
-            if (directItem != PdfBasicObject.Null)
-                yield return directItem;
-        }
-
-        yield break;
     }
 }

@@ -8,11 +8,11 @@ internal static partial class PathFlattener
 	/// <summary>
 	/// Each subpath becomes its own array, so a path yields one point list per subpath.
 	/// </summary>
-	public static IEnumerable<PdfPoint[]> Transform(this PdfPath path, IPdfTransformation transformation)
+	public static IEnumerable<PdfPoint[]> Flatten(this PdfSubpathCollection path, PdfMatrix transformation)
 	{
 		foreach (PdfSubpath subpath in path)
 		{
-			yield return Transform(subpath, transformation).ToArray();
+			yield return Flatten(subpath, transformation).ToArray();
 		}
 	}
 
@@ -20,11 +20,11 @@ internal static partial class PathFlattener
 	/// Consecutive duplicate points are skipped. The start point is always emitted, even when the
 	/// subpath has no segments.
 	/// </summary>
-	public static IEnumerable<PdfPoint> Transform(this PdfSubpath subpath, IPdfTransformation transformation)
+	public static IEnumerable<PdfPoint> Flatten(this PdfSubpath subpath, PdfMatrix transformation)
 	{
 		PdfPoint current = subpath.StartPoint;
 		yield return transformation.Transform(current);
-		foreach (PdfPathSegment segment in subpath.Segments)
+		foreach (PdfLineSegment segment in subpath.Segments)
 		{
 			if (segment.IsCurve)
 			{

@@ -9,7 +9,7 @@ using SkiaSharp;
 /// Extension methods that convert PDF content types to SkiaSharp types, plus one conversion from a
 /// Skia path back to PDF points.
 /// </summary>
-internal static class PathHelpers
+internal static partial class PathHelpers
 {
 
 	public static SKFontStyleWeight ToSkiaWeight(this PdfFontWeight weight)
@@ -128,53 +128,6 @@ internal static class PathHelpers
 	public static PdfPoint ToPdfPoint(this SKPoint point)
 	{
 		return new PdfPoint(point.X, point.Y);
-	}
-
-	/// <summary>
-	/// Curves are flattened to their end points only, so control points are dropped and a curve
-	/// becomes a chord. Close verbs add no point. Enumeration is lazy, and the raw iterator stays
-	/// open until the caller finishes or disposes the enumerator.
-	/// </summary>
-	public static IEnumerable<PdfPoint[]> ToPdfPolylines(this SKPath path, PdfMatrix matrix)
-	{
-		List<PdfPoint> polyline = new List<PdfPoint>();
-		using (SKPath.RawIterator iterator = path.CreateRawIterator())
-		{
-			SKPoint[] points = new SKPoint[4];
-			SKPathVerb verb;
-			while ((verb = iterator.Next(points)) != SKPathVerb.Done)
-			{
-				switch (verb)
-				{
-				case SKPathVerb.Move:
-					if (polyline.Count != 0)
-					{
-						// ToArray copies the points before Clear, which matters because the list
-						// is reused for the next contour.
-						yield return polyline.Select(p => matrix.Transform(p)).ToArray<PdfPoint>();
-						polyline.Clear();
-					}
-					polyline.Add(points[0].ToPdfPoint());
-					break;
-				case SKPathVerb.Line:
-					// For Line, Quad, Conic and Cubic, points[0] repeats the current point, so the
-					// new end point sits at the last index used by that verb.
-					polyline.Add(points[1].ToPdfPoint());
-					break;
-				case SKPathVerb.Quad:
-				case SKPathVerb.Conic:
-					polyline.Add(points[2].ToPdfPoint());
-					break;
-				case SKPathVerb.Cubic:
-					polyline.Add(points[3].ToPdfPoint());
-					break;
-				}
-			}
-		}
-		if (polyline.Count != 0)
-		{
-			yield return polyline.Select(p => matrix.Transform(p)).ToArray<PdfPoint>();
-		}
 	}
 
 	public static SKPathFillType ToSkiaFillType(this PdfFillRule fillRule)

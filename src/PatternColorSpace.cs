@@ -20,7 +20,7 @@ internal sealed class PatternColorSpace : PdfColorSpace
             return null;
         // Item 1 is the underlying space, either a name or an array. A bare name is wrapped in a
         // one-element array so FromArray handles both forms.
-        PdfBasicObject description = ObjectEnumerations.GetResolvedItem(((PdfObject)this).GetArray(), 1, PdfBasicObjectType.Name, PdfBasicObjectType.Array);
+        PdfBasicObject description = ObjectEnumerations.GetResolvedItem(((PdfObject)this).GetArray(), 1, new[] { PdfBasicObjectType.Name, PdfBasicObjectType.Array });
         if (description is PdfName name)
             return FromArray(PdfArray.Create(name));
         else return FromArray((PdfArray)description);
@@ -29,7 +29,7 @@ internal sealed class PatternColorSpace : PdfColorSpace
     /// With no underlying space there are zero colorants.
     /// </summary>
     public override int ColorantCount => ResolveBaseSpace()?.ColorantCount ?? 0;
-    internal override PdfColor DefaultColor
+    internal override PdfColor InitialColor
     {
         get
         {

@@ -78,8 +78,8 @@ internal sealed partial class PatternShaderCache : IDisposable
     {
         if (formShaders.TryGetValue(mask, out var cached))
             return cached;
-        _ = (PdfName)DictionaryChain.GetEntryResolved(mask, PdfName.S, PdfBasicObjectType.Name);
-        var form = PdfForm.FromStream((PdfStream)DictionaryChain.GetEntryResolved(mask, PdfName.G, PdfBasicObjectType.Stream));
+        _ = (PdfName)DictionaryChain.GetEntryResolved(mask, PdfName.S, new[] { PdfBasicObjectType.Name });
+        var form = PdfForm.FromStream((PdfStream)DictionaryChain.GetEntryResolved(mask, PdfName.G, new[] { PdfBasicObjectType.Stream }));
         var content = form.GetContent(null);
         using var recorder = new SKPictureRecorder();
 
@@ -290,5 +290,6 @@ internal sealed partial class PatternShaderCache : IDisposable
     private readonly Dictionary<PdfTilingPattern, SKShader> tilingShaders;
     private readonly Dictionary<PdfShadingPattern, SKShader> shadingPatternShaders;
     private readonly Dictionary<PdfShading, SKShader> shadingShaders;
+    private readonly Dictionary<PdfDictionary, SKShader> formShaders;
     private bool disposed;
 }

@@ -11,7 +11,7 @@ using SautinSoft.Pdf.Content.Text;
 using SautinSoft.Pdf.Filters;
 using SautinSoft.Pdf.Objects;
 
-internal sealed class PdfContentWriter : BitUnpacker
+internal sealed class PdfContentWriter : ByteSink
 {
 	private readonly PdfContent content;
 
@@ -23,12 +23,21 @@ internal sealed class PdfContentWriter : BitUnpacker
 
 	private readonly List<ExtGStateSnapshot> graphicsStates;
 
+	/// <summary>
+	/// Generated names of the colour spaces used by the written colours.
+	/// </summary>
+	private readonly Dictionary<PdfColorSpace, PdfName> y;
+
+	/// <summary>
+	/// Generated or reused names of the images and forms; both kinds share this map.
+	/// </summary>
+	private readonly Dictionary<PdfExternalObject, PdfName> C;
+
 	public PdfContentWriter(Stream stream, PdfContent content)
 		: base(stream)
 	{
 		this.content = content;
 		fontNames = new Dictionary<PdfBasicFont, PdfName>();
-		// y and C belong to the base class but are filled here, and ApplyResources reads them.
 		y = new Dictionary<PdfColorSpace, PdfName>();
 		patternNames = new Dictionary<PdfPattern, PdfName>();
 		shadingNames = new Dictionary<PdfShading, PdfName>();
@@ -153,14 +162,14 @@ internal sealed class PdfContentWriter : BitUnpacker
 		if ((previous.u.LineCap == null && current.u.LineCap != null) || !object.Equals(previous.u.LineCap ?? ExtGStateSnapshot.Default.LineCap, current.u.LineCap ?? ExtGStateSnapshot.Default.LineCap))
 		{
 			WriteLineBreak();
-			y((current.u.LineCap ?? ExtGStateSnapshot.Default.LineCap).Value);
+			base.y((current.u.LineCap ?? ExtGStateSnapshot.Default.LineCap).Value);
 			Z(StringLookup.Z(-1718226502));
 			result = true;
 		}
 		if ((previous.u.LineJoin == null && current.u.LineJoin != null) || !object.Equals(previous.u.LineJoin ?? ExtGStateSnapshot.Default.LineJoin, current.u.LineJoin ?? ExtGStateSnapshot.Default.LineJoin))
 		{
 			WriteLineBreak();
-			y((current.u.LineJoin ?? ExtGStateSnapshot.Default.LineJoin).Value);
+			base.y((current.u.LineJoin ?? ExtGStateSnapshot.Default.LineJoin).Value);
 			Z(StringLookup.Z(-1718226879));
 			result = true;
 		}
@@ -177,8 +186,8 @@ internal sealed class PdfContentWriter : BitUnpacker
 			// Item 0 must resolve to an array and item 1 to a number. They are written in that
 			// order.
 			PdfArray pdfArray = current.u.cla ?? ExtGStateSnapshot.Default.cla;
-			((PdfArray)ObjectEnumerations.GetResolvedItem(pdfArray, 0, PdfBasicObjectType.Array)).WriteTo(this);
-			((PdfNumber)ObjectEnumerations.GetResolvedItem(pdfArray, 1, PdfBasicObjectType.Number)).WriteTo(this);
+			((PdfArray)ObjectEnumerations.GetResolvedItem(pdfArray, 0, new[] { PdfBasicObjectType.Array })).WriteTo(this);
+			((PdfNumber)ObjectEnumerations.GetResolvedItem(pdfArray, 1, new[] { PdfBasicObjectType.Number })).WriteTo(this);
 			Z(StringLookup.Z(-1718226872));
 			result = true;
 		}
@@ -230,7 +239,7 @@ internal sealed class PdfContentWriter : BitUnpacker
 			if ((previous.M == null && current.M != null) || !object.Equals(previous.M ?? ContentScope.etr.M, current.M ?? ContentScope.etr.M))
 			{
 				WriteLineBreak();
-				y((current.M ?? ContentScope.etr.M).Value);
+				base.y((current.M ?? ContentScope.etr.M).Value);
 				Z(StringLookup.Z(-1718226932));
 				result = true;
 			}
@@ -246,8 +255,8 @@ internal sealed class PdfContentWriter : BitUnpacker
 		// object reuses its generated name.
 		if (!ExtGStateSnapshot.FontArraysEqual(previous.u.cld, current.u.cld) && current.u.cld != null)
 		{
-			double value = ((PdfNumber)ObjectEnumerations.GetResolvedItem(current.u.cld, 1, PdfBasicObjectType.Number)).Value;
-			PdfBasicFont basicFont = PdfBasicFont.FromDictionary((PdfDictionary)ObjectEnumerations.GetResolvedItem(current.u.cld, 0, PdfBasicObjectType.Dictionary));
+			double value = ((PdfNumber)ObjectEnumerations.GetResolvedItem(current.u.cld, 1, new[] { PdfBasicObjectType.Number })).Value;
+			PdfBasicFont basicFont = PdfBasicFont.FromDictionary((PdfDictionary)ObjectEnumerations.GetResolvedItem(current.u.cld, 0, new[] { PdfBasicObjectType.Dictionary }));
 			basicFont.hte();
 			if (!fontNames.TryGetValue(basicFont, out var value2))
 			{
@@ -343,7 +352,7 @@ internal sealed class PdfContentWriter : BitUnpacker
 			WriteLineBreak();
 			PdfName.eh.WriteTo(this);
 			// Length is written only when it resolves to an integer.
-			if (DictionaryChain.GetEntryResolved(image.GetDictionary(), PdfName.Length, true, PdfBasicObjectType.Number) is PdfInteger pdfInteger)
+			if (DictionaryChain.GetEntryResolved(image.GetDictionary(), PdfName.Length, true, new[] { PdfBasicObjectType.Number }) is PdfInteger pdfInteger)
 			{
 				PdfName.L.WriteTo(this);
 				base.Z();

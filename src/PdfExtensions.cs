@@ -40,8 +40,8 @@ internal static class PdfExtensions
     /// </summary>
     public static void DrawRectangleBorder(this PdfContentGroup group, PdfQuad bounds, PdfBorderStyle style, PdfLineDashPattern dashPattern, PdfColor? borderColor, double borderWidth, bool isPressed, PdfColor? backgroundColor)
     {
-        // A zero width or the None style draws nothing. Negative widths are not filtered here.
-        if (borderWidth == 0.0 || style == PdfBorderStyle.None)
+        // A zero width or the Unknown style draws nothing. Negative widths are not filtered here.
+        if (borderWidth == 0.0 || style == PdfBorderStyle.Unknown)
             return;
         if (style == PdfBorderStyle.Beveled || style == PdfBorderStyle.Inset)
         {
@@ -135,7 +135,7 @@ internal static class PdfExtensions
     /// </summary>
     public static void DrawCircleBorder(this PdfContentGroup group, double centerX, double centerY, double radius, PdfBorderStyle style, PdfLineDashPattern dashPattern, PdfColor? borderColor, double borderWidth, bool isPressed, PdfColor? backgroundColor)
     {
-        if (borderWidth == 0.0 || radius <= 0.0 || style == PdfBorderStyle.None)
+        if (borderWidth == 0.0 || radius <= 0.0 || style == PdfBorderStyle.Unknown)
             return;
         if (style == PdfBorderStyle.Beveled || style == PdfBorderStyle.Inset)
         {
@@ -174,14 +174,14 @@ internal static class PdfExtensions
             //shadows left top UPPER
             PdfPathContent upperArc = group.Elements.AddPath();
             upperArc.BeginSubpath(startX, startY);
-            upperArc.ArcTo(arcRadius, arcRadius, endX, endY, largeArc: true, sweepClockwise: false, angle: 0.0);
+            upperArc.ArcTo(arcRadius, arcRadius, endX, endY, isLargeArc: true, isSweepDirectionClockwise: false, rotationAngle: 0.0);
             upperArc.Format.Stroke.Color = upperColor;
             upperArc.Format.Stroke.Width = borderWidth;
             upperArc.Format.Stroke.IsApplied = true;
             //shadow right bottom LOWER
             PdfPathContent lowerArc = group.Elements.AddPath();
             lowerArc.BeginSubpath(startX, startY);
-            lowerArc.ArcTo(arcRadius, arcRadius, endX, endY, largeArc: false, sweepClockwise: false, angle: 0.0);
+            lowerArc.ArcTo(arcRadius, arcRadius, endX, endY, isLargeArc: false, isSweepDirectionClockwise: false, rotationAngle: 0.0);
             lowerArc.Format.Stroke.Color = lowerColor;
             lowerArc.Format.Stroke.Width = borderWidth;
             lowerArc.Format.Stroke.IsApplied = true;

@@ -73,12 +73,17 @@ internal sealed class PdfFontSubset
 			this.m_cids.Add(glyphIndices[0].Z(), Array.Empty<Char>());
 			this.m_isChanged = true;
 		}
-		return (this.m_latinFont = this.m_latinFont ?? (this.GetSource().IsSymbolic() ? (SimpleFont)Type1Font.CreateNew(this) : UO.Z(this)));
+		return (this.m_latinFont = this.m_latinFont ?? (this.GetSource().IsStandard() ? (SimpleFont)Type1Font.CreateNew(this) : UO.Z(this)));
+	}
+
+	public SimpleFont jbn()
+	{
+		return this.GetSimpleFont();
 	}
 
 	public SimpleFont GetSimpleFont()
 	{
-		return this.m_latinFont = this.m_latinFont ?? (this.GetSource().IsSymbolic() ? (SimpleFont)Type1Font.CreateNew(this) : UO.Z(this));
+		return this.m_latinFont = this.m_latinFont ?? (this.GetSource().IsStandard() ? (SimpleFont)Type1Font.CreateNew(this) : UO.Z(this));
 	}
 
 	public FontCidWidths GetCompositeFont(Int32[] codePoints, s1[] glyphIndices)
@@ -144,7 +149,7 @@ internal sealed class PdfFontSubset
 		Boolean updatePaletteFont = this.m_forceUpdatingFontPalette || this.m_font0 != null;
 		if (this.GetSource().IsSymbolic())
 		{
-			if (!this.GetSource().lqFgZ() && updatePaletteFont)
+			if (!this.GetSource().IsStandard() && updatePaletteFont)
 				this.GetResource().SetFontProgram(this.GetSource().Source());
 		}
 		else
@@ -156,7 +161,7 @@ internal sealed class PdfFontSubset
 
 		String fontName;
 
-		if (this.GetSource().lqFgZ())
+		if (this.GetSource().IsStandard())
 			fontName = this.GetResource().GetFontName();
 		else
 		{
@@ -191,7 +196,7 @@ internal sealed class PdfFontSubset
 			PdfEncoding encoding0;
 			// Only the two faces compared below get a ToUnicode stream here; any other face leaves
 			// it untouched.
-			if (this.GetSource().lqFgD())
+			if (this.GetSource().IsSymbolic())
 			{
 				PdfEncoding encoding = (Object)this.GetSource() == (Object)PdfFontFace.p.Z() ? PdfEncoding.y() :
 					(Object)this.GetSource() == (Object)PdfFontFace.O.Z() ? PdfEncoding.b() : null;
@@ -214,7 +219,7 @@ internal sealed class PdfFontSubset
 				}
 				encoding0 = PdfEncoding.Byte;
 			}
-			else if (this.GetSource().lqFgZ())
+			else if (this.GetSource().IsStandard())
 				encoding0 = PdfEncoding.WinAnsi;
 			else
 			{
@@ -238,8 +243,12 @@ internal sealed class PdfFontSubset
 				// are scaled to thousandths, so 0.722 becomes 722.
 				PdfInteger minWidth = PdfInteger.Create((Int32)Math.Round((this.GetSource().Source().jdn(0) ?? 1) * 1000, MidpointRounding.AwayFromZero));
 				// One entry per code from first to last. Codes that are not used get width 0.
-				foreach (Char ch in encoding0.GetString(Enumerable.Range(first, last - first + 1).Select(c => (Byte)c).ToArray()).ToCharArray())
+				foreach (Int32 code in Enumerable.Range(first, last - first + 1))
 				{
+					// Each code is decoded on its own, so a code the encoding leaves undefined
+					// still takes its place, with width 0.
+					String decoded = encoding0.GetString(new Byte[] { (Byte)code });
+					Char ch = decoded.Length == 0 ? '\0' : decoded[0];
 					if (!this.m_chars.Contains(ch))
 						widths.Add(PdfInteger.Create(0));
 					else

@@ -5,6 +5,8 @@ using SautinSoft.Pdf.Objects;
 
 internal abstract partial class PdfFunction : PdfObject
 {
+    private readonly PdfDictionary cbk;
+
     public abstract FunctionKind GetFunctionType();
 
     /// <summary>
@@ -42,7 +44,17 @@ internal abstract partial class PdfFunction : PdfObject
         return yMin + (x - xMin) * (yMax - yMin) / (xMax - xMin);
     }
 
-    internal override PdfBasicCollection GetObjectCollection()
+    internal override PdfBasicCollection GetCollection()
+    {
+        return this.cbk;
+    }
+
+    internal override PdfBasicCollection GetBasicCollection()
+    {
+        return this.cbk;
+    }
+
+    internal PdfBasicCollection GetObjectCollection()
     {
         return this.cbk;
     }

@@ -66,6 +66,12 @@ internal sealed class PdfParser : CalculatorTokenReader
 
     private PdfCrossReferenceType crossReferenceType;
 
+    /// <summary>The trailer dictionary read so far.</summary>
+    private PdfDictionary C { get; set; }
+
+    /// <summary>Offset of the PDF header in the stream.</summary>
+    private int E { get; set; }
+
     private PdfParser(Stream stream, PdfParser parent) : base(stream)
     {
         this.objectTable = parent.objectTable;

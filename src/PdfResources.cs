@@ -107,7 +107,17 @@ internal sealed class PdfResources : PdfObject
 			);
 	}
 
-	internal override PdfBasicCollection GetDictionary()
+	internal PdfDictionary GetDictionary()
+	{
+		return _dictionary;
+	}
+
+	internal override PdfBasicCollection GetCollection()
+	{
+		return _dictionary;
+	}
+
+	internal override PdfBasicCollection GetBasicCollection()
 	{
 		return _dictionary;
 	}
@@ -159,6 +169,20 @@ internal sealed class PdfResources : PdfObject
 	{
 		return _properties;
 	}
+
+	public ResourceCollection<PdfColorSpace> Z() => _colorSpaces;
+
+	public ResourceCollection<PdfPattern> ico() => _patterns;
+
+	public ResourceCollection<PdfShading> icp() => _shadings;
+
+	public ResourceCollection<PdfExternalObject> icq() => _xObjects;
+
+	public ResourceCollection<PdfBasicFont> icr() => _fonts;
+
+	public ResourceCollection<PdfContentMarkProperties> ics() => _properties;
+
+	public void Z(IEnumerable<ExtGStateSnapshot> states) => SetExtGStates(states);
 
 	/// <summary>
 	/// Gets the ExtGState (8.4.5 Graphics State Parameter Dictionaries) by the specified name.

@@ -285,7 +285,7 @@ internal sealed partial class PdfToDocxConverter
 				group.b();
 				// The vertical offset is pageSetup.igz() minus the group's u(): 842 and 742 give
 				// 100.
-				Ik layout = new Ik(new FontSpec(((LayerItem)group).Z(), LengthUnit.Point, rW.Page), new BorderStyle2(this.pageSetup.igz() - ((LayerItem)group).u(), LengthUnit.Point, sj.Page), new Dimensions(group.M(), group.t()));
+				Ik layout = new Ik(new HorizontalPosition(((LayerItem)group).Z(), LengthUnit.Point, rW.Page), new BorderStyle2(this.pageSetup.igz() - ((LayerItem)group).u(), LengthUnit.Point, sj.Page), new Dimensions(group.M(), group.t()));
 				layout.Z(yW.BehindText);
 				layout.u(true);
 				layout.C(false);
@@ -309,7 +309,7 @@ internal sealed partial class PdfToDocxConverter
 					DrawableBase shape = this.CreateShape(child, child);
 					if (shape != null)
 					{
-						Ik layout = new Ik(new FontSpec(child.Z(), LengthUnit.Point, rW.Page), new BorderStyle2(this.pageSetup.igz() - child.u(), LengthUnit.Point, sj.Page), shape.Container().hll());
+						Ik layout = new Ik(new HorizontalPosition(child.Z(), LengthUnit.Point, rW.Page), new BorderStyle2(this.pageSetup.igz() - child.u(), LengthUnit.Point, sj.Page), shape.Container().hll());
 						layout.Z(yW.BehindText);
 						layout.u(true);
 						layout.C(false);
@@ -335,7 +335,7 @@ internal sealed partial class PdfToDocxConverter
 			if (this.options.ShapeGrouping && group.iqb() > 1)
 			{
 				group.b();
-				Ik layout = new Ik(new FontSpec(((LayerItem)group).Z(), LengthUnit.Point, rW.Page), new BorderStyle2(area.Top - ((LayerItem)group).u(), LengthUnit.Point, sj.Paragraph), new Dimensions(group.M(), group.t()));
+				Ik layout = new Ik(new HorizontalPosition(((LayerItem)group).Z(), LengthUnit.Point, rW.Page), new BorderStyle2(area.Top - ((LayerItem)group).u(), LengthUnit.Point, sj.Paragraph), new Dimensions(group.M(), group.t()));
 				layout.Z(yW.BehindText);
 				layout.u(true);
 				layout.C(false);
@@ -359,7 +359,7 @@ internal sealed partial class PdfToDocxConverter
 					DrawableBase shape = this.CreateShape(child, child);
 					if (shape != null)
 					{
-						Ik layout = new Ik(new FontSpec(child.Z(), LengthUnit.Point, rW.Page), new BorderStyle2(area.Top - child.u(), LengthUnit.Point, sj.Paragraph), shape.Container().hll());
+						Ik layout = new Ik(new HorizontalPosition(child.Z(), LengthUnit.Point, rW.Page), new BorderStyle2(area.Top - child.u(), LengthUnit.Point, sj.Paragraph), shape.Container().hll());
 						layout.Z(yW.BehindText);
 						layout.u(true);
 						layout.C(false);
@@ -1397,7 +1397,7 @@ internal sealed partial class PdfToDocxConverter
 		NodeChain paragraph = new NodeChain(this.document);
 
 		paragraph.hdd().C(1.0);
-		Ik layout = new Ik(new FontSpec(0.0, LengthUnit.Point, rW.Page), new BorderStyle2(0.0, LengthUnit.Point, sj.Page), new Dimensions(this.pageSetup.C(), this.pageSetup.igz()));
+		Ik layout = new Ik(new HorizontalPosition(0.0, LengthUnit.Point, rW.Page), new BorderStyle2(0.0, LengthUnit.Point, sj.Page), new Dimensions(this.pageSetup.C(), this.pageSetup.igz()));
 		layout.Z(yW.BehindText);
 		layout.Z(0);
 

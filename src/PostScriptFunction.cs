@@ -7,7 +7,7 @@ internal sealed partial class PostScriptFunction : PdfFunction
 {
     public override FunctionKind GetFunctionType() => FunctionKind.PostScript;
 
-    public override int GetOutputCount() => ((PdfArray)DictionaryChain.GetEntryResolved(this.GetDictionary(), PdfName.Range, PdfBasicObjectType.Array)).Count / 2;
+    public override int GetOutputCount() => ((PdfArray)DictionaryChain.GetEntryResolved(this.GetDictionary(), PdfName.Range, new[] { PdfBasicObjectType.Array })).Count / 2;
 
     public override double[] Evaluate(double[] inputs)
     {

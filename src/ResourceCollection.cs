@@ -11,7 +11,7 @@ using SautinSoft.Pdf.Content;
 /// A name-keyed view of a resource dictionary. Positional insert and remove throw, so use the key
 /// members.
 /// </summary>
-internal sealed class ResourceCollection<TResource> : PdfOptionalCollection<KeyValuePair<PdfName, TResource>>, IList, ICollection, IEnumerable, IList<KeyValuePair<PdfName, TResource>>, ICollection<KeyValuePair<PdfName, TResource>>, IEnumerable<KeyValuePair<PdfName, TResource>> where TResource : PdfContentResource
+internal sealed class ResourceCollection<TResource> : PdfOptionalCollection<KeyValuePair<PdfName, TResource>>, IList, ICollection, IEnumerable, IList<KeyValuePair<PdfName, TResource>>, ICollection<KeyValuePair<PdfName, TResource>>, IEnumerable<KeyValuePair<PdfName, TResource>> where TResource : PdfObject
 {
     private readonly Action clearAction;
     private readonly Func<PdfBasicObject, TResource> valueFactory;
@@ -20,9 +20,9 @@ internal sealed class ResourceCollection<TResource> : PdfOptionalCollection<KeyV
     /// <summary>
     /// Yields nothing until a dictionary exists.
     /// </summary>
-    private protected override IEnumerable<KeyValuePair<PdfName, TResource>> zynhq4sqmp5ammsb3terjy7ntwa35g33Fgt() => this.GetDictionary() is PdfDictionary dictionary ?
+    private protected override IEnumerable<KeyValuePair<PdfName, TResource>> EnumerateItems() => this.GetDictionary() is PdfDictionary dictionary ?
         ((IEnumerable<PdfDictionaryEntry>)dictionary).Select(CreatePair) : Array.Empty<KeyValuePair<PdfName, TResource>>();
-    private protected override void zynhq4sqmp5ammsb3terjy7ntwa35g33Fgb(int index, KeyValuePair<PdfName, TResource> item) { throw new NotSupportedException(); }
+    private protected override void InsertItem(int index, KeyValuePair<PdfName, TResource> item) { throw new NotSupportedException(); }
     private protected override void RemoveItemAt(int index) { throw new NotSupportedException(); }
     /// <summary>
     /// Clearing is delegated to the supplied action.
@@ -36,7 +36,7 @@ internal sealed class ResourceCollection<TResource> : PdfOptionalCollection<KeyV
         set
         {
             // Overwrites any existing entry. The stored value is made indirect.
-            this.GetOrAddDictionary()[key] = ((PdfObject)value).ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ().MakeIndirect(true);
+            this.GetOrAddDictionary()[key] = ((PdfBasicCollection)((PdfObject)value).GetCollection()).MakeIndirect(true);
             dcj++;
         }
     }
@@ -51,7 +51,7 @@ internal sealed class ResourceCollection<TResource> : PdfOptionalCollection<KeyV
         {
             throw ExceptionFactory.U();
         }
-        this.GetOrAddDictionary()[key] = ((PdfObject)value).ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ().MakeIndirect(true);
+        this.GetOrAddDictionary()[key] = ((PdfBasicCollection)((PdfObject)value).GetCollection()).MakeIndirect(true);
         dcj++;
     }
     public bool Remove2(PdfName key)
@@ -64,9 +64,12 @@ internal sealed class ResourceCollection<TResource> : PdfOptionalCollection<KeyV
         }
         return false;
     }
+    public bool y(PdfName key) => ContainsKey(key);
+    public void C(PdfName key, TResource value) => Add2(key, value);
+    public bool b(PdfName key, out TResource value) => TryGetValue(key, out value);
     public bool TryGetValue(PdfName key, out TResource value)
     {
-        if (this.GetDictionary() is PdfDictionary dictionary && DictionaryChain.GetEntryResolved(dictionary, key, true) is PdfBasicObject entry)
+        if (this.GetDictionary() is PdfDictionary dictionary && DictionaryChain.GetEntryResolved(dictionary, key, true, Array.Empty<PdfBasicObjectType>()) is PdfBasicObject entry)
         {
             // valueFactory builds the value on every successful lookup.
             value = valueFactory.Invoke(entry);

@@ -14,10 +14,10 @@ internal sealed class StitchingFunction : PdfFunction {
         return GetDomainPairCount().First().GetOutputCount();
     }
 
-    public IEnumerable<PdfFunction> GetDomainPairCount() { return ((PdfArray)DictionaryChain.GetEntryResolved(this.GetDictionary(), PdfName.Functions, PdfBasicObjectType.Array)).Select(item => PdfFunction.Create((PdfBasicContainer)item.Resolve())); }
+    public IEnumerable<PdfFunction> GetDomainPairCount() { return ((PdfArray)DictionaryChain.GetEntryResolved(this.GetDictionary(), PdfName.Functions, new[] { PdfBasicObjectType.Array })).Select(item => PdfFunction.Create((PdfBasicContainer)item.Resolve())); }
 
-    public double[] GetBounds() { return ((PdfArray)DictionaryChain.GetEntryResolved(this.GetDictionary(), PdfName.Bounds, PdfBasicObjectType.Array)).Select(item => ((PdfNumber)item).Value).ToArray(); }
-    public double[] GetRange() { return ((PdfArray)DictionaryChain.GetEntryResolved(this.GetDictionary(), PdfName.Encode, PdfBasicObjectType.Array)).Select(item => ((PdfNumber)item).Value).ToArray(); }
+    public double[] GetBounds() { return ((PdfArray)DictionaryChain.GetEntryResolved(this.GetDictionary(), PdfName.Bounds, new[] { PdfBasicObjectType.Array })).Select(item => ((PdfNumber)item).Value).ToArray(); }
+    public double[] GetRange() { return ((PdfArray)DictionaryChain.GetEntryResolved(this.GetDictionary(), PdfName.Encode, new[] { PdfBasicObjectType.Array })).Select(item => ((PdfNumber)item).Value).ToArray(); }
 
     public override double[] Evaluate(double[] input) {
 

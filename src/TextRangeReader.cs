@@ -3,6 +3,37 @@ using SautinSoft.Pdf.Objects;
 
 internal sealed partial class TextRangeReader : CalculatorTokenReader
 {
+    public TextRangeReader(System.IO.Stream stream) : base(stream)
+    {
+    }
+
+    /// <summary>The (code, code length, value) triples of the CMap, in the order written.</summary>
+    internal new IEnumerable<(int code, int length, long value)> Z() => ReadMappings();
+
+    internal IEnumerable<(int code, int length, long value)> GetMappings() => ReadMappings();
+
+    /// <summary>The string's bytes read as one big-endian number.</summary>
+    private static long Z(PdfString text)
+    {
+        long value = 0;
+        foreach (byte b in text)
+        {
+            value = value << 8 | b;
+        }
+        return value;
+    }
+
+    /// <summary>A string as its big-endian number, an integer as its value.</summary>
+    private static long Z(PdfBasicObject item)
+    {
+        PdfString text = item as PdfString;
+        if (text != null)
+        {
+            return Z(text);
+        }
+        return (long)((PdfNumber)item).Value;
+    }
+
     internal IEnumerable<(int code, int length, long value)> ReadMappings()
     {
         Z(0L);

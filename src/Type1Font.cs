@@ -41,13 +41,13 @@ internal class Type1Font : SimpleFont
 	/// Reads a differences-style array. An integer sets the current code, and each name maps that
 	/// code and then advances it. For [32 /space /exclam], code 32 gets space and 33 gets exclam.
 	/// </summary>
-	private protected override void ApplyCharacterWidths(PdfArray array)
+	private protected override void ApplyDifferences(PdfArray array)
 	{
 		IDictionary<string, int> idictionary = null;
 		PdfStream pdfStream = null;
-		if (this.BaseFontName() != null)
+		if (this.FontDescriptor != null)
 		{
-			pdfStream = DictionaryChain.GetEntryResolved(this.BaseFontName().GetDictionary(), PdfName.FontFile3, true, new PdfBasicObjectType[]
+			pdfStream = DictionaryChain.GetEntryResolved(this.FontDescriptor.GetDictionary(), PdfName.FontFile3, true, new PdfBasicObjectType[]
 			{
 				PdfBasicObjectType.Stream
 			}) as PdfStream;
@@ -153,7 +153,7 @@ internal class Type1Font : SimpleFont
 		pdfDictionary.CreateIfMissing();
 		pdfDictionary[PdfName.Type] = PdfName.Font;
 		pdfDictionary[PdfName.Subtype] = PdfName.Type1;
-		pdfDictionary[PdfName.BaseFont] = PdfName.Create(subset.GetResource().GetName());
+		pdfDictionary[PdfName.BaseFont] = PdfName.Create(subset.GetResource().GetFontName());
 		// The character range starts at code 0, and Widths starts as an empty indirect array.
 		pdfDictionary[PdfName.FirstChar] = PdfInteger.Create(0);
 		pdfDictionary[PdfName.LastChar] = PdfInteger.Create(0);
@@ -202,7 +202,7 @@ internal class Type1Font : SimpleFont
 		{
 			// The cast throws if fontInfo is not a FontMetricsLoader. Codes missing from
 			// glyphTable are skipped.
-			foreach (KeyValuePair<int, double> pair in ((FontMetricsLoader)this.fontInfo).Source())
+			foreach (KeyValuePair<int, double> pair in ((FontMetricsLoader)this.fontInfo).GetWidths())
 			{
 				ValueTuple<int?, char[], int, double> valueTuple;
 				if (this.glyphTable.TryGetValue(pair.Key, out valueTuple))

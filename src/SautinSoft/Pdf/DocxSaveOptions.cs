@@ -58,7 +58,7 @@ namespace SautinSoft.Pdf
 		/// Null is accepted. Any negative index throws a PdfException naming the first negative
 		/// value found.
 		/// </summary>
-		public int[] SelectedPages { get => _selectedPages; set { if (value != null && value.Any(index => index < 0)) throw new PdfException(nameof(SelectedPages) + "[" + value.FirstOrDefault(index => index < 0) + "]=0"); _selectedPages = value; } }
+		public int[] SelectedPages { get => _selectedPages; set { if (value != null && value.Any(index => index < 0)) throw new InvalidPageIndexException(nameof(SelectedPages) + "[" + value.FirstOrDefault(index => index < 0) + "]=0"); _selectedPages = value; } }
 		public bool ShowInvisibleText { get => _showInvisibleText; set => _showInvisibleText = value; }
 		public bool ShapeAnchoring { get => _shapeAnchoring; set => _shapeAnchoring = value; }
 		public bool ShapeGrouping { get => _shapeGrouping; set => _shapeGrouping = value; }

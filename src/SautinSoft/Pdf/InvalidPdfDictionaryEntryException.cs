@@ -17,20 +17,20 @@ namespace SautinSoft.Pdf
 		/// <summary>
 		/// Create and CreateInvalidValue produce the same message text.
 		/// </summary>
-		internal static InvalidPdfDictionaryEntryException Create(PdfDictionary dictionary, PdfName key, PdfBasicObject value, PdfBasicObjectType[] e) => new InvalidPdfDictionaryEntryException($"{nameof(InvalidPdfDictionaryEntryException)}: The entry of {key} is invalid and cannot be accepted.", value, e, dictionary, key);
+		internal static InvalidPdfDictionaryEntryException Create(PdfDictionary dictionary, PdfName key, PdfBasicObject value, params PdfBasicObjectType[] e) => new InvalidPdfDictionaryEntryException($"{nameof(InvalidPdfDictionaryEntryException)}: The entry of {key} is invalid and cannot be accepted.", value, e, dictionary, key);
 		/// <summary>
 		/// The expected types are joined with " or ", so Number and String give "Number or String".
 		/// An empty array leaves that part blank. A null array throws from Select while the message
 		/// is built.
 		/// </summary>
-		internal static InvalidPdfDictionaryEntryException Create(PdfDictionary dictionary, PdfName key, PdfBasicObjectType[] e) => new InvalidPdfDictionaryEntryException($"{nameof(InvalidPdfDictionaryEntryException)}: The entry of {key} was expected with {string.Join(" or ", e.Select(x => x.ToString()))} types but was not found or has another PDF object type.", PdfBasicObject.Null, e, dictionary, key);
+		internal static InvalidPdfDictionaryEntryException Create(PdfDictionary dictionary, PdfName key, params PdfBasicObjectType[] e) => new InvalidPdfDictionaryEntryException($"{nameof(InvalidPdfDictionaryEntryException)}: The entry of {key} was expected with {string.Join(" or ", e.Select(x => x.ToString()))} types but was not found or has another PDF object type.", PdfBasicObject.Null, e, dictionary, key);
 		/// <summary>
 		/// CreateUnexpectedType and CreateMissingValue share this message and differ from the
 		/// overload above only in the value they carry.
 		/// </summary>
-		internal static InvalidPdfDictionaryEntryException CreateUnexpectedType(PdfDictionary dictionary, PdfName key, PdfBasicObject value, PdfBasicObjectType[] e) => new InvalidPdfDictionaryEntryException($"{nameof(InvalidPdfDictionaryEntryException)}: The entry of {key} was expected with {string.Join(" or ", e.Select(x => x.ToString()))} types but was not found or has another PDF object type.", value, e, dictionary, key);
-		internal static InvalidPdfDictionaryEntryException CreateMissingValue(PdfDictionary dictionary, PdfName key, PdfBasicObject value, PdfBasicObjectType[] e) => new InvalidPdfDictionaryEntryException($"{nameof(InvalidPdfDictionaryEntryException)}: The entry of {key} was expected with {string.Join(" or ", e.Select(x => x.ToString()))} types but was not found or has another PDF object type.", value, e, dictionary, key);
-		internal static InvalidPdfDictionaryEntryException CreateInvalidValue(PdfDictionary dictionary, PdfName key, PdfBasicObject value, PdfBasicObjectType[] e) => new InvalidPdfDictionaryEntryException($"{nameof(InvalidPdfDictionaryEntryException)}: The entry of {key} is invalid and cannot be accepted.", value, e, dictionary, key);
+		internal static InvalidPdfDictionaryEntryException CreateUnexpectedType(PdfDictionary dictionary, PdfName key, PdfBasicObject value, params PdfBasicObjectType[] e) => new InvalidPdfDictionaryEntryException($"{nameof(InvalidPdfDictionaryEntryException)}: The entry of {key} was expected with {string.Join(" or ", e.Select(x => x.ToString()))} types but was not found or has another PDF object type.", value, e, dictionary, key);
+		internal static InvalidPdfDictionaryEntryException CreateMissingValue(PdfDictionary dictionary, PdfName key, PdfBasicObject value, params PdfBasicObjectType[] e) => new InvalidPdfDictionaryEntryException($"{nameof(InvalidPdfDictionaryEntryException)}: The entry of {key} was expected with {string.Join(" or ", e.Select(x => x.ToString()))} types but was not found or has another PDF object type.", value, e, dictionary, key);
+		internal static InvalidPdfDictionaryEntryException CreateInvalidValue(PdfDictionary dictionary, PdfName key, PdfBasicObject value, params PdfBasicObjectType[] e) => new InvalidPdfDictionaryEntryException($"{nameof(InvalidPdfDictionaryEntryException)}: The entry of {key} is invalid and cannot be accepted.", value, e, dictionary, key);
 		#endregion
 
 		#region Properties

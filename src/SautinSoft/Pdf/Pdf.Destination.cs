@@ -10,6 +10,8 @@ namespace SautinSoft.Pdf
 	/// </summary>
 	public sealed class PdfDestination : PdfObject
 	{
+		private readonly PdfArray dck;
+
 		/// <summary>
 		/// Gets or sets page reference (as an indirect reference to the
 		/// page object) for current destination object.
@@ -36,7 +38,7 @@ namespace SautinSoft.Pdf
 				{
 					throw new ArgumentNullException(StringLookup.Z(-1718245739));
 				}
-				dck[0] = value.GetBasicCollection9().Indirect;
+				dck[0] = value.GetDictionary().Indirect;
 			}
 		}
 		/// <summary>
@@ -400,6 +402,8 @@ namespace SautinSoft.Pdf
 		private PdfDestination(PdfArray array)
 		{
 			dck = array;
+			// Ties the array to this wrapper, so FromArray returns this same instance.
+			dck.SetOwner(this);
 		}
 		/// <summary>
 		/// Sets view type and the corresponding amount of parameters.

@@ -16,10 +16,16 @@ namespace SautinSoft.Pdf
         /// </summary>
         private readonly Action onEmptyArray;
 
+        private readonly Func<PdfArray> collectionGetter;
+
         internal PdfAssociatedFileCollection(Func<PdfArray> getter,
                                              Func<PdfBasicCollection> get,
                                              Action onEmptyArray) :
-            base(getter, get) => this.onEmptyArray = onEmptyArray;
+            base(getter, get)
+        {
+            this.collectionGetter = getter;
+            this.onEmptyArray = onEmptyArray;
+        }
 
         /// <summary>
         /// Not supported for this collection.
@@ -35,7 +41,7 @@ namespace SautinSoft.Pdf
             // With no array present, enumeration yields nothing.
             if (collectionGetter() is PdfArray array)
             {
-                uint startVersion = version;
+                int startVersion = version;
                 int startCount = array.Count;
                 for (int i = 0; i < startCount; i++)
                 {

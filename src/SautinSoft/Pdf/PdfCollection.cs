@@ -16,7 +16,12 @@ namespace SautinSoft.Pdf
         /// <summary>
         /// Collection version.
         /// </summary>
-        private protected uint version = 0;
+        private protected int dcj = 0;
+
+        /// <summary>
+        /// The collection version under its other name.
+        /// </summary>
+        private protected int version { get => dcj; set => dcj = value; }
 
         /// <summary>
         /// External lock object.
@@ -117,7 +122,7 @@ namespace SautinSoft.Pdf
             // The version is incremented only after ClearItems returns. If it throws, enumerations
             // are not invalidated.
             ClearItems();
-            version++;
+            dcj++;
         }
 
         /// <summary>
@@ -127,7 +132,7 @@ namespace SautinSoft.Pdf
         public void RemoveAt(int index)
         {
             RemoveItemAt(index);
-            version++;
+            dcj++;
         }
     }
 
@@ -178,7 +183,7 @@ namespace SautinSoft.Pdf
             // version change.
             RemoveItemAt(index);
             InsertItem(index, value);
-            version++;
+            dcj++;
         }
 
         /// <summary>
@@ -213,7 +218,7 @@ namespace SautinSoft.Pdf
         public void Add(T item)
         {
             AddItem(item);
-            version++;
+            dcj++;
         }
 
         /// <summary>
@@ -224,7 +229,7 @@ namespace SautinSoft.Pdf
         public void Insert(int index, T item)
         {
             InsertItem(index, item);
-            version++;
+            dcj++;
         }
 
         /// <summary>

@@ -32,12 +32,20 @@ namespace SautinSoft.Pdf
         private PdfSaveOptions saveOptions;
         private readonly Security.PdfDocumentSecurityStore securityStore;
         private readonly PdfViewerPreferences viewerPreferences;
+        /// <summary>The trailer dictionary.</summary>
+        private readonly Objects.PdfDictionary dcq;
+        private readonly PdfAssociatedFileCollection e;
+        private readonly PdfOutlineCollection I;
+        private readonly PdfEmbeddedFileSpecificationTree k;
+        /// <summary>Pages whose content is open for editing.</summary>
+        private readonly HashSet<PdfPage> t;
+        private PdfXmlMetadataStream ddi;
 
         internal static DocumentDefaults.SaveScope GetLicenseState() { return PdfDocument.licenseState; }
 
         internal static void SetLicenseState(DocumentDefaults.SaveScope state) { PdfDocument.licenseState = state; }
 
-        internal override Objects.PdfBasicCollection GetObjectCollection() { return dcq; }
+        internal override Objects.PdfBasicCollection GetCollection() { return dcq; }
 
         /// <summary>
         /// The result is cast directly, so the trailer's Root entry is expected to resolve to a
@@ -46,6 +54,8 @@ namespace SautinSoft.Pdf
         internal Objects.PdfDictionary GetCatalog() { return (Objects.PdfDictionary)DictionaryChain.GetResolvedEntry(this.GetDictionary(), Objects.PdfName.Root, new[] { Objects.PdfBasicObjectType.Dictionary }); }
 
         internal DocumentBuilder GetDocumentCore() { return this.documentCore; }
+
+        internal DocumentBuilder hvi() { return this.documentCore; }
 
         internal void SetDocumentCore(DocumentBuilder core) { this.documentCore = core; }
 
@@ -725,7 +735,7 @@ namespace SautinSoft.Pdf
             {
                 // useEmbeddedFont selects a font face built from a bundled resource. Otherwise
                 // PdfFontFace.M is used. The size is always 10.
-                oFt.Font = useEmbeddedFont ? new Content.PdfFont(new Content.PdfFontFace(new FontInfo(FontDescriptor3.Z(Common.ResourceUtils.hrl("TimesNewRomanPSMT"), null, false))), 10) : new Content.PdfFont(Content.PdfFontFace.M, 10);
+                oFt.Font = useEmbeddedFont ? new Content.PdfFont(new Content.PdfFontFace(new FontInfo(FontDescriptor3.Z(global::SautinSoft.Common.ResourceUtils.hrl("TimesNewRomanPSMT"), null, false))), 10) : new Content.PdfFont(Content.PdfFontFace.M, 10);
                 oFt.Opacity = 0.4;
                 oFt.Color = Content.PdfColors.Red;
                 oFt.AppendLine(text);

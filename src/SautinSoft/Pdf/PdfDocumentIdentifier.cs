@@ -6,6 +6,8 @@ namespace SautinSoft.Pdf
 {
     public sealed partial class PdfDocumentIdentifier : PdfObject
     {
+        private readonly PdfArray identifierArray;
+
         /// <summary>
         /// Registers this wrapper as the owner of the identifier array it reads and writes.
         /// </summary>

@@ -7,6 +7,9 @@ namespace SautinSoft.Pdf
     public sealed partial class PdfDocumentNames : PdfObject
     {
         private readonly PdfDocument document;
+        private readonly PdfEmbeddedFileSpecificationTree C;
+        private readonly NameTreeStore<PdfDestination> u;
+        private readonly NameTreeStore<PdfStream> y;
 
         internal PdfDocumentNames(PdfDocument document)
         {
@@ -48,5 +51,7 @@ namespace SautinSoft.Pdf
         /// Gives internal callers the stream store for the AP name tree.
         /// </summary>
         internal NameTreeStore<PdfStream> GetFileStore() => this.y;
+
+        internal NameTreeStore<PdfStream> Z() => this.y;
     }
 }

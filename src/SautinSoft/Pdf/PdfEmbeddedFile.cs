@@ -8,7 +8,14 @@ namespace SautinSoft.Pdf
 {
     public partial class PdfEmbeddedFile : PdfObject
     {
-        private PdfEmbeddedFile(PdfDictionary dictionary) => this.dictionary = dictionary;
+        private readonly PdfDictionary dictionary;
+
+        private PdfEmbeddedFile(PdfDictionary dictionary)
+        {
+            this.dictionary = dictionary;
+            // Ties the dictionary to this wrapper, so FromDictionary returns this same instance.
+            this.dictionary.SetOwner(this);
+        }
 
         internal override PdfBasicCollection GetCollection() => (dictionary);
 

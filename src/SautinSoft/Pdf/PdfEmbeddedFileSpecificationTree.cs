@@ -12,6 +12,10 @@ namespace SautinSoft.Pdf
 	/// </summary>
 	public sealed class PdfEmbeddedFileSpecificationTree : PdfTree<PdfString, PdfFileSpecification>, IList
 	{
+		internal PdfEmbeddedFileSpecificationTree(PdfDocument document) : base(document, PdfName.EmbeddedFiles)
+		{
+		}
+
 		private System.Collections.Generic.IEnumerable<KeyValuePair<PdfString, PdfFileSpecification>> LeafEntries(PdfDictionary root)
 		{
 			if (root == null)
@@ -62,7 +66,7 @@ namespace SautinSoft.Pdf
 		private protected override System.Collections.Generic.IEnumerable<KeyValuePair<PdfString, PdfFileSpecification>> EnumerateEntries() => LeafEntries(this.GetDictionary());
 
 		/// <inheritdoc/>
-		private protected override bool ContainsKey(PdfString key)
+		private protected override bool RemoveKey(PdfString key)
 		{
 			if (GetBasicCollection7() == null)
 				return false;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace SautinSoft.Pdf
 {
-	public sealed class PdfFileSpecification : PdfObject
+	public sealed partial class PdfFileSpecification : PdfObject
 	{
 		/// <summary>
 		/// Exposes the related files as key/value pairs stored flat in one array: a name string
@@ -126,7 +126,7 @@ namespace SautinSoft.Pdf
 				return pdfArray;
 			}
 
-			private protected override int GetCountCore()
+			private protected override int GetCount()
 			{
 				PdfArray pdfArray;
 				pdfArray = GetCollection() as PdfArray;

@@ -12,6 +12,12 @@ namespace SautinSoft.Pdf;
 
 public sealed partial class PdfFileSpecification : PdfObject
 {
+    private readonly PdfDictionary dictionary;
+
+    private readonly EmbeddedFileCollection relatedFiles;
+
+    private readonly PdfPortfolioFieldValueDictionary portfolioFieldValues;
+
     private PdfFileSpecification(PdfDictionary value)
     {
         dictionary = value;
@@ -20,10 +26,12 @@ public sealed partial class PdfFileSpecification : PdfObject
         portfolioFieldValues = new PdfPortfolioFieldValueDictionary(dictionary);
     }
 
-    internal override PdfBasicCollection GetBasicCollection7()
+    internal override PdfBasicCollection GetCollection()
     {
         return dictionary;
     }
+
+    internal PdfBasicCollection GetBasicCollection7() => dictionary;
 
     /// <summary>
     /// Maps the AFRelationship name to the enum. A missing entry, an Unspecified entry and any name
@@ -387,7 +395,7 @@ public sealed partial class PdfFileSpecification : PdfObject
             {
                 return null;
             }
-            PdfDictionary portfolioDictionary = ((PdfBasicContainer)dictionary).GetDocument().Portfolio.Z();
+            PdfDictionary portfolioDictionary = ((PdfBasicContainer)dictionary).GetDocument().Portfolio.GetFoldersDictionary();
             if (portfolioDictionary == null)
             {
                 return null;
@@ -404,7 +412,7 @@ public sealed partial class PdfFileSpecification : PdfObject
             // contains '>', and the text from index 1 up to '>' parses as an int. Otherwise the
             // result is null.
             string text = keyValuePair.Key.ToString().TrimStart(Array.Empty<char>());
-            if (text.StartsWith("<E"))
+            if (text.StartsWith("<"))
             {
                 int num = text.IndexOf('>');
                 if (num > 0 && int.TryParse(text.Substring(1, num - 1), out int result))

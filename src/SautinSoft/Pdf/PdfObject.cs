@@ -12,6 +12,14 @@ namespace SautinSoft.Pdf
 	{
 		private PdfXmlMetadataStream metadataStream;
 
+		/// <summary>
+		/// The PDF collection (dictionary or array) that the object wraps, or null when it has none
+		/// yet. <see cref="GetBasicCollection"/> creates it on demand.
+		/// </summary>
+		internal abstract
+		PdfBasicCollection
+		GetCollection();
+
 		internal virtual
 		PdfBasicCollection
 		GetBasicCollection()

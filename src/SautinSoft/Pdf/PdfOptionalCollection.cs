@@ -8,6 +8,10 @@ namespace SautinSoft.Pdf
 	// and the IsReadOnly property returns false.
 	public abstract partial class PdfOptionalCollection<T> : PdfCollection<T>
 	{
+		private readonly Func<PdfBasicCollection> collectionGetter;
+
+		private readonly Func<PdfBasicCollection> collectionCreator;
+
 		/// <summary>
 		/// The getter returns null while the PDF object is absent. The creator builds that object
 		/// on first change.
@@ -39,7 +43,7 @@ namespace SautinSoft.Pdf
 			return false;
 		}
 
-		private protected override int GetCountCore()
+		private protected override int GetCount()
 		{
 			PdfBasicCollection pdfBasicCollection = collectionGetter();
 			if (pdfBasicCollection == null)

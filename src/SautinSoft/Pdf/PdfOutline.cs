@@ -40,6 +40,11 @@ namespace SautinSoft.Pdf
 		GetBasicCollection()
 		{ return outlineDictionary; }
 
+		internal override
+		PdfBasicCollection
+		GetCollection()
+		{ return outlineDictionary; }
+
 		internal bool
 		IsDocumentOutlineRoot()
 		{
@@ -48,7 +53,7 @@ namespace SautinSoft.Pdf
 			// An outline with no document is never the root. The root is the dictionary that the
 			// document's Outlines collection wraps.
 			return document != null &&
-				document.Outlines.GetCollectionObject() == this.outlineDictionary;
+				document.Outlines.GetCollection() == this.outlineDictionary;
 		}
 
 		internal int

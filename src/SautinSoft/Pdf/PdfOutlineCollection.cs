@@ -23,7 +23,7 @@ namespace SautinSoft.Pdf
             onEmptied = _onEmptied;
         }
 
-        internal override PdfBasicCollection GetCollectionObject()
+        internal override PdfBasicCollection GetCollection()
         {
             var parent = getParent();
 
@@ -40,9 +40,9 @@ namespace SautinSoft.Pdf
             return getParent();
         }
 
-        private protected override int ClearItems()
+        private protected override int GetCount()
         {
-            return this.EnumerateInternal().Count();
+            return this.EnumerateItems().Count();
         }
 
         private protected override bool IsReadOnlyCore()
@@ -57,7 +57,7 @@ namespace SautinSoft.Pdf
         {
             get
             {
-                if (this.GetCollectionObject() is PdfDictionary parent &&
+                if (this.GetCollection() is PdfDictionary parent &&
                     DictionaryChain.GetEntryResolved(parent, PdfName.First, true, new[] { PdfBasicObjectType.Dictionary }) is PdfDictionary dictionary)
                 {
                     return PdfOutline.FromDictionary(dictionary);
@@ -74,7 +74,7 @@ namespace SautinSoft.Pdf
         {
             get
             {
-                if (this.GetCollectionObject() is PdfDictionary parent &&
+                if (this.GetCollection() is PdfDictionary parent &&
                     DictionaryChain.GetEntryResolved(parent, PdfName.Last, true, new[] { PdfBasicObjectType.Dictionary }) is PdfDictionary dictionary)
                 {
                     return PdfOutline.FromDictionary(dictionary);
@@ -84,18 +84,18 @@ namespace SautinSoft.Pdf
             }
         }
 
-        private protected override IEnumerable<PdfOutline> EnumerateInternal()
+        private protected override IEnumerable<PdfOutline> EnumerateItems()
         {
             var outline = First;
             // The iterator body runs lazily, so First and this version are read on the first
             // MoveNext, not when EnumerateInternal is called.
-            var version = _version;
+            var version = dcj;
 
             while (outline != null)
             {
-                // Any add or remove that bumps _version during iteration makes the next step
+                // Any add or remove that bumps dcj during iteration makes the next step
                 // throw, instead of walking a chain whose links have changed.
-                if (version != _version)
+                if (version != dcj)
                     throw new InvalidOperationException();
 
                 yield return outline;
@@ -104,12 +104,12 @@ namespace SautinSoft.Pdf
             }
         }
 
-        private protected override void AddInternal(PdfOutline item)
+        private protected override void AddItem(PdfOutline item)
         {
             AddLast(item);
         }
 
-        private protected override void InsertInternal(int index, PdfOutline item)
+        private protected override void InsertItem(int index, PdfOutline item)
         {
             // Index 0 goes through AddFirst because AddBefore needs an existing anchor, which an
             // empty collection lacks. Otherwise the item goes before the current holder of the
@@ -126,7 +126,7 @@ namespace SautinSoft.Pdf
 
         private void RemoveOutlineCore(PdfOutline item)
         {
-            var parent = (PdfDictionary)this.GetCollectionObject();
+            var parent = (PdfDictionary)this.GetCollection();
             var previous = item.Previous;
             var next = item.Next;
 
@@ -201,7 +201,7 @@ namespace SautinSoft.Pdf
             // level, or a detached one, is rejected because splicing it here would break its own
             // chain.
             if (!(DictionaryChain.GetEntryResolved(outline.GetDictionary(), PdfName.Parent, true, new[] { PdfBasicObjectType.Dictionary }) is PdfDictionary parent) ||
-                !ReferenceEquals(parent, this.GetCollectionObject()))
+                !ReferenceEquals(parent, this.GetCollection()))
             {
                 throw new ArgumentException(Res.GetString("Error_Exception_Argument_ParentOutlineIsNotRoot"), nameof(outline));
             }
@@ -213,7 +213,7 @@ namespace SautinSoft.Pdf
                 throw new ArgumentException(Res.GetString("Error_Exception_Argument_NewOutlineIsNotValid"), nameof(outline));
             }
 
-            var dictionary = (PdfDictionary)this.GetCollectionObject();
+            var dictionary = (PdfDictionary)this.GetCollection();
             var next = outline.Next;
 
             // Parent is set before the splice, so the item is owned by this level as soon as it is
@@ -270,7 +270,7 @@ namespace SautinSoft.Pdf
             }
 
             if (!(DictionaryChain.GetEntryResolved(outline.GetDictionary(), PdfName.Parent, true, new[] { PdfBasicObjectType.Dictionary }) is PdfDictionary parent) ||
-                !ReferenceEquals(parent, this.GetCollectionObject()))
+                !ReferenceEquals(parent, this.GetCollection()))
             {
                 throw new ArgumentException(Res.GetString("Error_Exception_Argument_ParentOutlineIsNotRoot"), nameof(outline));
             }
@@ -280,7 +280,7 @@ namespace SautinSoft.Pdf
                 throw new ArgumentException(Res.GetString("Error_Exception_Argument_NewOutlineIsNotValid"), nameof(outline));
             }
 
-            var dictionary = (PdfDictionary)this.GetCollectionObject();
+            var dictionary = (PdfDictionary)this.GetCollection();
             var previous = outline.Previous;
 
             newOutline.GetDictionary()[PdfName.Parent] = dictionary.MakeIndirect(true);

@@ -37,6 +37,13 @@ namespace SautinSoft.Pdf
 	        return pageDictionary;
         }
 
+        internal override
+        PdfBasicCollection
+        GetCollection()
+        {
+	        return pageDictionary;
+        }
+
         /// <summary>
         /// Gets the parent node of this page tree node.
         /// </summary>

@@ -16,6 +16,15 @@ namespace SautinSoft.Pdf
 	/// </summary>
 	public sealed partial class PdfPage : PdfPageObject
 	{
+		private readonly PdfAnnotationCollection ddq;
+
+		private readonly PdfAssociatedFileCollection ddr;
+
+		/// <summary>The content wrapper, rebuilt when the page's resources change.</summary>
+		private PdfContent C;
+
+		internal PdfBasicCollection GetBasicCollection9() => this.GetBasicCollection();
+
 		#region Constructors
 
 		private PdfPage(PdfDictionary pageDict)
@@ -308,7 +317,7 @@ namespace SautinSoft.Pdf
 
 
 			PdfDictionary destDict = PdfDictionary.Create();
-			destDict.GetDocument();
+			destDict.MakeIndirect(true);
 			destDict.Indirect.SetDocument(destination);
 			destDict[PdfName.Type] = PdfName.Page;
 
@@ -429,10 +438,10 @@ namespace SautinSoft.Pdf
 			if (subdocument)
 			{
 
-				PdfDictionary destForm = destination.Form.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ() as PdfDictionary;
+				PdfDictionary destForm = destination.Form.GetCollection() as PdfDictionary;
 				if (destForm != null)
 				{
-					PdfDictionary srcForm = document.Form.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ() as PdfDictionary;
+					PdfDictionary srcForm = document.Form.GetCollection() as PdfDictionary;
 					// XFA is only copied when the destination already has a form dictionary
 					// without its own XFA, so existing XFA there is never overwritten.
 					if (srcForm != null && !destForm.ContainsKey(PdfName.XFA))
@@ -467,7 +476,7 @@ namespace SautinSoft.Pdf
 		{
 			// Create new page dict
 			PdfDictionary pageDict = PdfDictionary.Create();
-            pageDict.GetDocument();
+            pageDict.MakeIndirect(true);
             pageDict[PdfName.Type] = PdfName.Page;
             // The page starts with an empty Resources dictionary and an A4 MediaBox.
             pageDict[PdfName.Resources] = PdfDictionary.Create();

@@ -24,7 +24,9 @@ namespace SautinSoft.Pdf
 		/// Returns null when the catalog has no /ViewerPreferences entry. The getters treat that as
 		/// "all defaults", and the resetting setters treat it as nothing to remove.
 		/// </summary>
-		internal override PdfBasicCollection GetViewerDictionary()
+		internal PdfBasicCollection GetViewerDictionary() => this.GetCollection();
+
+		internal override PdfBasicCollection GetCollection()
 		{
 			return (PdfDictionary)DictionaryChain.GetEntryResolved(this.document.GetCatalog(), PdfName.ViewerPreferences, true, PdfBasicObjectType.Dictionary);
 		}

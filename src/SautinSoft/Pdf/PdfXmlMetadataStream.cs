@@ -30,20 +30,17 @@ namespace SautinSoft.Pdf
 				if (root == null)
 					return null;
 
-				return root.GetObject(PdfName.Metadata, positive: true, PdfBasicObjectType.Stream) as PdfStream;
+				return DictionaryChain.GetEntryResolved(root, PdfName.Metadata, true, PdfBasicObjectType.Stream) as PdfStream;
 			}
 		}
 
-		internal override PdfBasicCollection ParentContainer
+		internal override PdfBasicCollection GetCollection()
 		{
-			get
-			{
-				var stream = Stream;
-				return stream == null ? null : stream.Dictionary;
-			}
+			var stream = Stream;
+			return stream == null ? null : stream.Dictionary;
 		}
 
-		internal override PdfBasicCollection GetContainerForAdd()
+		internal override PdfBasicCollection GetBasicCollection()
 		{
 			var root = root_provider();
 			if (root == null)
@@ -128,7 +125,7 @@ namespace SautinSoft.Pdf
 			{
 				// add the metadata stream dictionary
 				if (stream == null)
-					stream = (GetContainerForAdd() as PdfDictionary).Stream;
+					stream = (GetBasicCollection() as PdfDictionary).Stream;
 
 				// get an XMP template
 				var xmp_document = XDocument.Parse(
@@ -268,7 +265,7 @@ namespace SautinSoft.Pdf
 
 				var metadata_stream = Stream;
 				if (metadata_stream == null)
-					metadata_stream = (GetContainerForAdd() as PdfDictionary).Stream; // add the metadata stream if it is missing
+					metadata_stream = (GetBasicCollection() as PdfDictionary).Stream; // add the metadata stream if it is missing
 
 				using (var stream_data = metadata_stream.Open(PdfStreamDataMode.Write, PdfStreamDataState.Decoded))
 				{

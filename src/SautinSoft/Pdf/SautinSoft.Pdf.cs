@@ -18,7 +18,12 @@ namespace SautinSoft.Pdf
             ((PdfBasicContainer)array).Z(true);
         }
 
-        internal override PdfBasicCollection GetBasicCollection10()
+        internal override PdfBasicCollection GetCollection()
+        {
+            return this.rectangleArray;
+        }
+
+        internal PdfBasicCollection GetBasicCollection10()
         {
             return this.rectangleArray;
         }

@@ -7,6 +7,8 @@ namespace SautinSoft.Pdf.Actions
     {
         public abstract PdfActionType ActionType { get; }
 
+		private protected readonly PdfDictionary container;
+
 		/// <summary>
 		/// Ties the dictionary to this wrapper, so every action object has exactly one backing
 		/// dictionary, which it reads and writes.
@@ -18,7 +20,7 @@ namespace SautinSoft.Pdf.Actions
 		}
 
 		[SpecialName]
-		internal override PdfBasicCollection GetBaseCollection()
+		internal override PdfBasicCollection GetCollection()
 		{
 			return this.container;
 		}

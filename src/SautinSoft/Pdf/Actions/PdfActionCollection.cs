@@ -29,14 +29,14 @@ namespace SautinSoft.Pdf.Actions
             this.removeRoot = removeRoot;
         }
 
-        internal override PdfBasicCollection GetBasicCollection2()
+        internal override PdfBasicCollection GetCollection()
         {
             throw new NotSupportedException();
         }
 
-        private protected override int ClearItems()
+        private protected override int GetCount()
         {
-            return GetItems().Count();
+            return EnumerateItems().Count();
         }
 
         private protected override bool IsReadOnlyCore()
@@ -109,7 +109,7 @@ namespace SautinSoft.Pdf.Actions
             }
         }
 
-        private protected override IEnumerable<PdfAction> GetItems()
+        private protected override IEnumerable<PdfAction> EnumerateItems()
         {
             return Enumerate(getRoot());
         }
@@ -120,7 +120,7 @@ namespace SautinSoft.Pdf.Actions
         /// <exception cref="ArgumentOutOfRangeException">
         /// <paramref name="index"/> is not a valid index in the <see cref="PdfActionCollection"/>.
         /// </exception>
-        private protected override void SetItem(int index, PdfAction item)
+        private protected override void InsertItem(int index, PdfAction item)
         {
             if (item == null)
             {
@@ -247,7 +247,7 @@ namespace SautinSoft.Pdf.Actions
         /// <summary>
         /// Rewires links so the actions before and after index keep their enumeration order.
         /// </summary>
-        private protected override void RemoveItem(int index)
+        private protected override void RemoveItemAt(int index)
         {
             var first = this[index];
 

@@ -11,6 +11,10 @@ namespace SautinSoft.Pdf.Annotations
 
         private protected PdfAppearance appearance2;
 
+        private protected readonly PdfDictionary container;
+
+        private readonly PdfAssociatedFileCollection associatedFiles;
+
         /// <summary>
         /// The associated-file collection gets delegates instead of the array itself, so the AF
         /// entry is looked up on each use, created only when the first file is added, and can be
@@ -24,7 +28,7 @@ namespace SautinSoft.Pdf.Annotations
         }
 
         [SpecialName]
-        internal override PdfBasicCollection GetBaseCollection()
+        internal override PdfBasicCollection GetCollection()
         {
             return (PdfBasicCollection)this.container;
         }
@@ -47,7 +51,7 @@ namespace SautinSoft.Pdf.Annotations
                 }
                 // The rectangle is adopted into this annotation's document before it is stored
                 // under Rect.
-                this.container[PdfName.Rect] = PdfObjectExtensions2.AdoptContainer((PdfBasicContainer)value.GetBasicCollection10(), ((PdfBasicContainer)this.GetBaseCollection()).GetDocument()).MakeIndirect(false);
+                this.container[PdfName.Rect] = PdfObjectExtensions2.AdoptContainer((PdfBasicContainer)value.GetBasicCollection10(), ((PdfBasicContainer)this.GetCollection()).GetDocument()).MakeIndirect(false);
                 // This runs after Rect is written, so the appearance starts again from the new
                 // rectangle.
                 this.appearance2.BeginInit();

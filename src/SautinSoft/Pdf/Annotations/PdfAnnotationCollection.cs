@@ -14,9 +14,26 @@ namespace SautinSoft.Pdf.Annotations
     public sealed class PdfAnnotationCollection : PdfOptionalCollection<PdfAnnotation>
     {
         /// <summary>
+        /// The page whose Annots array holds the annotations.
+        /// </summary>
+        private readonly PdfPage Z;
+
+        internal PdfAnnotationCollection(PdfPage page)
+            : base(() => DictionaryChain.GetEntryResolved(page.GetDictionary(), PdfName.Annots, true, new[] { PdfBasicObjectType.Array }) as PdfArray,
+                   () =>
+                   {
+                       var array = PdfArray.Create();
+                       page.GetDictionary()[PdfName.Annots] = array;
+                       return array;
+                   })
+        {
+            this.Z = page;
+        }
+
+        /// <summary>
         /// Yields nothing when there is no annotation array.
         /// </summary>
-        private protected override IEnumerable<PdfAnnotation> zynhq4sqmp5ammsb3terjy7ntwa35g33Fgt()
+        private protected override IEnumerable<PdfAnnotation> EnumerateItems()
         {
             var array = GetCollection() as PdfArray;
             if (array == null)
@@ -36,7 +53,7 @@ namespace SautinSoft.Pdf.Annotations
         /// <summary>
         /// With no array, every index is out of range, including 0.
         /// </summary>
-        private protected override PdfAnnotation zynhq4sqmp5ammsb3terjy7ntwa35g33Fgy(int index)
+        private protected override PdfAnnotation GetItem(int index)
         {
             PdfArray array = PdfObjectExtensions.GetArray(this);
             if (array == null)
@@ -44,7 +61,7 @@ namespace SautinSoft.Pdf.Annotations
             return PdfAnnotation.FromDictionary((PdfDictionary)ObjectEnumerations.GetResolvedItem(array, index, new PdfBasicObjectType[] { PdfBasicObjectType.Dictionary }));
         }
 
-        private protected override void zynhq4sqmp5ammsb3terjy7ntwa35g33FgM(PdfAnnotation annotation)
+        private protected override void AddItem(PdfAnnotation annotation)
         {
             if (annotation == null)
                 throw new ArgumentNullException(StringLookup.Z(-1718231440));
@@ -64,7 +81,7 @@ namespace SautinSoft.Pdf.Annotations
             annotation.GetDictionary()[PdfName.P] = this.Z.GetDictionary().MakeIndirect(true);
         }
 
-        private protected override void zynhq4sqmp5ammsb3terjy7ntwa35g33Fgb(int index, PdfAnnotation annotation)
+        private protected override void InsertItem(int index, PdfAnnotation annotation)
         {
             if (annotation == null)
                 throw new ArgumentNullException(StringLookup.Z(-1718231501));
@@ -101,7 +118,7 @@ namespace SautinSoft.Pdf.Annotations
             {
                 field.EnsureFieldEntries();
                 if (field is PdfSignatureField)
-                    ((PdfBasicContainer)this.Z.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ()).GetDocument().Form.Z(0);
+                    this.Z.GetDictionary().GetDocument().Form.SetSignatureFlags(0);
             }
         }
 

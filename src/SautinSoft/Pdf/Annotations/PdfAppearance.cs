@@ -20,13 +20,15 @@ namespace SautinSoft.Pdf.Annotations
 
         internal PdfDictionary GetAnnotationDictionary()
         {
-            return (PdfDictionary)this.Annotation().GetBaseCollection();
+            return (PdfDictionary)this.Annotation().GetCollection();
         }
 
         internal PdfAnnotation Annotation()
         {
             return this.annotation;
         }
+
+        internal PdfAnnotation Z() => this.annotation;
 
         private protected PdfDictionary GetAppearanceDictionary( bool initialize )
         {
@@ -141,7 +143,7 @@ namespace SautinSoft.Pdf.Annotations
         {
             // Validation comes before BeginInit, so a rejected value does not end another
             // annotation's pending batch. The same order holds in SetBorderWidth and SetColor.
-            if ( value == PdfBorderStyle.Undefined )
+            if ( value == PdfBorderStyle.Unknown )
                 throw ExceptionFactory.hgc( StringLookup.Z( -1718094448 ), StringLookup.Z( -1718231329 ) );
 
             this.BeginInit();
@@ -376,7 +378,7 @@ namespace SautinSoft.Pdf.Annotations
                         new KeyValuePair<PdfAppearanceState, PdfForm>(new PdfAppearanceState(), PdfForm.FromStream( appearanceStream )),
                     } );
                 case PdfDictionary appearanceDic:
-                    return Array.AsReadOnly( appearanceDic.Where( entry => entry.Value.jpa2yjrzqjz5kytp4eapd96x4jb8lab7FgZ() is PdfStream )
+                    return Array.AsReadOnly( ((IEnumerable<PdfDictionaryEntry>)appearanceDic).Where( entry => entry.Value.jpa2yjrzqjz5kytp4eapd96x4jb8lab7FgZ() is PdfStream )
                                                         .Select( entry => new KeyValuePair<PdfAppearanceState, PdfForm>(new PdfAppearanceState( entry.Key ), PdfForm.FromStream( (PdfStream)entry.Value.jpa2yjrzqjz5kytp4eapd96x4jb8lab7FgZ() ) ) )
                                                         .ToArray());
                 default:
@@ -499,7 +501,7 @@ namespace SautinSoft.Pdf.Annotations
         /// </summary>
         public void BeginInit()
         {
-            var document = this.Annotation().GetBaseCollection().GetDocument();
+            var document = this.Annotation().GetCollection().GetDocument();
             // When the annotation is not attached to a document, setters still edit the
             // dictionary, but nothing is queued and nothing is redrawn.
             if ( document == null )
@@ -521,7 +523,7 @@ namespace SautinSoft.Pdf.Annotations
         /// </summary>
         public void EndInit()
         {
-            var document = this.Annotation().GetBaseCollection().GetDocument();
+            var document = this.Annotation().GetCollection().GetDocument();
             if ( document == null || !ReferenceEquals( document.GetAppearance(), this ) )
                 // Now document has a record about another Annotation.
                 return;
@@ -537,7 +539,7 @@ namespace SautinSoft.Pdf.Annotations
         /// </summary>
         public void Refresh()
         {
-            var document = this.Annotation().GetBaseCollection().GetDocument();
+            var document = this.Annotation().GetCollection().GetDocument();
             if ( document != null && ReferenceEquals( document.GetAppearance(), this ) )
             {
                 document.SetAppearance( null );

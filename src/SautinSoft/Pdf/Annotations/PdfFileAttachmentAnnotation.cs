@@ -26,7 +26,7 @@ namespace SautinSoft.Pdf.Annotations
         private PdfFileAttachmentAnnotation(PdfDictionary dictionary)
             : base(dictionary)
         {
-            appearance = new PdfFileAttachmentAppearance(this);
+            appearance2 = new PdfFileAttachmentAppearance(this);
         }
 
         /// <summary>
@@ -53,7 +53,7 @@ namespace SautinSoft.Pdf.Annotations
         {
             get
             {
-                return (PdfFileAttachmentAppearance)appearance;
+                return (PdfFileAttachmentAppearance)appearance2;
             }
         }
 
@@ -125,7 +125,7 @@ namespace SautinSoft.Pdf.Annotations
             specification.Name = fileSpecificationName;
             // Replaces any existing FS entry, whether it was a string or a dictionary.
             this.GetDictionary()[PdfName.FS] = specification.GetDictionary().MakeIndirect(true);
-            appearance.BeginInit();
+            appearance2.BeginInit();
             return specification;
         }
 
@@ -173,7 +173,7 @@ namespace SautinSoft.Pdf.Annotations
         /// </summary>
         internal override void OnPrepare()
         {
-            PdfDocument document1 = ((PdfBasicContainer)this.GetBaseCollection()).GetDocument();
+            PdfDocument document1 = ((PdfBasicContainer)this.GetCollection()).GetDocument();
             double quyh;
             double quyi;
             double quyj;

@@ -12,6 +12,23 @@ using SautinSoft.Pdf.Objects;
 /// </summary>
 public sealed partial class PdfLinkAnnotation : PdfAnnotation
 {
+    private readonly PdfActionCollection actions;
+
+    private readonly QuadPointsCollection quads;
+
+    /// <summary>
+    /// The actions chain starts at the A entry; the quads are the QuadPoints array.
+    /// </summary>
+    private PdfLinkAnnotation(PdfDictionary dictionary) : base(dictionary)
+    {
+        this.appearance2 = new PdfLinkAppearance(this);
+        this.actions = new PdfActionCollection(
+            () => DictionaryChain.GetEntryResolved(this.GetDictionary(), PdfName.A, true, new[] { PdfBasicObjectType.Dictionary }) as PdfDictionary,
+            action => this.GetDictionary()[PdfName.A] = action.MakeIndirect(true),
+            () => this.GetDictionary().Remove(PdfName.A));
+        this.quads = new QuadPointsCollection(this);
+    }
+
     #region Type-specific properties
 
     /// <summary>
@@ -255,7 +272,7 @@ public sealed partial class PdfLinkAnnotation : PdfAnnotation
         PdfLinkAnnotation copy = Create();
         // The copy must be added to the target document before CopyFrom runs. CopyFrom compares
         // the owning documents to decide between sharing and rebuilding actions.
-        copy.GetDictionary().Indirect.AddTo(document);
+        copy.GetDictionary().Indirect.SetDocument(document);
         copy.CopyFrom(this);
         return copy;
     }
@@ -265,6 +282,20 @@ public sealed partial class PdfLinkAnnotation : PdfAnnotation
     /// </summary>
     private sealed class QuadPointsCollection : PdfOptionalCollection<PdfQuad>
     {
+        private readonly PdfLinkAnnotation owner;
+
+        internal QuadPointsCollection(PdfLinkAnnotation owner)
+            : base(() => DictionaryChain.GetEntryResolved(owner.GetDictionary(), PdfName.QuadPoints, true, new[] { PdfBasicObjectType.Array }) as PdfArray,
+                   () =>
+                   {
+                       var array = PdfArray.Create();
+                       owner.GetDictionary()[PdfName.QuadPoints] = array;
+                       return array;
+                   })
+        {
+            this.owner = owner;
+        }
+
         private protected override int GetCount()
         {
             if (this.GetCollection() is not PdfArray valueArray)
@@ -275,7 +306,7 @@ public sealed partial class PdfLinkAnnotation : PdfAnnotation
             return valueArray.Count / 8;
         }
 
-        private protected override IEnumerable<PdfQuad> GetItems()
+        private protected override IEnumerable<PdfQuad> EnumerateItems()
         {
             if (this.GetCollection() is not PdfArray valueArray)
                 yield break;
@@ -304,7 +335,7 @@ public sealed partial class PdfLinkAnnotation : PdfAnnotation
             }
         }
 
-        private protected override void SetItem(int index, PdfQuad item)
+        private protected override void InsertItem(int index, PdfQuad item)
         {
             // With no array yet, only index 0 is accepted, and the array is then obtained from
             // GetBasicCollection.

@@ -13,7 +13,7 @@ public sealed class PdfLinkAppearance : PdfAppearance
 
     public PdfBorderStyle BorderStyle { get => this.GetBorderStyle(); set => this.SetBorderStyle(value); }
 
-    public PdfLineDashPattern? BorderDashPattern { get => this.GetDashPattern(); set => this.SetDashPattern(value); }
+    public PdfLineDashPattern? BorderDashPattern { get => this.GetDashPattern(); set => this.SetDashPattern(value ?? PdfLineDashPattern.EmptyPattern); }
 
     /// <summary>
     /// Uses the same colour entry that the base colour helper reads and writes.

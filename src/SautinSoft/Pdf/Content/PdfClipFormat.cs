@@ -27,7 +27,7 @@ public sealed class PdfClipFormat
             this.GetElement().UpdateContentScope(
                 (owner, element) => 
                 {
-                    element.Clip = PdfBoolean.Create(value); 
+                    element.Clip = PdfBoolean.FromValue(value); 
                     // For text content, the text IsClipped flag is kept in step with the scope's
                     // Clip flag.
                     if (owner is PdfTextContent)
@@ -51,7 +51,7 @@ public sealed class PdfClipFormat
             // EvenOdd is false for the nonzero winding rule, which is also how the getter reads
             // it.
             this.GetElement().UpdateContentScope(
-                (owner, element) => element.EvenOdd = PdfBoolean.Create(value == PdfFillRule.EvenOdd),
+                (owner, element) => element.EvenOdd = PdfBoolean.FromValue(value == PdfFillRule.EvenOdd),
                 forceSetSource: true);
         }
     }

@@ -8,6 +8,33 @@ using SautinSoft.Pdf.Content.Colors;
 /// </summary>
 public static partial class PdfColors
 {
+    /// <summary>Gets the black color (DeviceGray 0).</summary>
+    public static PdfColor Black { get; }
+
+    /// <summary>Gets the gray color (DeviceGray 0.5).</summary>
+    public static PdfColor Gray { get; }
+
+    /// <summary>Gets the white color (DeviceGray 1).</summary>
+    public static PdfColor White { get; }
+
+    /// <summary>Gets the red color (DeviceRGB).</summary>
+    public static PdfColor Red { get; }
+
+    /// <summary>Gets the green color (DeviceRGB).</summary>
+    public static PdfColor Green { get; }
+
+    /// <summary>Gets the blue color (DeviceRGB).</summary>
+    public static PdfColor Blue { get; }
+
+    /// <summary>Gets the cyan color (DeviceCMYK).</summary>
+    public static PdfColor Cyan { get; }
+
+    /// <summary>Gets the magenta color (DeviceCMYK).</summary>
+    public static PdfColor Magenta { get; }
+
+    /// <summary>Gets the yellow color (DeviceCMYK).</summary>
+    public static PdfColor Yellow { get; }
+
     /// <summary>
     /// Initializes static members of the <see cref="PdfColors"/> class.
     /// </summary>

@@ -248,7 +248,7 @@ public sealed class PdfContent : PdfContentGroup
 
 	internal static PdfContent CreateFromPage(PdfPage page, PdfResources resources)
 	{
-		PdfBasicObject pdfBasicObject = DictionaryChain.GetEntryResolved(page.GetDictionary(), PdfName.Contents, true, PdfBasicObjectType.Stream, PdfBasicObjectType.Array);
+		PdfBasicObject pdfBasicObject = DictionaryChain.GetEntryResolved(page.GetDictionary(), PdfName.Contents, true, new[] { PdfBasicObjectType.Stream, PdfBasicObjectType.Array });
 		Action<Stream> action = null;
 		if (!PdfObjectExtensions.GetDictionary(resources).IsReadOnly)
 		{

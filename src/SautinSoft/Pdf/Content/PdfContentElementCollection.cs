@@ -20,7 +20,7 @@ namespace SautinSoft.Pdf.Content
     [DebuggerDisplay("Count = {Count}")]
     public sealed class PdfContentElementCollection : ICollection, ICollection<PdfContentElement>
     {
-        bool ICollection<PdfContentElement>.IsReadOnly => (GetOwner().EnumerateElements(false).LastOrDefault() as PdfContent)?.IsInvalid() == true;
+        bool ICollection<PdfContentElement>.IsReadOnly => (GetOwner().EnumerateElements(true).LastOrDefault() as PdfContent)?.IsInvalid() == true;
 
         bool ICollection.IsSynchronized => false;
 

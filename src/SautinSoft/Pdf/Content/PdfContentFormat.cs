@@ -34,7 +34,7 @@ namespace SautinSoft.Pdf.Content
                     // Text elements also carry the fill flag on their text format, and this keeps
                     // it in step with the copied value.
                     if (element is PdfTextContent)
-                        element.Format.Text.IsFilled = (bool)source.m;
+                        element.Format.Text.IsFilled = source.m.Value;
 
                     properties.O = source.O;
                 }), true);
@@ -76,7 +76,7 @@ namespace SautinSoft.Pdf.Content
                     // Same as for fill: text elements mirror the copied stroke flag on their text
                     // format.
                     if (element is PdfTextContent)
-                        element.Format.Text.IsStroked = (bool)source.k;
+                        element.Format.Text.IsStroked = source.k.Value;
                 }), true);
             }
         }
@@ -96,7 +96,7 @@ namespace SautinSoft.Pdf.Content
                     properties.p = source.p;
 
                     if (element is PdfTextContent)
-                        element.Format.Text.IsClipped = (bool)source.p;
+                        element.Format.Text.IsClipped = source.p.Value;
 
                     properties.O = source.O;
                 }), true);

@@ -114,6 +114,26 @@ namespace SautinSoft.Pdf.Content
 			return GetFontFamilies(assemblyName, location).SelectMany(x => x.EnumerateFonts()).ToList().AsReadOnly();
 		}
 
+		/// <summary>
+		/// The 14 standard faces, grouped by family name when the families are built.
+		/// </summary>
+		static IEnumerable<PdfFontFace> EnumerateStandardFonts() {
+			yield return PdfFontFace.Courier;
+			yield return PdfFontFace.CourierBold;
+			yield return PdfFontFace.CourierOblique;
+			yield return PdfFontFace.CourierBoldOblique;
+			yield return PdfFontFace.Helvetica;
+			yield return PdfFontFace.HelveticaBold;
+			yield return PdfFontFace.HelveticaOblique;
+			yield return PdfFontFace.HelveticaBoldOblique;
+			yield return PdfFontFace.Times;
+			yield return PdfFontFace.TimesBold;
+			yield return PdfFontFace.TimesItalic;
+			yield return PdfFontFace.TimesBoldItalic;
+			yield return PdfFontFace.Symbol;
+			yield return PdfFontFace.ZapfDingbats;
+		}
+
 		static ICollection<PdfFontFamily> extractSystemFamilies() {
 			List<PdfFontFamily> result = new List<PdfFontFamily>();
 			foreach(var g in FontCatalog.GetFonts().Select(x => new FontInfo(x)).GroupBy(x => x.Name.ToLowerInvariant())) {

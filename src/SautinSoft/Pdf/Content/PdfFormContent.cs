@@ -231,11 +231,11 @@ namespace SautinSoft.Pdf.Content
         /// <returns>The new group which contains the form's contents.</returns>
         public PdfContentGroup Flatten(bool recursive = true) => BuildFlattenedGroup(recursive, null);
 
-        internal override void Execute(IContentRenderer processor, PdfMatrix matrix)
+        internal override void Accept(IContentRenderer processor, PdfMatrix matrix)
         {
             // The element's own transform is applied before the incoming matrix.
             matrix = PdfMatrix.Multiply(Transform, matrix);
-            processor.Process(this, matrix);
+            processor.Visit(this, matrix);
         }
 
         internal override PdfContentElement CloneElement(PdfDocument document)

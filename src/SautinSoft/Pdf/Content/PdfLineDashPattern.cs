@@ -109,6 +109,11 @@ namespace SautinSoft.Pdf.Content
             return Array.Count == 0;
         }
 
+        internal bool Z()
+        {
+            return IsEmpty();
+        }
+
         /// <inheritdoc/>
         public override string ToString()
         {

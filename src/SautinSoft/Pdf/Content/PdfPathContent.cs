@@ -317,7 +317,7 @@ namespace SautinSoft.Pdf.Content
             return AddEllipse(new PdfPoint(centerX, centerY), new PdfSize(radiusX, radiusY));
         }
 
-        internal override PdfContentElement CloneContent(PdfDocument document)
+        internal override PdfContentElement CloneElement(PdfDocument document)
         {
             // Builds a new element for the target document. Transform is a struct and is copied by
             // value, and each subpath is added as a clone rather than shared.
@@ -333,11 +333,11 @@ namespace SautinSoft.Pdf.Content
             return path;
         }
 
-        internal override void Accept(IContentVisitor visitor, PdfMatrix matrix)
+        internal override void Accept(IContentRenderer visitor, PdfMatrix matrix)
         {
             // The element's own Transform is applied to points first, then the incoming matrix.
             matrix = PdfMatrix.Multiply(Transform, matrix);
-            visitor.VisitPathSegment(this, matrix);
+            visitor.Visit(this, matrix);
         }
     }
 }

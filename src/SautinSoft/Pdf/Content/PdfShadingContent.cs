@@ -18,14 +18,14 @@ public sealed class PdfShadingContent : PdfVisualContentElement
     {
         get
         {
-            PdfRectangle? pdfRectangle = Shading.GetBoundingBox();
-            if (!pdfRectangle.HasValue)
+            PdfRectangle pdfRectangle = Shading.GetBoundingBox();
+            if (pdfRectangle == null)
             {
                 return default(PdfQuad);
             }
             // Only this element's own Transform maps the box here. Any transform passed in at
             // render time is not applied.
-            return Transform.Transform(PdfQuad.FromRectangle(pdfRectangle.Value));
+            return Transform.Transform(PdfQuad.FromRectangle(pdfRectangle));
         }
     }
 
@@ -72,7 +72,7 @@ public sealed class PdfShadingContent : PdfVisualContentElement
     {
         // This element's transform is applied before the one passed in.
         transform = PdfMatrix.Multiply(Transform, transform);
-        renderer.Render(this, transform);
+        renderer.Visit(this, transform);
     }
 
     internal override PdfContentElement CloneElement(PdfDocument document)

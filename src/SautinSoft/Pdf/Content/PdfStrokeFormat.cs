@@ -187,7 +187,7 @@ public sealed class PdfStrokeFormat
             // Stored as a two-item array of [dash lengths, phase]. For example, Array {3, 2} with
             // Phase 1 becomes [[3 2] 1]. The outer array is tied to the element's document.
             PdfArray stroke_D = PdfArray.Create();
-            stroke_D.AssignDocument(((PdfContentElement)GetElement()).GetDocument());
+            stroke_D.SetDocument(((PdfContentElement)GetElement()).GetDocument());
             stroke_D.Add(PdfArray.Create(value.Array.Select((double item) => PdfNumber.Create(item))));
             stroke_D.Add(PdfNumber.Create(value.Phase));
             Action<PdfVisualContentElement, ContentScope> action = delegate(PdfVisualContentElement target, ContentScope scope)

@@ -159,7 +159,7 @@ namespace SautinSoft.Pdf.Facades
 			if (sourcePages != null && sourcePages.Count == pageCount)
 			{
 				CloneOutlines(srcDoc.Outlines, _doc.Outlines, srcDict);
-				_doc.Names.Destinations.RebuildNames(srcDoc.Names.Destinations.Where(pair => pair.Value.Page != null)
+				((NameTreeStore<PdfDestination>)_doc.Names.Destinations).RebuildNames(srcDoc.Names.Destinations.Where(pair => pair.Value.Page != null)
 					.Select(pair => new KeyValuePair<PdfString, PdfDestination>(pair.Key, CloneDestination(pair.Value, srcDict))), true);
 				// This can switch the merged page mode on, but never back off.
 				if (srcDoc.PageMode == PdfPageMode.UseOutlines)

@@ -16,7 +16,7 @@ namespace SautinSoft.Pdf.Filters
 	///     </para>
 	/// </remarks>
 	[ComVisible(false)]
-	public abstract partial class PdfFilterCollection: IList<PdfFilter>
+	public sealed partial class PdfFilterCollection: IList<PdfFilter>
 	{
 		/// <summary>
 		/// Yields one filter per /Filter entry, read lazily; a single name yields one filter at

@@ -108,7 +108,7 @@ namespace SautinSoft.Pdf.Forms
 			// object before copying this field into it.
 			appearance2.EndInit ();
 			PdfButtonField Result = GetParentDictionary ();
-			PdfObjectExtensions.GetDictionary (Result).Indirect.AddTo (Target);
+			PdfObjectExtensions.GetDictionary (Result).Indirect.SetDocument (Target);
 			Result.CopyFrom (this);
 			return Result;
 		}
@@ -129,7 +129,7 @@ namespace SautinSoft.Pdf.Forms
 				return;
 			}
 
-			PdfForm TriggerAppearance = new PdfForm (((PdfBasicContainer) GetBaseCollection ()).GetDocument (), new PdfSize (Bounds.Width, Bounds.Height));
+			PdfForm TriggerAppearance = new PdfForm (((PdfBasicContainer) GetCollection()).GetDocument (), new PdfSize (Bounds.Width, Bounds.Height));
 			PdfContent TriggerContent = TriggerAppearance.Content;
 			TriggerContent.BeginEdit ();
 			
@@ -142,7 +142,7 @@ namespace SautinSoft.Pdf.Forms
 				IconLocation = PdfQuad.FromEdges (b.Left, b.Bottom, b.Width, b.Height);
 			} else {
 				double Corner;
-				IconLocation = Appearance.GetAdjustedLocation (b, out Corner);
+				IconLocation = Appearance.InsetQuad (b, out Corner);
 			}
 			
 			if (IconLocation.Width > 0 && IconLocation.Height > 0) {
@@ -210,7 +210,7 @@ namespace SautinSoft.Pdf.Forms
 						}
 					}
 				}
-				if (Icon != null && Appearance.LabelPlacement != PdfTextPlacement.LabelOnly) {
+				if (Icon != null && Appearance.LabelPlacement != PdfTextPlacement.TextOnly) {
 					// icon position is determined by alignment options,
 					// icon size is determined by scale options
 					

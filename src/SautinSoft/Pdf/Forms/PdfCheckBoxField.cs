@@ -252,7 +252,7 @@ namespace SautinSoft.Pdf.Forms
         {
             // Builds two forms the size of Bounds. n is the on state and carries the caption; i is
             // the off state with fill and border only.
-            var n = new PdfForm(GetBaseCollection().GetDocument(), new PdfSize(this.Bounds.Width, this.Bounds.Height));
+            var n = new PdfForm(GetCollection().GetDocument(), new PdfSize(this.Bounds.Width, this.Bounds.Height));
             var nv = n.Content;
 
             nv.BeginEdit();
@@ -282,7 +282,7 @@ namespace SautinSoft.Pdf.Forms
 
                 if (!string.IsNullOrEmpty(Appearance.Style))
                 {
-                    var vr = Appearance.Z(bbox, out var _);
+                    var vr = Appearance.InsetQuad(bbox, out var _);
 
                     if (vr.Width > 0 && vr.Height > 0)
                     {
@@ -301,13 +301,13 @@ namespace SautinSoft.Pdf.Forms
                             // 5.33.
                             if (Appearance.FontSize == 0)
                             {
-                                ft.Font = new PdfFont(Appearance.hua().Face, 10);
+                                ft.Font = new PdfFont(Appearance.GetFont().Face, 10);
 
                                 ft.Append(Appearance.Style);
 
                                 var _line = ft.FormatLine(0, 0);
                                 var w = _line.Width;
-                                var l10 = Appearance.hua().Face.Z().Z().X() * 10;
+                                var l10 = Appearance.GetFont().Face.Z().Z().X() * 10;
 
                                 // With zero text width or line height nothing is drawn, and the
                                 // group stays empty.
@@ -336,7 +336,7 @@ namespace SautinSoft.Pdf.Forms
                             }
                             else
                             {
-                                ft.Font = Appearance.hua();
+                                ft.Font = Appearance.GetFont();
 
                                 ft.Append(Appearance.Style);
 
@@ -352,7 +352,7 @@ namespace SautinSoft.Pdf.Forms
 
                                 var _line = ft.FormatLine(0, 0);
                                 var w = _line.Width;
-                                var lm = Appearance.hua().Face.Z().Z().X() * ft.Font.Size;
+                                var lm = Appearance.GetFont().Face.Z().Z().X() * ft.Font.Size;
 
                                 if (w > 0 && lm > 0)
                                 {
@@ -374,7 +374,7 @@ namespace SautinSoft.Pdf.Forms
 
                 nv.EndEdit(false);
 
-                var i = new PdfForm(GetBaseCollection().GetDocument(), new PdfSize(this.Bounds.Width, this.Bounds.Height));
+                var i = new PdfForm(GetCollection().GetDocument(), new PdfSize(this.Bounds.Width, this.Bounds.Height));
                 var iv = i.Content;
 
                 iv.BeginEdit();

@@ -16,6 +16,8 @@ namespace SautinSoft.Pdf.Forms
 	{
 		#region Fields
 		private readonly PdfChoiceFieldItemCollection items;
+
+		private PdfDictionary Container => cnx;
 		#endregion
 
 		#region Constructors

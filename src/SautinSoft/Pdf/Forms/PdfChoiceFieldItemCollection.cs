@@ -43,7 +43,7 @@ namespace SautinSoft.Pdf.Forms
 		/// Each entry is either a plain string or an [export, display] pair. A missing pair element
 		/// falls back to PdfString.dcg.
 		/// </summary>
-		private protected override IEnumerable<PdfChoiceFieldItem> zynhq4sqmp5ammsb3terjy7ntwa35g33Fgt()
+		private protected override IEnumerable<PdfChoiceFieldItem> EnumerateItems()
 		{
 			if (GetCollection() is PdfArray items)
 			{
@@ -66,7 +66,7 @@ namespace SautinSoft.Pdf.Forms
 			}
 		}
 
-		private protected override PdfChoiceFieldItem zynhq4sqmp5ammsb3terjy7ntwa35g33Fgy(Int32 index)
+		private protected override PdfChoiceFieldItem GetItem(Int32 index)
 		{
 			// With no /Opt there are no items, so any index is out of range.
 			if (this.GetArray() is not PdfArray items)
@@ -79,7 +79,7 @@ namespace SautinSoft.Pdf.Forms
 				return new(((PdfString)item).ToString());
 		}
 
-		private protected override void zynhq4sqmp5ammsb3terjy7ntwa35g33FgM(PdfChoiceFieldItem value)
+		private protected override void AddItem(PdfChoiceFieldItem value)
 		{
 			var items = GetCollection() as PdfArray ?? (PdfArray)GetBasicCollection();
 
@@ -94,7 +94,7 @@ namespace SautinSoft.Pdf.Forms
 				PdfString.Create(value.ExportValue ?? String.Empty));
 		}
 
-		private protected override void zynhq4sqmp5ammsb3terjy7ntwa35g33Fgb(Int32 index, PdfChoiceFieldItem value)
+		private protected override void InsertItem(Int32 index, PdfChoiceFieldItem value)
 		{
 			// Without /Opt the list is empty, so index 0 is the only valid position, and inserting
 			// there creates the array.

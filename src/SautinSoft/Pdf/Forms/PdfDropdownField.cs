@@ -75,7 +75,7 @@ namespace SautinSoft.Pdf.Forms
 
         internal override void OnPrepare()
         {
-            var oa = GetBaseCollection().GetDocument();
+            var oa = GetCollection().GetDocument();
             PdfContent content;
             var form = new PdfForm(oa, new PdfSize(Bounds.Width, Bounds.Height));
             content = form.Content;
@@ -91,7 +91,7 @@ namespace SautinSoft.Pdf.Forms
             if (ulb != -1)
             {
                 double ayhf;
-                var eze = Appearance.GetContentArea(wwq, out ayhf);
+                var eze = Appearance.InsetQuad(wwq, out ayhf);
                 // Text is skipped when the content area has no positive width or height.
                 if (eze.Width > 0 && eze.Height > 0)
                 {

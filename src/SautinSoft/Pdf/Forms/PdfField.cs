@@ -11,6 +11,18 @@ namespace SautinSoft.Pdf.Forms
 {
 	public abstract partial class PdfField : PdfAnnotation
 	{
+		private readonly PdfFieldActionCollection cwf;
+
+		/// <summary>
+		/// Gets the type of the field.
+		/// </summary>
+		public abstract PdfFieldType FieldType { get; }
+
+		/// <summary>
+		/// The field's own (widget) dictionary.
+		/// </summary>
+		private protected PdfDictionary cnx => container;
+
 		private protected PdfField(PdfDictionary dictionary) : base(dictionary)
 		{
 			cwf = new PdfFieldActionCollection(this);
@@ -226,7 +238,7 @@ namespace SautinSoft.Pdf.Forms
 		{
 			return string.Format(StringLookup.Z(-1718232418), Name, Value);
 		}
-		private protected PdfDictionary GetParentDictionary()
+		internal PdfDictionary GetParentDictionary()
 		{
 			PdfDictionary pdfDictionary = DictionaryChain.EnumerateParents(cnx, false).FirstOrDefault();
 			if (pdfDictionary == null)
@@ -468,9 +480,10 @@ namespace SautinSoft.Pdf.Forms
 			// as a level has no matching child or the matched node has no Kids.
 			int i = 0;
 			PdfDictionary pdfDictionary3 = null;
+			PdfArray pdfArray3;
 			for (PdfArray pdfArray2 = fields.GetFieldsArray(); pdfArray2 != null && i < array.Length; pdfArray2 = pdfArray3)
 			{
-				PdfArray pdfArray3 = null;
+				pdfArray3 = null;
 				for (int j = 0; j < pdfArray2.Count; j++)
 				{
 					PdfDictionary pdfDictionary4 = (PdfDictionary)(object)ObjectEnumerations.GetIndirectItem(pdfArray2, j, new PdfBasicObjectType[]

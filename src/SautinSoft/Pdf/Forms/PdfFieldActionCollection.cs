@@ -27,8 +27,38 @@ namespace SautinSoft.Pdf.Forms
     /// </remarks>
     public sealed partial class PdfFieldActionCollection : PdfActionCollection
     {
+        private readonly PdfActionCollection mouseDownActions;
+        private readonly PdfActionCollection mouseEnterActions;
+        private readonly PdfActionCollection mouseExitActions;
+        private readonly PdfActionCollection onBlurActions;
+        private readonly PdfActionCollection onFocusActions;
+
+        internal PdfFieldActionCollection(PdfField field)
+            : this(new AdditionalActionAccessor { target = field })
+        {
+        }
+
+        /// <summary>
+        /// The collection itself holds the field's activation action (A, or AA/U); each trigger
+        /// gets a collection over its own AA entry.
+        /// </summary>
+        private PdfFieldActionCollection(AdditionalActionAccessor accessor)
+            : base(accessor.GetAction, accessor.SetAction, accessor.RemoveAction)
+        {
+            this.mouseDownActions = new PdfActionCollection(accessor.GetMouseDownAction, accessor.SetMouseDownAction, accessor.RemoveMouseDownAction);
+            this.mouseEnterActions = new PdfActionCollection(accessor.GetMouseEnterAction, accessor.SetMouseEnterAction, accessor.RemoveMouseEnterAction);
+            this.mouseExitActions = new PdfActionCollection(accessor.GetMouseExitAction, accessor.SetMouseExitAction, accessor.RemoveMouseExitAction);
+            this.onBlurActions = new PdfActionCollection(accessor.GetOnBlurAction, accessor.SetOnBlurAction, accessor.RemoveOnBlurAction);
+            this.onFocusActions = new PdfActionCollection(accessor.GetOnFocusAction, accessor.SetOnFocusAction, accessor.RemoveOnFocusAction);
+        }
+
         private sealed partial class AdditionalActionAccessor
         {
+            /// <summary>
+            /// The field whose dictionary holds the actions.
+            /// </summary>
+            internal PdfField target;
+
             public AdditionalActionAccessor() 
             {
             }

@@ -48,6 +48,8 @@ public abstract class PdfFieldAppearance : PdfAppearance
 
     private protected PdfFont font;
 
+    private protected PdfColor cwv;
+
     private protected PdfFieldAppearance(PdfAnnotation annotation)
         : base(annotation)
     {
@@ -73,7 +75,7 @@ public abstract class PdfFieldAppearance : PdfAppearance
     /// The background is read from BG in MK. The array length picks the space: 1 is gray, 3 is RGB,
     /// 4 is CMYK. Any other length, or a missing BG, yields null. Missing items read as 0.
     /// </summary>
-    private protected override PdfColor? adh5hajpl9efctzbrp8w5y3hznlargawFgu()
+    private protected PdfColor? adh5hajpl9efctzbrp8w5y3hznlargawFgu()
     {
         PdfDictionary pdfDictionary = GetAppearanceDictionary(false);
         PdfArray pdfArray = pdfDictionary != null ? DictionaryChain.GetEntryResolved(pdfDictionary, PdfName.BG, true, new PdfBasicObjectType[] { PdfBasicObjectType.Array }) as PdfArray : null;
@@ -93,7 +95,7 @@ public abstract class PdfFieldAppearance : PdfAppearance
         return null;
     }
 
-    private protected override void adh5hajpl9efctzbrp8w5y3hznlargawFgu(PdfColor? value)
+    private protected void adh5hajpl9efctzbrp8w5y3hznlargawFgu(PdfColor? value)
     {
         if (value.HasValue)
         {
@@ -203,6 +205,31 @@ public abstract class PdfFieldAppearance : PdfAppearance
         return ContentScope.etr;
     }
 
+    /// <summary>
+    /// Reads the font and the font colour from the default appearance (DA) of the field.
+    /// </summary>
+    private protected void LoadDefaultAppearance()
+    {
+        // Face and size come from items 0 and 1 of defaults.u.cld when that is present.
+        // Otherwise the face is PdfFontFace.O at size 0.
+        ContentScope defaults = Annotation();
+        if (defaults.u.cld != null)
+        {
+            PdfFontFace defaultFontFace = new PdfFontFace(PdfBasicFont.FromDictionary(
+                (PdfDictionary)ObjectEnumerations.GetResolvedItem(defaults.u.cld, 0, new PdfBasicObjectType[] { PdfBasicObjectType.Dictionary })).__n0293587f32c51217deca375d());
+            double defaultFontSize = ((PdfNumber)ObjectEnumerations.GetResolvedItem(defaults.u.cld, 1, new PdfBasicObjectType[] { PdfBasicObjectType.Number })).Value;
+
+            font = new PdfFont(defaultFontFace, defaultFontSize);
+        }
+        else
+        {
+            font = new PdfFont(PdfFontFace.O, 0);
+        }
+
+        // Font colour falls back to black when none is given.
+        cwv = defaults.y.GetValueOrDefault(PdfColors.Black);
+    }
+
     internal PdfFont GetFont()
     {
         return font;
@@ -223,11 +250,11 @@ public abstract class PdfFieldAppearance : PdfAppearance
         {
             if (color.Space is Gq)
             {
-                stringBuilder.Append(string.Format("{0} g", color[0]));
+                stringBuilder.Append(string.Format("{0} g", color.Z()[0]));
             }
             else if (color.Space is CmykColorSpace)
             {
-                stringBuilder.Append(string.Format("{0} {1} {2} {3} k", color[0], color[1], color[2], color[3]));
+                stringBuilder.Append(string.Format("{0} {1} {2} {3} k", color.Z()[0], color.Z()[1], color.Z()[2], color.Z()[3]));
             }
             else if (color.TryGetRgb(out var r, out var g, out var b))
             {

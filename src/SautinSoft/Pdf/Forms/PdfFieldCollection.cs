@@ -34,7 +34,7 @@ namespace SautinSoft.Pdf.Forms
         }
 
         /// <inheritdoc/>
-        internal override PdfBasicCollection GetBasicCollection3()
+        internal override PdfBasicCollection GetCollection()
         {
             throw new NotSupportedException();
         }
@@ -42,10 +42,10 @@ namespace SautinSoft.Pdf.Forms
         /// <summary>
         /// Gets the number of fields in the collection.
         /// </summary>
-        private protected override int ClearItems()
+        private protected override int GetCount()
         {
             // Counts by walking the whole field tree on every call.
-            return GetEnumeratedObjects().Count();
+            return EnumerateItems().Count();
         }
 
         /// <inheritdoc/>
@@ -149,7 +149,7 @@ namespace SautinSoft.Pdf.Forms
         }
 
         /// <inheritdoc/>
-        private protected override IEnumerable<PdfField> GetEnumeratedObjects()
+        private protected override IEnumerable<PdfField> EnumerateItems()
         {
             // Snapshot of the version counter. `AttachToParent` and `RemoveFromParents` both
             // increment it, so a change to the field tree during enumeration makes the loop throw
@@ -170,13 +170,13 @@ namespace SautinSoft.Pdf.Forms
         }
 
         /// <inheritdoc/>
-        private protected override void SetInternal(int index, PdfField newItem)
+        private protected override void InsertItem(int index, PdfField newItem)
         {
             throw new NotSupportedException();
         }
 
         /// <inheritdoc/>
-        private protected override void RemoveAt2(int index)
+        private protected override void RemoveItemAt(int index)
         {
             var field = this[index];
             // If the widget is a part of a page, remove the widget.
@@ -189,7 +189,7 @@ namespace SautinSoft.Pdf.Forms
             // Only signature fields reach this form-level call on removal.
             if (field is PdfSignatureField)
             {
-                _document.Form.Z(0);
+                _document.Form.SetSignatureFlags(0);
             }
         }
 
@@ -291,7 +291,7 @@ namespace SautinSoft.Pdf.Forms
             {
                 // Must come before `GetFieldsArray` below, which returns null when the document
                 // has no form dictionary.
-                _document.Form.Z(true);
+                _document.Form.GetAcroFormDictionary(true);
 
                 if (GetFieldsArray().Contains(fieldDictionary.Indirect) == false)
                 {
@@ -316,7 +316,7 @@ namespace SautinSoft.Pdf.Forms
             {
                 newFieldName = string.Format(Resources.EmbeddedRes._16, originalName, ++i);
             }
-            while (GetEnumeratedObjects().Any(x => string.Equals(x.Name, newFieldName)) == true);
+            while (EnumerateItems().Any(x => string.Equals(x.Name, newFieldName)) == true);
 
             return PdfString.Create(newFieldName);
         }
@@ -506,7 +506,7 @@ namespace SautinSoft.Pdf.Forms
             // existing fields are matched by exact, case-sensitive name. The new widget is not yet
             // named, so it is never among the matches.
             var widgets = string.IsNullOrWhiteSpace(NewRadioButtonName) == false ?
-                GetEnumeratedObjects().Where(x => string.Equals(x.Name, NewRadioButtonName)).ToArray() :
+                EnumerateItems().Where(x => string.Equals(x.Name, NewRadioButtonName)).ToArray() :
                 Array.Empty<PdfField>();
             // If any field with that name is not a radio button, the name cannot be shared, and a
             // generated group name is used further down.
@@ -534,7 +534,7 @@ namespace SautinSoft.Pdf.Forms
                         // the name.
                         radioButtonName = string.Format(Resources.EmbeddedRes._18, ++i);
                     }
-                    while (GetEnumeratedObjects().Any(x => string.Equals(x.Name, radioButtonName)) == true);
+                    while (EnumerateItems().Any(x => string.Equals(x.Name, radioButtonName)) == true);
                 }
                 else
                 {
@@ -568,7 +568,7 @@ namespace SautinSoft.Pdf.Forms
 
             this.AttachToParent(newField.GetDictionary(), null);
 
-            _document.Form.Z(1);
+            _document.Form.SetSignatureFlags(1);
             newField.GetDictionary()[PdfName.T] = GetNewUniqueFieldName("Signature");
             // Zero bounds at the origin give a signature widget that occupies no area on the page.
             newField.SetBounds(0, 0, 0, 0);
@@ -602,7 +602,7 @@ namespace SautinSoft.Pdf.Forms
 
             this.AttachToParent(newField.GetDictionary(), null);
 
-            _document.Form.Z(1);
+            _document.Form.SetSignatureFlags(1);
             newField.GetDictionary()[PdfName.T] = GetNewUniqueFieldName("Signature");
             newField.Bounds = rectangle;
             newField.Print = true;
@@ -673,7 +673,7 @@ namespace SautinSoft.Pdf.Forms
                 }
             }
 
-            _document.Form.Z(0);
+            _document.Form.SetSignatureFlags(0);
         }
     }
 }

@@ -27,22 +27,22 @@ namespace SautinSoft.Pdf.Forms
         /// <summary>
         /// Returns null when the action has no Fields entry, and All reads that as every field.
         /// </summary>
-        internal override PdfBasicCollection GetFieldsArray() =>
-            (PdfArray)DictionaryChain.GetEntryResolved(GetDictionary(action), PdfName.Fields, true, PdfBasicObjectType.Array);
+        internal override PdfBasicCollection GetCollection() =>
+            (PdfArray)DictionaryChain.GetEntryResolved(action.GetDictionary(), PdfName.Fields, true, PdfBasicObjectType.Array);
         /// <summary>
         /// Replaces any existing Fields entry with a new empty array.
         /// </summary>
         internal override PdfBasicCollection GetBasicCollection()
         {
             var result = PdfArray.Create();
-            GetDictionary(action)[PdfName.Fields] = result;
+            action.GetDictionary()[PdfName.Fields] = result;
             return result;
         }
 
         /// <summary> Gets count of elements.</summary>
-        private protected override int CountCore() =>
-            GetFieldsArray() is null ? 0 :
-            GetFieldsArray().Count;
+        private protected override int GetCount() =>
+            GetCollection() is null ? 0 :
+            GetCollection().Count;
         /// <summary> Indicates whether collection is readonly.</summary>
         private protected override bool IsReadOnlyCore() => false;
 
@@ -51,15 +51,15 @@ namespace SautinSoft.Pdf.Forms
         public bool All
         {
             // A missing Fields entry, not an empty one, means every field.
-            get => GetFieldsArray() is null;
+            get => GetCollection() is null;
             set
             {
                 // Setting false keeps an existing list and only creates an empty array when none
                 // exists.
                 if (value)
-                    GetDictionary(action).Remove(PdfName.Fields);
-                else if (GetFieldsArray() is null)
-                    GetDictionary(action)[PdfName.Fields] = PdfArray.Create();
+                    action.GetDictionary().Remove(PdfName.Fields);
+                else if (GetCollection() is null)
+                    action.GetDictionary()[PdfName.Fields] = PdfArray.Create();
             }
         }
 
@@ -67,19 +67,19 @@ namespace SautinSoft.Pdf.Forms
         public bool Excluded
         {
             // Bit 1 of Flags is the exclude flag, and a missing Flags entry reads as zero.
-            get => (DictionaryChain.GetEntryOrDefault<PdfInteger>(GetDictionary(action), PdfName.Flags, PdfInteger.Zero2).Value & 1) != 0;
+            get => (DictionaryChain.GetEntryOrDefault<PdfInteger>(action.GetDictionary(), PdfName.Flags, PdfInteger.Zero2).Value & 1) != 0;
             set
             {
-                int val = DictionaryChain.GetEntryOrDefault<PdfInteger>(GetDictionary(action), PdfName.Flags, PdfInteger.Zero2).Value;
+                int val = DictionaryChain.GetEntryOrDefault<PdfInteger>(action.GetDictionary(), PdfName.Flags, PdfInteger.Zero2).Value;
                 // Only bit 1 changes and the other flag bits are kept, so Flags 6 becomes 7 when
                 // set and 7 becomes 6 when cleared.
-                GetDictionary(action)[PdfName.Flags] = PdfInteger.Create(value ? val | 1 : val & ~1);
+                action.GetDictionary()[PdfName.Flags] = PdfInteger.Create(value ? val | 1 : val & ~1);
             }
         }
 
         private protected override IEnumerable<string> EnumerateItems()
         {
-            var array = GetFieldsArray() as PdfArray;
+            var array = GetCollection() as PdfArray;
             if (array is null) yield break;
             int startVersion = version;
             int count = array.Count;
@@ -97,7 +97,7 @@ namespace SautinSoft.Pdf.Forms
             }
         }
         private protected override string GetItem(int index) =>
-            GetArray((PdfCollection)this) is not PdfArray array ?
+            ((PdfCollection)this).GetArray() is not PdfArray array ?
             throw new ArgumentOutOfRangeException() :
             ObjectEnumerations.GetResolvedItem(array, index, PdfBasicObjectType.String, PdfBasicObjectType.Dictionary) is var obj ?
             obj is PdfDictionary fieldDict ? PdfField.FromDictionary(fieldDict).Name :
@@ -106,14 +106,14 @@ namespace SautinSoft.Pdf.Forms
         {
             // Both null and empty names are rejected.
             if (string.IsNullOrEmpty(item)) throw new ArgumentNullException();
-            if (GetFieldsArray() is not PdfArray array)
+            if (GetCollection() is not PdfArray array)
                 array = (PdfArray)GetBasicCollection();
             array.Add(PdfString.Create(item));
         }
         private protected override void InsertItem(int index, string item)
         {
             if (string.IsNullOrEmpty(item)) throw new ArgumentNullException();
-            if (GetFieldsArray() is not PdfArray array)
+            if (GetCollection() is not PdfArray array)
             {
                 // With no Fields array, only index 0 is valid.
                 if (index != 0) throw new ArgumentOutOfRangeException();
@@ -123,13 +123,13 @@ namespace SautinSoft.Pdf.Forms
         }
         private protected override void RemoveItemAt(int index)
         {
-            if (GetArray((PdfCollection)this) is not PdfArray array) throw new ArgumentOutOfRangeException();
+            if (((PdfCollection)this).GetArray() is not PdfArray array) throw new ArgumentOutOfRangeException();
             array.RemoveAt(index);
         }
         /// <summary>
         /// Removes the whole entry rather than emptying it, so All becomes true afterwards.
         /// </summary>
-        private protected override void ClearItems() => GetDictionary(action).Remove(PdfName.Fields);
+        private protected override void ClearItems() => action.GetDictionary().Remove(PdfName.Fields);
 
         /// <summary> Adds a field to the collection.</summary>
         public void Add(PdfField field)

@@ -26,7 +26,7 @@ namespace SautinSoft.Pdf.Forms
         {
             // F may be a plain string or a file specification dictionary, and the getter returns
             // the name in either case.
-            get => DictionaryChain.GetEntryResolved(GetDictionary(this), PdfName.F, true, PdfBasicObjectType.String, PdfBasicObjectType.Dictionary) is var obj ? obj is PdfString s ? s.ToString() :
+            get => DictionaryChain.GetEntryResolved(this.GetDictionary(), PdfName.F, true, PdfBasicObjectType.String, PdfBasicObjectType.Dictionary) is PdfBasicObject obj ? obj is PdfString s ? s.ToString() :
                 PdfFileSpecification.FromDictionary((PdfDictionary)obj).Name : null;
             set
             {
@@ -35,7 +35,7 @@ namespace SautinSoft.Pdf.Forms
                 var specification = PdfFileSpecification.CreateEmpty();
                 specification.Name = value;
                 // Always writes an indirect file specification, replacing any earlier string form.
-                GetDictionary(this)[PdfName.F] = GetDictionary(specification).MakeIndirect(true);
+                this.GetDictionary()[PdfName.F] = specification.GetDictionary().MakeIndirect(true);
             }
         }
 

@@ -12,6 +12,8 @@ public sealed class PdfInteractiveForm : PdfObject
 {
     private readonly PdfDocument document;
 
+    private readonly PdfFieldCollection u;
+
     internal PdfInteractiveForm(PdfDocument document)
     {
         this.document = document;
@@ -182,6 +184,10 @@ public sealed class PdfInteractiveForm : PdfObject
 
         return null;
     }
+
+    internal PdfResources huc(bool create) => GetResources(create);
+
+    internal void Z(int flags) => SetSignatureFlags(flags);
 
     internal void SetSignatureFlags(int flags)
     {

@@ -56,7 +56,7 @@ namespace SautinSoft.Pdf.Forms
         internal override void OnPrepare()
         {
             // The form has the widget's size, so its bounding box starts at the origin.
-            PdfForm form = new PdfForm(this.GetBaseCollection().GetDocument(), new PdfSize(this.Bounds.Width, this.Bounds.Height));
+            PdfForm form = new PdfForm(this.GetCollection().GetDocument(), new PdfSize(this.Bounds.Width, this.Bounds.Height));
             PdfContent content = form.Content;
             content.BeginEdit();
             // Get bounding quad of the whole form.
@@ -76,7 +76,7 @@ namespace SautinSoft.Pdf.Forms
             {
                 // Get a padded clip quad and a padding size to add it back to text lines origin.
                 double padding;
-                PdfQuad clipBox = this.Appearance.GetClipQuad(boundingBox, out padding);
+                PdfQuad clipBox = this.Appearance.InsetQuad(boundingBox, out padding);
                 // A border and padding wider than the widget leave an empty clip box, and then no
                 // entries are drawn.
                 if (clipBox.Width > 0 && clipBox.Height > 0)

@@ -66,7 +66,7 @@ namespace SautinSoft.Pdf.Forms
         {
             // Read the selection before the entries are moved and V is removed below, because
             // after that this widget can no longer report whether it was on.
-            var allChoices = IsOnStateSelected();
+            var allChoices = IsChecked();
             var currentFields = PdfFieldCollection.EnumerateKids(parent).ToArray();
             var traditionallyDisabled = false;
 
@@ -137,7 +137,7 @@ namespace SautinSoft.Pdf.Forms
             }
         }
 
-        private protected override bool IsOnStateSelected()
+        private protected override bool IsChecked()
         {
             // A widget counts as selected only when the field value is a name other than Off that
             // equals this widget's AS entry.
@@ -153,7 +153,7 @@ namespace SautinSoft.Pdf.Forms
             return false;
         }
 
-        private protected override void ApplyCheckedState(bool isChecked)
+        private protected override void SetChecked(bool isChecked)
         {
             PdfDictionary dictionary;
             if (isChecked)
@@ -343,7 +343,7 @@ namespace SautinSoft.Pdf.Forms
                         {
                             if (!(PdfFieldCollection.EnumerateKids(dictionary).Skip(i).FirstOrDefault() is PdfRadioButtonField field))
                                 break;
-                            field.ApplyCheckedState(true);
+                            field.SetChecked(true);
                             return;
                         }
                         else
@@ -351,7 +351,7 @@ namespace SautinSoft.Pdf.Forms
                             // A widget with no parent can only be selected by the first Opt entry.
                             if (i != 0)
                                 break;
-                            ApplyCheckedState(true);
+                            SetChecked(true);
                             return;
                         }
                     }
@@ -379,7 +379,7 @@ namespace SautinSoft.Pdf.Forms
             PdfFormattedTextLine line;
             PdfFormattedTextLine line2;
 
-            var normalCheckedForm = new PdfForm(GetBaseCollection().GetDocument(), new PdfSize(Bounds.Width, Bounds.Height));
+            var normalCheckedForm = new PdfForm(GetCollection().GetDocument(), new PdfSize(Bounds.Width, Bounds.Height));
             content = normalCheckedForm.Content;
             content.BeginEdit();
             quad = PdfQuad.FromRectangle(normalCheckedForm.BoundingBox);
@@ -535,7 +535,7 @@ namespace SautinSoft.Pdf.Forms
             // The checked form must be closed before the unchecked form is started, because
             // content is reused for both.
             content.EndEdit(false);
-            var normalUncheckedForm = new PdfForm(GetBaseCollection().GetDocument(), new PdfSize(Bounds.Width, Bounds.Height));
+            var normalUncheckedForm = new PdfForm(GetCollection().GetDocument(), new PdfSize(Bounds.Width, Bounds.Height));
             content = normalUncheckedForm.Content;
             content.BeginEdit();
             quad = PdfQuad.FromRectangle(normalUncheckedForm.BoundingBox);

@@ -5,6 +5,8 @@ namespace SautinSoft.Pdf.Forms
 {
 	public partial class PdfResetFormAction : PdfAction
 	{
+		private readonly PdfFormActionSelectedFieldCollection selectedFieldCollection;
+
 		public override PdfActionType ActionType => PdfActionType.ResetForm;
 		public PdfFormActionSelectedFieldCollection SelectedFields => selectedFieldCollection;
 

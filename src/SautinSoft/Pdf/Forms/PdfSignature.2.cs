@@ -8,6 +8,8 @@ namespace SautinSoft.Pdf.Forms
 	{
 		private sealed partial class PdfSignatureLockCollection : PdfCollection<PdfSignatureLock>
 		{
+			private readonly PdfArray lockArray;
+
 			public static PdfSignatureLockCollection FromArray(PdfArray array)
 			{
 				return array.GetOrCreate(() => new PdfSignatureLockCollection(array));
@@ -26,7 +28,7 @@ namespace SautinSoft.Pdf.Forms
 				return PdfSignatureLock.FromDictionary((PdfDictionary)ObjectEnumerations.GetResolvedItem(lockArray, index, PdfBasicObjectType.Dictionary));
 			}
 
-			private protected override IEnumerable<PdfSignatureLock> GetItems()
+			private protected override IEnumerable<PdfSignatureLock> EnumerateItems()
 			{
 				// Capture the version and count at the start. If either changes between yields,
 				// enumeration throws instead of reading from shifted indices.
@@ -73,7 +75,7 @@ namespace SautinSoft.Pdf.Forms
 			}
 
 			[System.Runtime.CompilerServices.SpecialName]
-			internal override PdfBasicCollection GetBasicCollection5()
+			internal override PdfBasicCollection GetCollection()
 			{
 				return lockArray;
 			}

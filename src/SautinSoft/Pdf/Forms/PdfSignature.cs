@@ -208,7 +208,7 @@ namespace SautinSoft.Pdf.Forms
 			this.dictionary.SetOwner(this);
 		}
 
-		internal override PdfBasicCollection GetBasicCollection4()
+		internal override PdfBasicCollection GetCollection()
 		{
 			return this.dictionary;
 		}
@@ -243,7 +243,7 @@ namespace SautinSoft.Pdf.Forms
 		{
 			// When hvi() is null there are no document bytes to cover, so an empty stream is
 			// returned and any digest is taken over zero bytes.
-			if (this.GetBasicCollection4().GetDocument().hvi() == null)
+			if (this.GetCollection().GetDocument().hvi() == null)
 			{
 				return new XV(new MemoryStream(Array.Empty<byte>()), 0L, Array.Empty<long>());
 			}
@@ -257,7 +257,7 @@ namespace SautinSoft.Pdf.Forms
 				list.Add((long)((PdfInteger)ObjectEnumerations.GetResolvedItem(pdfArray, i - 1, new PdfBasicObjectType[] { PdfBasicObjectType.Number })).Value);
 				list.Add((long)((PdfInteger)ObjectEnumerations.GetResolvedItem(pdfArray, i, new PdfBasicObjectType[] { PdfBasicObjectType.Number })).Value);
 			}
-			return new XV(this.GetBasicCollection4().GetDocument().hvi().Z(), this.GetBasicCollection4().GetDocument().hvi().gwl(), list.ToArray());
+			return new XV(this.GetCollection().GetDocument().hvi().Z(), this.GetCollection().GetDocument().hvi().gwl(), list.ToArray());
 		}
 
 		public byte[] ComputeHash(PdfHashAlgorithm hashAlgorithm)

@@ -48,6 +48,12 @@ namespace SautinSoft.Pdf.Forms
 		private PdfPoint _textBoundsAlignment;
 		private PdfTextPlacement _textPlacement;
 		private PdfMatrix _validityTextLayerTransform;
+		private PdfForm _backgroundLayer;
+		private PdfForm _signatureLayer;
+		private PdfForm _validLayer;
+		private PdfForm _invalidLayer;
+		private PdfForm _validityTextLayer;
+		private PdfExternalObject _icon;
 
 		#endregion
 
@@ -74,7 +80,7 @@ namespace SautinSoft.Pdf.Forms
 			_fontStretch = font.Face.Stretch;
 
 			// Additional properties.
-			fontColor = scope.y ?? PdfColors.Black;
+			cwv = scope.y ?? PdfColors.Black;
 			_textPlacement = PdfTextPlacement.TextOnly;
 			_textExtent = .5;
 			// (0, 1) puts the text in the top-left corner, because PDF y grows upward.
@@ -314,7 +320,7 @@ namespace SautinSoft.Pdf.Forms
 		/// </summary>
 		public PdfColor FontColor
 		{
-			get { return fontColor; }
+			get { return cwv; }
 			set { SetDefaultAppearance(Font, value); }
 		}
 

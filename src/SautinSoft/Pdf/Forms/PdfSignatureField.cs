@@ -11,6 +11,10 @@ namespace SautinSoft.Pdf.Forms
 {
 	public sealed partial class PdfSignatureField : PdfField
 	{
+		private PdfAppearance appearanceField { get => appearance2; set => appearance2 = value; }
+
+		private PdfDictionary fieldDictionary => cnx;
+
 		public PdfSignatureAppearance Appearance => (PdfSignatureAppearance)appearanceField;
 
 		public PdfSignature Value
@@ -154,7 +158,7 @@ namespace SautinSoft.Pdf.Forms
 			{
 				throw new ArgumentNullException(StringLookup.GetString(-1718224110));
 			}
-			PdfDocument document = GetBaseCollection().GetDocument();
+			PdfDocument document = GetCollection().GetDocument();
 			// A pending save target means a deferred signature is already waiting for the next
 			// save, so a second Sign before that save throws.
 			if (document.GetSaveTarget() != null)
@@ -178,7 +182,7 @@ namespace SautinSoft.Pdf.Forms
 					throw new System.InvalidOperationException(StringLookup.GetString(-1718223946));
 				}
 				PdfSignature pdfSignature = PdfSignature.Create(signer.SignatureFormat, signer.EstimatedSignatureContentsLength);
-				fieldDictionary[PdfName.V]=pdfSignature.GetBasicCollection4().MakeIndirect(true);
+				fieldDictionary[PdfName.V]=pdfSignature.GetCollection().MakeIndirect(true);
 				document.Form.SetSignatureFlags(3);
 				PdfDictionary pdfDictionary = PdfDictionary.Create();
 				if (!string.IsNullOrEmpty(signer.ApplicationName))
@@ -260,7 +264,7 @@ namespace SautinSoft.Pdf.Forms
 				}
 				if (pdfSignature.Locks != null)
 				{
-					((PdfCollection<PdfSignatureLock>)pdfSignature.Locks).GetBasicCollection5().Update(true);
+					((PdfCollection)pdfSignature.Locks).GetCollection().MakeIndirect(true);
 				}
 				Appearance.Update(signer);
 				// The writer is stored as the save target; the actual signing runs when the

@@ -9,6 +9,8 @@ namespace SautinSoft.Pdf.Forms
     /// </summary>
     public sealed partial class PdfSignatureLock : PdfObject
     {
+        private readonly PdfDictionary _pdfDictionary;
+
         /// <summary>
         /// Called only through FromDictionary, so each dictionary gets a single wrapper, which
         /// SetOwner records.
@@ -19,7 +21,7 @@ namespace SautinSoft.Pdf.Forms
             _pdfDictionary.SetOwner(this);
         }
 
-        internal override PdfBasicCollection GetBasicCollection6()
+        internal override PdfBasicCollection GetCollection()
         {
             return _pdfDictionary;
         }

@@ -26,9 +26,9 @@ namespace SautinSoft.Pdf.Forms
             _dictionary.SetOwner(this);
         }
 
-        internal override PdfBasicCollection GetBasicCollection6() => _dictionary;
+        internal override PdfBasicCollection GetCollection() => _dictionary;
 
-        private protected override IEnumerable<string> GetItems()
+        private protected override IEnumerable<string> EnumerateItems()
         {
             PdfArray fieldsArray = DictionaryChain.GetEntryResolved(_dictionary, PdfName.Fields, true, new PdfBasicObjectType[] { PdfBasicObjectType.Array }) as PdfArray;
             if (fieldsArray == null)
@@ -38,13 +38,13 @@ namespace SautinSoft.Pdf.Forms
 
             // The version and the array length are captured once. Each step compares both, because
             // the Fields array can also be edited through the dictionary without changing Version.
-            int version = Version;
+            int version = this.version;
             int arrayVersion = fieldsArray.Count;
             for (int i = 0; i < arrayVersion; i++)
             {
                 // Any insert or removal during enumeration throws rather than yielding entries
                 // from a shifted array.
-                if (version != Version || arrayVersion != fieldsArray.Count)
+                if (version != this.version || arrayVersion != fieldsArray.Count)
                 {
                     throw ExceptionFactory.CollectionModified();
                 }
@@ -59,7 +59,7 @@ namespace SautinSoft.Pdf.Forms
             }
         }
 
-        private protected override int ClearItems()
+        private protected override int GetCount()
         {
             PdfArray fields = DictionaryChain.GetEntryResolved(_dictionary, PdfName.Fields, true, new PdfBasicObjectType[] { PdfBasicObjectType.Array }) as PdfArray;
             return fields?.Count ?? 0;

@@ -191,7 +191,7 @@ namespace SautinSoft.Pdf.Forms
             {
                 // Date can be cleared only while the level is below Basic. CheckLevel applies the
                 // same rule when the level is raised, so the two can be assigned in either order.
-                if (!value.HasValue && SignatureLevel >= PdfSignatureLevel.Basic)
+                if (!value.HasValue && SignatureLevel >= PdfSignatureLevel.PAdES_B_B)
                 {
                     throw new InvalidOperationException("Cannot be null if CAdES-BES or CAdES-T.");
                 }
@@ -240,7 +240,7 @@ namespace SautinSoft.Pdf.Forms
                 // anything but SHA1 is rejected too. The check uses Id as it is at the moment of
                 // assignment, so with no Id only the first two rules apply.
                 if (value == PdfHashAlgorithm.MD5 ||
-                    value == PdfHashAlgorithm.None ||
+                    value == PdfHashAlgorithm.Unknown ||
                     (Id != null &&
                     value != PdfHashAlgorithm.SHA1 &&
                     Org.BouncyCastle.Asn1.X9.X9ObjectIdentifiers.IdDsa.Equals(Id.Certificate.GetSubjectPublicKeyInfo().AlgorithmID.Algorithm)))
@@ -285,7 +285,7 @@ namespace SautinSoft.Pdf.Forms
                 // Reason and a policy identifier exclude each other at Basic or higher. The same
                 // rule is repeated in SignaturePolicyIdentifier and CheckLevel, so whichever of
                 // the three is assigned last throws.
-                if (value != null && SignaturePolicyIdentifier != null && SignatureLevel >= PdfSignatureLevel.Basic)
+                if (value != null && SignaturePolicyIdentifier != null && SignatureLevel >= PdfSignatureLevel.PAdES_B_B)
                 {
                     throw new InvalidOperationException("Cannot be not null if CAdES-BES or CAdES-T with signature policy.");
                 }
@@ -355,7 +355,7 @@ namespace SautinSoft.Pdf.Forms
         /// </summary>
         private void CheckLevel(PdfSignatureLevel value)
         {
-            if (value >= PdfSignatureLevel.Basic)
+            if (value >= PdfSignatureLevel.PAdES_B_B)
             {
                 if (SignatureFormat != PdfSignatureFormat.CAdES)
                 {
@@ -379,7 +379,7 @@ namespace SautinSoft.Pdf.Forms
                 }
                 // The >= comparisons treat levels as ordered, so each higher level also carries
                 // the requirements of the lower ones.
-                if (value >= PdfSignatureLevel.WithTime && Timestamper == null)
+                if (value >= PdfSignatureLevel.PAdES_B_T && Timestamper == null)
                 {
                     throw new InvalidOperationException("Cannot be null if CAdES-T or higher.");
                 }
@@ -415,7 +415,7 @@ namespace SautinSoft.Pdf.Forms
             }
             set
             {
-                if (value != null && Reason != null && SignatureLevel >= PdfSignatureLevel.Basic)
+                if (value != null && Reason != null && SignatureLevel >= PdfSignatureLevel.PAdES_B_B)
                 {
                     throw new InvalidOperationException("Cannot be not null if CAdES-BES or CAdES-T with signature policy.");
                 }
@@ -437,7 +437,7 @@ namespace SautinSoft.Pdf.Forms
             set
             {
                 // Once the level is WithTime or higher, the Timestamper cannot be removed.
-                if (value == null && SignatureLevel >= PdfSignatureLevel.WithTime)
+                if (value == null && SignatureLevel >= PdfSignatureLevel.PAdES_B_T)
                 {
                     throw new InvalidOperationException("Cannot be null if CAdES-T or higher.");
                 }
@@ -464,7 +464,7 @@ namespace SautinSoft.Pdf.Forms
                 // OCSP responses only outside CAdES levels of Basic and above, so at those levels
                 // they would not be written.
                 if (value != null &&
-                    SignatureLevel >= PdfSignatureLevel.Basic)
+                    SignatureLevel >= PdfSignatureLevel.PAdES_B_B)
                 {
                     if (value.CertificateRevocationLists.Count > 0 ||
                         value.OnlineCertificateStatusProtocolResponses.Count > 0)
@@ -547,7 +547,7 @@ namespace SautinSoft.Pdf.Forms
 
                 // Policy ID and signing time are added only at Basic or higher. Below that, CAdES
                 // carries just the signing-certificate attribute.
-                if (SignatureLevel >= PdfSignatureLevel.Basic)
+                if (SignatureLevel >= PdfSignatureLevel.PAdES_B_B)
                 {
                     if (SignaturePolicyIdentifier != null)
                     {

@@ -14,6 +14,8 @@ namespace SautinSoft.Pdf.Forms
     /// </summary>
     public sealed class PdfTextField : PdfVariableTextField
     {
+        private PdfDictionary Dict => cnx;
+
         #region Constructors
 
         private PdfTextField(PdfDictionary dict)
@@ -334,7 +336,7 @@ namespace SautinSoft.Pdf.Forms
 
         internal override void OnPrepare()
         {
-            var ap = new PdfForm(((PdfBasicContainer)this.GetBaseCollection()).GetDocument(), new PdfSize(this.Bounds.Width, this.Bounds.Height));
+            var ap = new PdfForm(((PdfBasicContainer)this.GetCollection()).GetDocument(), new PdfSize(this.Bounds.Width, this.Bounds.Height));
             var appBuilder = ap.Content;
             appBuilder.BeginEdit();
 
@@ -411,7 +413,7 @@ namespace SautinSoft.Pdf.Forms
                 else
                 {
                     var borderWidth = 0.0;
-                    var innerBounds = this.Appearance.GetInnerBounds(boundingBox, out borderWidth);
+                    var innerBounds = this.Appearance.InsetQuad(boundingBox, out borderWidth);
                     // The text area is inset by the border width on every side. A 50-wide inner
                     // box with a border of 3 leaves 44. The Math.Max calls keep a thick border
                     // from producing a negative size.

@@ -19,24 +19,7 @@ namespace SautinSoft.Pdf.Forms
         internal PdfToggleButtonAppearance(PdfAnnotation annotation, string style)
             : base(annotation)
         {
-            // Face and size come from items 0 and 1 of defaults.u.cld when that is present.
-            // Otherwise the face is PdfFontFace.O at size 0.
-            ContentScope defaults = Annotation();
-            if (defaults.u.cld != null)
-            {
-                PdfFontFace defaultFontFace = new PdfFontFace(PdfBasicFont.FromDictionary(
-                    (PdfDictionary)ObjectEnumerations.GetResolvedItem(defaults.u.cld, 0, new PdfBasicObjectType[] { PdfBasicObjectType.Dictionary })).__n0293587f32c51217deca375d());
-                double defaultFontSize = ((PdfNumber)ObjectEnumerations.GetResolvedItem(defaults.u.cld, 1, new PdfBasicObjectType[] { PdfBasicObjectType.Number })).Value;
-
-                font = new PdfFont(defaultFontFace, defaultFontSize);
-            }
-            else
-            {
-                font = new PdfFont(PdfFontFace.O, 0);
-            }
-
-            // Font colour falls back to black when none is given.
-            cwv = defaults.y.GetValueOrDefault(PdfColors.Black);
+            LoadDefaultAppearance();
 
             this.style = style;
         }

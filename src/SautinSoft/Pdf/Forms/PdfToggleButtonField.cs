@@ -16,14 +16,20 @@ namespace SautinSoft.Pdf.Forms
 
         public PdfToggleButtonAppearance Appearance => (PdfToggleButtonAppearance)this.appearance2;
 
+        private PdfDictionary widget => cnx;
+
+        private protected abstract bool IsChecked();
+
+        private protected abstract void SetChecked(bool value);
+
         /// <summary>
         /// Checkbox and radio button fields have two states - checked and unchecked. This property indicates whether appropriate checkbox field is currently checked.
         /// Similarly to checkbox fields, radio button fields should be typically checked or unchecked via "Checked" property. But there also exists an "Value" property which may be used for radio button fields.
         /// </summary>
         public bool Checked
         {
-            get => this.ReadChecked();
-            set => this.WriteChecked(value);
+            get => this.IsChecked();
+            set => this.SetChecked(value);
         }
 
         /// <summary>

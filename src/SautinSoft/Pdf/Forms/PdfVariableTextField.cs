@@ -21,6 +21,8 @@ namespace SautinSoft.Pdf.Forms
 
 		public PdfVariableTextAppearance Appearance => (PdfVariableTextAppearance)appearance2;
 
+		private protected PdfDictionary dictionary => container;
+
 		internal override void EnsureFieldEntries()
 		{
 			// V is inheritable.

@@ -43,7 +43,7 @@ namespace SautinSoft.Pdf.Objects
 		/// A null document is ignored. Only container items receive the document; primitive values
 		/// are skipped.
 		/// </summary>
-		internal override void AssignDocument(PdfDocument document)
+		internal override void SetDocument(PdfDocument document)
 		{
 			if (document == null)
 			{
@@ -52,7 +52,7 @@ namespace SautinSoft.Pdf.Objects
 
 			foreach (PdfBasicContainer container in this.OfType<PdfBasicContainer>())
 			{
-				container.AssignDocument(document);
+				container.SetDocument(document);
 			}
 		}
 
@@ -60,11 +60,11 @@ namespace SautinSoft.Pdf.Objects
 		/// True when any item is indirect, or any nested collection reports true. An empty array
 		/// gives false.
 		/// </summary>
-		internal override bool HasNestedDirectCollection()
+		internal override bool ContainsIndirect()
 		{
 			foreach (PdfBasicObject item in this)
 			{
-				if (item is PdfIndirectObject || (item is PdfBasicCollection collection && collection.HasNestedDirectCollection()))
+				if (item is PdfIndirectObject || (item is PdfBasicCollection collection && collection.ContainsIndirect()))
 				{
 					return true;
 				}
@@ -311,13 +311,13 @@ namespace SautinSoft.Pdf.Objects
 		{
 			stream.RefreshPosition();
 
-			// A space goes before every item after the first, unless the item is indirect or the
-			// previous item's IsTrailingSpaceNeeded returns true. For example, three direct items
-			// that all return false are written with two spaces.
+			// A space goes before every item after the first, unless the item starts with a
+			// delimiter or the previous item's IsRaw returns true (it ends with one). For example,
+			// three numbers are written with two spaces.
 			for (int i = 0; i < items.Count; ++i)
 			{
 				var current = items[i];
-				if (i > 0 && !current.IsIndirect() && !items[i - 1].IsTrailingSpaceNeeded())
+				if (i > 0 && !current.IsIndirectTarget() && !items[i - 1].IsRaw())
 				{
 					stream.Space();
 				}
@@ -326,6 +326,8 @@ namespace SautinSoft.Pdf.Objects
 
 			stream.WriteHead();
 		}
+
+		private static string GetIncorrectIndexExceptionErrorText(int index) => string.Format(Errors.IncorrectIndexErrorTextFormat, index);
 
 		public static PdfArray Create() => new PdfArray(0);
 

@@ -20,6 +20,34 @@ namespace SautinSoft.Pdf.Objects
 		}
 
 		#region Public Properties and Methods
+		/// <summary>
+		/// Gets the number of items in the collection.
+		/// </summary>
+		public abstract int Count { get; }
+
+		/// <summary>
+		/// Gets a value indicating whether the collection is read-only.
+		/// </summary>
+		public bool IsReadOnly { get; internal set; }
+
+		/// <summary>
+		/// True when an indirect reference is held here or in any nested direct collection.
+		/// </summary>
+		internal abstract bool ContainsIndirect();
+
+		/// <summary>
+		/// Called before every change: a read-only collection refuses it, otherwise the holding
+		/// indirect object is marked as modified.
+		/// </summary>
+		private protected void EnsureWritable()
+		{
+			if (IsReadOnly)
+			{
+				throw new InvalidOperationException(Errors.ReadOnlyCollectionErrorText);
+			}
+			Invalidate();
+		}
+
 		internal override PdfBasicContainer GetParent()
 		{
 			return _parent;
@@ -47,7 +75,7 @@ namespace SautinSoft.Pdf.Objects
 					throw new ArgumentException(Errors.ReferencingLoopErrorText);
 				}
 				// This runs before the parent is stored, so if it fails the old parent remains.
-				AssignDocument(newParent.GetDocument());
+				SetDocument(newParent.GetDocument());
 			}
 
 			// Save new parent.
@@ -91,7 +119,7 @@ namespace SautinSoft.Pdf.Objects
 			{
 				// The entry is removed first so this collection has no parent and the indirect
 				// wrapper can adopt it. The key is then reused.
-				var dictionaryEntry = parentDictionary.First(_IsMySelf);
+				var dictionaryEntry = ((IEnumerable<PdfDictionaryEntry>)parentDictionary).First(_IsMySelf);
 				parentDictionary.Remove(dictionaryEntry.Key);
 				var indirect = PdfIndirectObject.Create(this);
 				parentDictionary.Add(dictionaryEntry.Key, indirect);
@@ -109,7 +137,7 @@ namespace SautinSoft.Pdf.Objects
 			}
 			else if (GetParent() is PdfStream parentStream)
 			{
-				return parentStream.ToIndirect(true);
+				return parentStream.MakeIndirect(true);
 			}
 
 			// With no parent and create false, the collection itself is returned.

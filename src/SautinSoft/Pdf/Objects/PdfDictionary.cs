@@ -50,6 +50,15 @@ namespace SautinSoft.Pdf.Objects
 			}
 		}
 
+		/// <summary>
+		/// Returns the document of the dictionary (the container form of this name makes the
+		/// container indirect instead).
+		/// </summary>
+		internal new PdfDocument xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ()
+		{
+			return GetDocument();
+		}
+
 		internal override bool ContainsIndirect()
 		{
 			foreach (var value in Values)
@@ -295,15 +304,16 @@ namespace SautinSoft.Pdf.Objects
 					return;
 				}
 
-				GetDocument();
+				EnsureWritable();
 				// The new value is parented to this dictionary before it replaces the stored
 				// entry.
 				entry.Value.SetParent(this);
+				bucketEntry.Entry.Value.SetParent(null);
 				bucketEntry.Entry = entry;
 			}
 			else
 			{
-				GetDocument();
+				EnsureWritable();
 				entry.Value.SetParent(this);
 
 				// This must run before the index is computed, because the index depends on
@@ -399,7 +409,7 @@ namespace SautinSoft.Pdf.Objects
 			{
 				if (bucketEntry.Entry.Key.GetHashCode() == hashCode)
 				{
-					GetDocument();
+					EnsureWritable();
 					// Unlinks the node from its predecessor, or from the slot itself when it heads
 					// the chain.
 					if (previous != null)
@@ -450,13 +460,13 @@ namespace SautinSoft.Pdf.Objects
 			return true;
 		}
 
-		internal override PdfBasicObject CloneIndirect(Func<PdfIndirectObject, PdfBasicObject> indirectObjectClone)
+		internal override PdfBasicObject CloneWithResolver(Func<PdfIndirectObject, PdfBasicObject> indirectObjectClone)
 		{
 			PdfDictionary clone = Create();
 			// Container values are cloned recursively with the same callback, while other values
 			// are added to the clone as they are. The clone starts with the default capacity.
 			foreach (PdfDictionaryEntry item in from entry in (IEnumerable<PdfDictionaryEntry>)this
-												select (!(entry.Value is PdfBasicContainer container)) ? entry : new PdfDictionaryEntry(entry.Key, container.CloneIndirect(indirectObjectClone)))
+												select (!(entry.Value is PdfBasicContainer container)) ? entry : new PdfDictionaryEntry(entry.Key, container.CloneWithResolver(indirectObjectClone)))
 			{
 				clone.Add(item.Key, item.Value);
 			}
@@ -515,7 +525,7 @@ namespace SautinSoft.Pdf.Objects
 			{
 				item.Key.WriteTo(writer);
 				// Z is called only when the value does not begin with a delimiter.
-				if (!item.Value.StartsWithDelimiter())
+				if (!item.Value.IsIndirectTarget())
 				{
 					writer.Z();
 				}

@@ -142,7 +142,7 @@ namespace SautinSoft.Pdf.Objects
             return false;
         }
 
-        internal override bool IsStreamObject()
+        internal override bool IsRaw()
         {
             return false;
         }
@@ -222,12 +222,12 @@ namespace SautinSoft.Pdf.Objects
                 _value = null;
         }
 
-        internal override PdfBasicContainer AsContainer(bool shallow)
+        internal override PdfBasicContainer MakeIndirect(bool create)
         {
             return this;
         }
 
-        internal override PdfIndirectObject GetAsIndirectObject()
+        internal override PdfIndirectObject GetIndirectObject()
         {
             return this;
         }
@@ -235,10 +235,10 @@ namespace SautinSoft.Pdf.Objects
         /// <summary>
         /// The function receives this wrapper itself, not its loaded value.
         /// </summary>
-        internal override PdfBasicObject Resolve(Func<PdfIndirectObject, PdfBasicObject> indirectObjectClone)
+        internal override PdfBasicObject CloneWithResolver(Func<PdfIndirectObject, PdfBasicObject> indirectObjectClone)
         {
-            // Forward clone action to the clone function.
-            return indirectObjectClone(this);
+            // Forward clone action to the clone function. A null result stands for Null.
+            return indirectObjectClone(this) ?? Null;
         }
 
         /// <inheritdoc/>

@@ -1109,6 +1109,111 @@ namespace SautinSoft.Pdf.Objects
 		internal static readonly PdfName SquareKey8 = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("Square"));
 		internal static readonly PdfName MKey2 = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("M"));
 
+		// --- Keywords and content stream operators (plain names, written without '/') ---
+		// Path painting and construction operators
+		internal static readonly PdfName w = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("q"));
+		internal static readonly PdfName f = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("Q"));
+		internal static readonly PdfName z = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("cm"));
+		internal static readonly PdfName l = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("m"));
+		internal static readonly PdfName o = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("l"));
+		internal static readonly PdfName ZA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("c"));
+		internal static readonly PdfName uA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("v"));
+		internal static readonly PdfName yA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("y"));
+		internal static readonly PdfName UA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("h"));
+		internal static readonly PdfName bA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("re"));
+		internal static readonly PdfName tA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("S"));
+		internal static readonly PdfName MA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("s"));
+		internal static readonly PdfName j = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("f"));
+		internal static readonly PdfName eA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("F"));
+		internal static readonly PdfName dA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("W"));
+		internal static readonly PdfName xA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("W*"));
+		internal static readonly PdfName mA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("f*"));
+		internal static readonly PdfName kA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("B"));
+		internal static readonly PdfName pA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("B*"));
+		internal static readonly PdfName OA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("b"));
+		internal static readonly PdfName IA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("b*"));
+		internal static readonly PdfName h = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("n"));
+		// Graphics state operators
+		internal static readonly PdfName YA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("w"));
+		internal static readonly PdfName sA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("J"));
+		internal static readonly PdfName wA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("j"));
+		internal static readonly PdfName RA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("M"));
+		internal static readonly PdfName FA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("d"));
+		internal static readonly PdfName VA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("ri"));
+		internal static readonly PdfName fA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("i"));
+		internal static readonly PdfName LA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("gs"));
+		// Text operators
+		internal static readonly PdfName EA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("BT"));
+		internal static readonly PdfName vA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("ET"));
+		internal static readonly PdfName HA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("Tc"));
+		internal static readonly PdfName qA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("Tw"));
+		internal static readonly PdfName cA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("Tz"));
+		internal static readonly PdfName XA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("TL"));
+		internal static readonly PdfName GA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("Tf"));
+		internal static readonly PdfName KA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("Tr"));
+		internal static readonly PdfName JA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("Ts"));
+		internal static readonly PdfName gA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("Td"));
+		internal static readonly PdfName nA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("TD"));
+		internal static readonly PdfName QA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("Tm"));
+		internal static readonly PdfName rA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("T*"));
+		internal static readonly PdfName hA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("Tj"));
+		internal static readonly PdfName iA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("'"));
+		internal static readonly PdfName WA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("\""));
+		internal static readonly PdfName jA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("TJ"));
+		// Colour operators
+		internal static readonly PdfName aA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("CS"));
+		internal static readonly PdfName zA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("cs"));
+		internal static readonly PdfName BA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("SC"));
+		internal static readonly PdfName lA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("SCN"));
+		internal static readonly PdfName oA = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("sc"));
+		internal static readonly PdfName Zh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("scn"));
+		internal static readonly PdfName uh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("G"));
+		internal static readonly PdfName yh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("g"));
+		internal static readonly PdfName Uh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("RG"));
+		internal static readonly PdfName bh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("rg"));
+		internal static readonly PdfName Dh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("K"));
+		internal static readonly PdfName th = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("k"));
+		// Shading, image, XObject and marked-content operators
+		internal static readonly PdfName Mh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("sh"));
+		internal static readonly PdfName eh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("BI"));
+		internal static readonly PdfName mh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("ID"));
+		internal static readonly PdfName kh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("EI"));
+		internal static readonly PdfName ph = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("Do"));
+		internal static readonly PdfName Oh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("MP"));
+		internal static readonly PdfName Ih = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("DP"));
+		internal static readonly PdfName dh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("BMC"));
+		internal static readonly PdfName xh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("BDC"));
+		internal static readonly PdfName Eh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("EMC"));
+		// Compatibility section operators, recognised and ignored
+		internal static readonly PdfName Hh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("BX"));
+		internal static readonly PdfName qh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("EX"));
+		// CMap keywords
+		internal static readonly PdfName ch = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("begincmap"));
+		internal static readonly PdfName Ah = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("endcmap"));
+		internal static readonly PdfName gh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("beginbfchar"));
+		internal static readonly PdfName nh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("endbfchar"));
+		internal static readonly PdfName Qh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("beginbfrange"));
+		internal static readonly PdfName rh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("endbfrange"));
+		internal static readonly PdfName hh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("begincidchar"));
+		internal static readonly PdfName jh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("endcidchar"));
+		internal static readonly PdfName ih = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("begincidrange"));
+		internal static readonly PdfName Wh = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("endcidrange"));
+		// File structure keywords
+		internal static readonly PdfName ObjKeyword = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("obj"));
+		internal static readonly PdfName d = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("obj"));
+		internal static readonly PdfName EndObjKeyword = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("endobj"));
+		internal static readonly PdfName J = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("stream"));
+		internal static readonly PdfName g = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("endstream"));
+		internal static readonly PdfName XRefKeyword = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("xref"));
+		internal static readonly PdfName FreeKeyword = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("f"));
+		internal static readonly PdfName InUseKeyword = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("n"));
+		internal static readonly PdfName TrailerKeyword = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("trailer"));
+		internal static readonly PdfName StartXRefKeyword = FromPlainBytes(PdfEncoding.PDFDoc.GetBytes("startxref"));
+		/// <summary>
+		/// The key C: the colour entry of an annotation, and the custom view of a portfolio.
+		/// </summary>
+		internal static readonly PdfName dcb = Create("C");
+
 		/// <summary>
 		/// This is sealed so that both kinds report Name, whatever prefix they write.
 		/// </summary>

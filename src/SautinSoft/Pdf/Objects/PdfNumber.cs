@@ -43,7 +43,7 @@ namespace SautinSoft.Pdf.Objects
 		{
 			return false;
 		}
-		internal override bool CanHaveChildren()
+		internal override bool IsRaw()
 		{
 			return false;
 		}

@@ -23,6 +23,7 @@ namespace SautinSoft.Pdf.Objects
 		/// </summary>
 		private Stream openStream;
 		private PdfIndirectObject parent;
+		private readonly PdfDictionary y;
 		private readonly SautinSoft.Pdf.Filters.PdfFilterCollection filters;
 		/// <summary>
 		/// <inheritdoc/>
@@ -98,7 +99,7 @@ namespace SautinSoft.Pdf.Objects
 			this.y = dictionary;
 			this.filters = SautinSoft.Pdf.Filters.PdfFilterCollection.Z(dictionary);
 		}
-		internal sealed override PdfBasicContainer ToIndirect(bool create)
+		internal sealed override PdfBasicContainer MakeIndirect(bool create)
 		{
 			PdfIndirectObject pdfIndirectObject = Indirect;
 			if (pdfIndirectObject == null)
@@ -109,6 +110,22 @@ namespace SautinSoft.Pdf.Objects
 			}
 			return pdfIndirectObject;
 		}
+		internal PdfBasicContainer ToIndirect(bool create) => MakeIndirect(create);
+
+		/// <summary>
+		/// Returns the indirect object that holds this stream; one is created when
+		/// <paramref name="assign_number"/> is true and none exists yet.
+		/// </summary>
+		internal PdfBasicContainer GetIndirectReference(bool assign_number) => MakeIndirect(assign_number);
+
+		/// <summary>
+		/// The stream data ends with the endstream keyword, not with a delimiter.
+		/// </summary>
+		internal override bool IsRaw()
+		{
+			return false;
+		}
+
 		/// <summary>
 		/// Returns copy of current object.
 		/// </summary>
@@ -120,17 +137,17 @@ namespace SautinSoft.Pdf.Objects
 		{
 			return (PdfStream)base.Clone(shallowIndirect);
 		}
-		internal sealed override PdfBasicContainer GetParentContainer()
+		internal sealed override PdfBasicContainer GetParent()
 		{
 			return this.parent;
 		}
-		internal sealed override void SetParentContainer(PdfBasicContainer container)
+		internal sealed override void SetParent(PdfBasicContainer container)
 		{
 			if (container != null)
 			{
 				// A stream belongs to at most one indirect object. It must be detached by passing
 				// null before it can be attached elsewhere.
-				if (GetParentContainer() != null)
+				if (GetParent() != null)
 				{
 					throw new ArgumentException(NameTable.Z(-1718245440));
 				}
@@ -192,7 +209,7 @@ namespace SautinSoft.Pdf.Objects
 			}
 			if (mode == PdfStreamDataMode.Write)
 			{
-				GetDocument();
+				Invalidate();
 				// Writing starts from an empty buffer. The stored data is replaced only when this
 				// buffer is disposed.
 				this.openStream = new PdfStreamBuffer(this, new MemoryStream(), state);
@@ -215,9 +232,9 @@ namespace SautinSoft.Pdf.Objects
 			}
 			return this.openStream;
 		}
-		internal sealed override PdfBasicObject CloneObject(Func<PdfIndirectObject, PdfBasicObject> indirectObjectClone)
+		internal sealed override PdfBasicObject CloneWithResolver(Func<PdfIndirectObject, PdfBasicObject> indirectObjectClone)
 		{
-			PdfDictionary dictionary = (PdfDictionary)Dictionary.CloneIndirect(indirectObjectClone);
+			PdfDictionary dictionary = (PdfDictionary)Dictionary.CloneWithResolver(indirectObjectClone);
 			// The bytes are copied so that writing to the clone leaves the source untouched.
 			byte[] copy = (byte[])this.data.Clone();
 			return new PdfStream(dictionary)

@@ -23,7 +23,7 @@ namespace SautinSoft.Pdf.Objects
         private protected byte[] data;
 
         /// <summary>
-        /// <para>Defines in what form string is stored in a PDF document: <see cref="PdfStringForm.Literal"/> or <see cref="PdfStringForm.Hex"/>.</para>
+        /// <para>Defines in what form string is stored in a PDF document: <see cref="PdfStringForm.Literal"/> or <see cref="PdfStringForm.Hexadecimal"/>.</para>
         /// </summary>
         private protected PdfStringForm form;
 
@@ -39,6 +39,13 @@ namespace SautinSoft.Pdf.Objects
         private int? hashCode;
 
         protected PdfString() { }
+
+        /// <summary>
+        /// The shared empty string (literal form).
+        /// </summary>
+        internal static PdfString Empty => emptyString;
+
+        internal static PdfString dcg => emptyString;
 
         static PdfString()
         {
@@ -58,7 +65,7 @@ namespace SautinSoft.Pdf.Objects
         public byte this[int index] => data[index];
 
         /// <summary>
-        /// <para>Defines in what form string is stored in a PDF document: <see cref="PdfStringForm.Literal"/> or <see cref="PdfStringForm.Hex"/>.</para>
+        /// <para>Defines in what form string is stored in a PDF document: <see cref="PdfStringForm.Literal"/> or <see cref="PdfStringForm.Hexadecimal"/>.</para>
         /// </summary>
         public PdfStringForm Form => form;
 
@@ -86,7 +93,7 @@ namespace SautinSoft.Pdf.Objects
             PdfString str = (PdfString)obj;
             // The form counts as well as the bytes, so equal bytes in hex and in literal form are
             // not equal.
-            return Form == str.Form && data.Equal(str.data);
+            return Form == str.Form && ByteArrayHelper.AreEqual(data, str.data);
         }
 
         /// <summary>
@@ -223,15 +230,15 @@ namespace SautinSoft.Pdf.Objects
             byte[] data = this.data;
             // Only password encryption with EncryptContent set changes the bytes. Otherwise they
             // are written as stored.
-            if (writer.Encryption() is PdfPasswordEncryption encryption &&
+            if (writer.GetEncryption() is PdfPasswordEncryption encryption &&
                 (encryption.Options & PdfEncryptionOptions.EncryptContent) == PdfEncryptionOptions.EncryptContent)
             {
-                data = writer.Encryption().Decrypt(data);
+                data = writer.GetEncryption().Decrypt(data);
             }
 
             // Hex form needs no escaping; every byte goes through writer.Hex between angle
             // brackets.
-            if (Form == PdfStringForm.Hex)
+            if (Form == PdfStringForm.Hexadecimal)
             {
                 writer.Character('<');
                 foreach (byte t in data)

@@ -31,7 +31,7 @@ namespace SautinSoft.Pdf.Portfolios
             this.files = new PdfPortfolioFileCollection(this.GetOrCreateRootFolder);
         }
 
-        internal override PdfBasicCollection GetBasicCollection11() => this.dictionary;
+        internal override PdfBasicCollection GetCollection() => this.dictionary;
 
         /// <summary>
         /// Gets the portfolio color as RGB.
@@ -405,36 +405,36 @@ namespace SautinSoft.Pdf.Portfolios
             KeyValuePair<PdfName, PdfPortfolioField> keyValuePair1 = portfolio.Fields.Add(PdfPortfolioFieldDataType.Name, StringLookup.Z(-1718460627));
             keyValuePair1.Value.Name = StringLookup.Z(-1718239888);
             keyValuePair1.Value.Order = new int?(0);
-            keyValuePair1.Value.ReadOnly = new bool?(false);
-            keyValuePair1.Value.Hidden = new bool?(true);
+            keyValuePair1.Value.ReadOnly = false;
+            keyValuePair1.Value.Hidden = true;
             KeyValuePair<PdfName, PdfPortfolioField> keyValuePair2 = portfolio.Fields.Add(PdfPortfolioFieldDataType.Description, StringLookup.Z(-1718247132));
             keyValuePair2.Value.Name = StringLookup.Z(-1718247132);
             keyValuePair2.Value.Order = new int?(1);
-            keyValuePair2.Value.ReadOnly = new bool?(false);
-            keyValuePair2.Value.Hidden = new bool?(true);
+            keyValuePair2.Value.ReadOnly = false;
+            keyValuePair2.Value.Hidden = true;
             KeyValuePair<PdfName, PdfPortfolioField> keyValuePair3 = portfolio.Fields.Add(PdfPortfolioFieldDataType.ModificationDate, StringLookup.Z(-1718239569));
             keyValuePair3.Value.Name = StringLookup.Z(-1718460610);
             keyValuePair3.Value.Order = new int?(2);
-            keyValuePair3.Value.Hidden = new bool?(true);
+            keyValuePair3.Value.Hidden = true;
             KeyValuePair<PdfName, PdfPortfolioField> keyValuePair4 = portfolio.Fields.Add(PdfPortfolioFieldDataType.Size, StringLookup.Z(-1718242415));
             keyValuePair4.Value.Name = StringLookup.Z(-1718242415);
             keyValuePair4.Value.Order = new int?(3);
             KeyValuePair<PdfName, PdfPortfolioField> keyValuePair5 = portfolio.Fields.Add(PdfPortfolioFieldDataType.CreationDate, StringLookup.Z(-1718252286));
             keyValuePair5.Value.Name = StringLookup.Z(-1718460465);
             keyValuePair5.Value.Order = new int?(4);
-            keyValuePair5.Value.Hidden = new bool?(true);
+            keyValuePair5.Value.Hidden = true;
             KeyValuePair<PdfName, PdfPortfolioField> keyValuePair6 = portfolio.Fields.Add(PdfPortfolioFieldDataType.Number, StringLookup.Z(-1718460455));
             keyValuePair6.Value.Name = StringLookup.Z(-1718240281);
             keyValuePair6.Value.Order = new int?(5);
-            keyValuePair6.Value.Hidden = new bool?(true);
+            keyValuePair6.Value.Hidden = true;
             KeyValuePair<PdfName, PdfPortfolioField> keyValuePair7 = portfolio.Fields.Add(PdfPortfolioFieldDataType.AssociatedRelationship, StringLookup.Z(-1718250002));
             keyValuePair7.Value.Name = StringLookup.Z(-1718460433);
             keyValuePair7.Value.Order = new int?(6);
-            keyValuePair7.Value.Hidden = new bool?(true);
+            keyValuePair7.Value.Hidden = true;
             KeyValuePair<PdfName, PdfPortfolioField> keyValuePair8 = portfolio.Fields.Add(PdfPortfolioFieldDataType.CompressedSize, StringLookup.Z(-1718251898));
             keyValuePair8.Value.Name = StringLookup.Z(-1718460420);
             keyValuePair8.Value.Order = new int?(7);
-            keyValuePair8.Value.Hidden = new bool?(true);
+            keyValuePair8.Value.Hidden = true;
             return portfolio;
         }
 

@@ -6,8 +6,14 @@ using SautinSoft.Pdf.Objects;
 
 public sealed partial class PdfPortfolioField : PdfObject
 {
-	private PdfPortfolioField(PdfDictionary dictionary) =>
+	private readonly PdfDictionary dictionary;
+
+	private PdfPortfolioField(PdfDictionary dictionary)
+	{
 		this.dictionary = dictionary;
+		// Ties the dictionary to this wrapper, so FromDictionary returns this same instance.
+		this.dictionary.SetOwner(this);
+	}
 
 	internal override PdfBasicCollection GetCollection() =>
 		this.dictionary;

@@ -8,6 +8,11 @@ namespace SautinSoft.Pdf.Portfolios
 {
     public sealed partial class PdfPortfolioFolder : PdfObject
     {
+        private readonly PdfDictionary folderDictionary;
+        private readonly PdfPortfolioFolderCollection folderCollection;
+        private readonly PdfPortfolioFileCollection fileCollection;
+        private readonly PdfPortfolioFieldValueDictionary portfolioFieldValues;
+
         /// <summary>
         /// Both collections receive a callback that ignores its argument and returns this folder,
         /// so every file and subfolder they hold resolves this instance as its owner.
@@ -15,6 +20,8 @@ namespace SautinSoft.Pdf.Portfolios
         private PdfPortfolioFolder(PdfDictionary dictionary)
         {
             folderDictionary = dictionary;
+            // Ties the dictionary to this wrapper, so FromDictionary returns this same instance.
+            folderDictionary.SetOwner(this);
             folderCollection = new PdfPortfolioFolderCollection(x => this);
             fileCollection = new PdfPortfolioFileCollection(x => this);
             // Field values read and write the same dictionary as the folder, so edits through
@@ -22,7 +29,7 @@ namespace SautinSoft.Pdf.Portfolios
             portfolioFieldValues = new PdfPortfolioFieldValueDictionary(folderDictionary);
         }
 
-        internal override PdfBasicCollection GetBaseCollection()
+        internal override PdfBasicCollection GetCollection()
         {
             return folderDictionary;
         }

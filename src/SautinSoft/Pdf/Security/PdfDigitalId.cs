@@ -156,7 +156,7 @@ namespace SautinSoft.Pdf.Security
 
             if (_privateKey is ECDsa ecDsa)
             {
-                return ecDsa.SignHash(hash);
+                return ecDsa.SignHash(hash, DSASignatureFormat.Rfc3279DerSequence);
             }
 
             if (_privateKey is DSACryptoServiceProvider dsa)

@@ -26,26 +26,26 @@ namespace SautinSoft.Pdf.Security
             /// Read paths use the non-creating lookup, so merely reading an empty store adds
             /// nothing to the document.
             /// </summary>
-            internal override PdfBasicCollection GetBaseCollection()
+            internal override PdfBasicCollection GetCollection()
                 => this.GetCertificatesArray(false);
 
             internal override PdfBasicCollection GetBasicCollection()
                 => this.GetCertificatesArray(true);
 
-            private protected override int ClearItems()
+            private protected override int GetCount()
             {
                 // This uses the non-creating lookup and gives 0 when there is no store or no Certs
                 // array.
-                if (GetBaseCollection() == null)
+                if (GetCollection() == null)
                     return 0;
-                return GetBaseCollection().Count;
+                return GetCollection().Count;
             }
 
             /// <summary>
             /// An absent array does not count as read-only, because adding an item creates it.
             /// </summary>
             private protected override bool IsReadOnlyCore()
-                => GetBaseCollection() != null && GetBaseCollection().IsReadOnly;
+                => GetCollection() != null && GetCollection().IsReadOnly;
 
             /// <summary>
             /// With create false, this returns null when the dictionary or the array is absent and
@@ -141,7 +141,7 @@ namespace SautinSoft.Pdf.Security
                 }
             }
 
-            private protected override void RemoveItem(int index)
+            private protected override void RemoveItemAt(int index)
             {
                 var array = PdfObjectExtensions.GetArray(this);
                 if (array == null)
@@ -176,21 +176,21 @@ namespace SautinSoft.Pdf.Security
                 this.store = store;
             }
 
-            internal override PdfBasicCollection GetBaseCollection()
+            internal override PdfBasicCollection GetCollection()
                 => this.GetRevocationListArray(false);
 
             internal override PdfBasicCollection GetBasicCollection()
                 => this.GetRevocationListArray(true);
 
-            private protected override int ClearItems()
+            private protected override int GetCount()
             {
-                if (GetBaseCollection() == null)
+                if (GetCollection() == null)
                     return 0;
-                return GetBaseCollection().Count;
+                return GetCollection().Count;
             }
 
             private protected override bool IsReadOnlyCore()
-                => GetBaseCollection() != null && GetBaseCollection().IsReadOnly;
+                => GetCollection() != null && GetCollection().IsReadOnly;
 
             private PdfArray GetRevocationListArray(bool create)
             {
@@ -282,7 +282,7 @@ namespace SautinSoft.Pdf.Security
                 }
             }
 
-            private protected override void RemoveItem(int index)
+            private protected override void RemoveItemAt(int index)
             {
                 var array = PdfObjectExtensions.GetArray(this);
                 if (array == null)
@@ -314,21 +314,21 @@ namespace SautinSoft.Pdf.Security
                 this.store = store;
             }
 
-            internal override PdfBasicCollection GetBaseCollection()
+            internal override PdfBasicCollection GetCollection()
                 => this.GetOcspResponseArray(false);
 
             internal override PdfBasicCollection GetBasicCollection()
                 => this.GetOcspResponseArray(true);
 
-            private protected override int ClearItems()
+            private protected override int GetCount()
             {
-                if (GetBaseCollection() == null)
+                if (GetCollection() == null)
                     return 0;
-                return GetBaseCollection().Count;
+                return GetCollection().Count;
             }
 
             private protected override bool IsReadOnlyCore()
-                => GetBaseCollection() != null && GetBaseCollection().IsReadOnly;
+                => GetCollection() != null && GetCollection().IsReadOnly;
 
             private PdfArray GetOcspResponseArray(bool create)
             {
@@ -420,7 +420,7 @@ namespace SautinSoft.Pdf.Security
                 }
             }
 
-            private protected override void RemoveItem(int index)
+            private protected override void RemoveItemAt(int index)
             {
                 var array = PdfObjectExtensions.GetArray(this);
                 if (array == null)

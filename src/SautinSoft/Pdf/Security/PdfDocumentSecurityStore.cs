@@ -13,6 +13,12 @@ namespace SautinSoft.Pdf.Security
     {
         private readonly PdfDocument document;
 
+        private readonly RevocationListCollection crlCollection;
+
+        private readonly CertificateCollection certificateCollection;
+
+        private readonly OcspResponseCollection responseCollection;
+
         /// <summary>
         /// The collections are created up front, but the DSS dictionary is looked up on every
         /// access rather than cached.
@@ -28,7 +34,7 @@ namespace SautinSoft.Pdf.Security
         /// <summary>
         /// The read path returns null when the catalog has no DSS entry, so reading never adds one.
         /// </summary>
-        internal override PdfBasicCollection GetBaseCollection()
+        internal override PdfBasicCollection GetCollection()
         {
             return GetSecurityDictionary(false);
         }
@@ -127,7 +133,7 @@ namespace SautinSoft.Pdf.Security
         {
             // Clear never creates a DSS. It removes only the three entries below, leaving the DSS
             // dictionary and any other entries in place.
-            var dictionary = GetBaseCollection() as PdfDictionary;
+            var dictionary = GetCollection() as PdfDictionary;
 
             if (dictionary == null)
             {

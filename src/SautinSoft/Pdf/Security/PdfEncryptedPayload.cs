@@ -10,12 +10,14 @@ namespace SautinSoft.Pdf.Security
     /// </summary>
     public partial class PdfEncryptedPayload : PdfObject
     {
+        private readonly PdfDictionary payloadDictionary;
+
         private PdfEncryptedPayload(PdfDictionary dictionary)
         {
             payloadDictionary = dictionary;
         }
 
-        internal override PdfBasicCollection GetBaseCollection()
+        internal override PdfBasicCollection GetCollection()
         {
             return payloadDictionary;
         }

@@ -8,6 +8,8 @@ namespace SautinSoft.Pdf.Security;
 /// </summary>
 public class PdfEncryption : PdfObject
 {
+	private readonly PdfDictionary data;
+
 	/// <summary>
 	/// Initializes a new instance of the <see cref="PdfEncryption" /> class.
 	/// </summary>

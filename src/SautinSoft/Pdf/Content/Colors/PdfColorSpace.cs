@@ -8,6 +8,11 @@ using SautinSoft.Pdf.Objects;
 /// </summary>
 public abstract partial class PdfColorSpace : PdfContentResource
 {
+    private static readonly PdfColorSpace _DeviceGray;
+    private static readonly PdfColorSpace _DeviceRGB;
+    private static readonly PdfColorSpace _DeviceCMYK;
+    private static readonly PdfColorSpace _Pattern;
+
     #region Constructors
 
     /// <summary>
@@ -18,7 +23,7 @@ public abstract partial class PdfColorSpace : PdfContentResource
     {
         _DeviceGray = new DeviceGrayColorSpace();
         _DeviceRGB = new DeviceRgbColorSpace();
-        _DeviceCMYK = new DeviceCmykColorSpace();
+        _DeviceCMYK = new CmykColorSpace();
         _Pattern = new PatternColorSpace();
     }
 
@@ -29,6 +34,31 @@ public abstract partial class PdfColorSpace : PdfContentResource
     #endregion
 
     #region Type-Specific Properties
+
+    /// <summary>
+    /// Gets the family of the color space.
+    /// </summary>
+    public abstract PdfColorSpaceFamily Family { get; }
+
+    /// <summary>
+    /// Gets the number of color components.
+    /// </summary>
+    public abstract int ColorantCount { get; }
+
+    /// <summary>
+    /// The color that a CS or cs operator selecting this space sets.
+    /// </summary>
+    internal abstract PdfColor InitialColor { get; }
+
+    /// <summary>
+    /// The Decode array of an image in this space when the image has none: one pair per component.
+    /// </summary>
+    internal abstract double[] DefaultDecode { get; }
+
+    internal PdfColor gy4b376azbswpdy7mfh35jasrahvtkalFgZ()
+    {
+        return this.InitialColor;
+    }
 
     /// <summary>
     /// Gets the <b>DeviceGray</b> color space.
@@ -131,7 +161,7 @@ public abstract partial class PdfColorSpace : PdfContentResource
             return LabColorSpace.Create(array);
 
         if (firstName.Equals(PdfName.ICCBased))
-            return IccBasedColorSpace.CreateIccBased(array);
+            return IccColorSpace.CreateIccBased(array);
 
         if (firstName.Equals(PdfName.Pattern))
             return PatternColorSpace.CreatePattern(array);

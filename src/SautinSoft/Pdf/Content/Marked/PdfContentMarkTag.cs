@@ -35,6 +35,8 @@ public struct PdfContentMarkTag : IEquatable<PdfContentMarkTag>
 
     internal readonly PdfName GetName() => this.name;
 
+    internal readonly PdfName Z() => this.name;
+
     public readonly PdfContentMarkTagRole Role => this.role;
 
     public override string ToString() => this.GetName().ToText();

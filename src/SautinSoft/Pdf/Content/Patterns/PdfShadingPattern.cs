@@ -69,7 +69,7 @@ public sealed class PdfShadingPattern : PdfPattern
             // The stream is preferred so that its data goes along with the dictionary. The result
             // is stored as an indirect reference.
             var obj = (PdfBasicContainer?)value.GetDictionary().Stream ?? value.GetDictionary();
-            this.GetDictionary()[PdfName.Shading] = PdfObjectExtensions2.AdoptContainer(obj, this.Document).MakeIndirect(true);
+            this.GetDictionary()[PdfName.Shading] = PdfObjectExtensions2.AdoptContainer(obj, this.GetDictionary().GetDocument()).MakeIndirect(true);
         }
     }
 

@@ -1,0 +1,6 @@
+/// <summary>Underline kinds of a run.</summary>
+internal enum Aj
+{
+	None,
+	Underline
+}

@@ -1,0 +1,7 @@
+/// <summary>Line joins.</summary>
+internal enum Ak
+{
+	Miter,
+	Round,
+	Bevel
+}

@@ -1,0 +1,6 @@
+/// <summary>Where a section starts.</summary>
+internal enum Gc
+{
+	NextPage,
+	Continuous
+}

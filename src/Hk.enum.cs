@@ -1,0 +1,6 @@
+/// <summary>Line dash styles.</summary>
+internal enum Hk
+{
+	Solid,
+	Dash
+}

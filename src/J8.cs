@@ -1,0 +1,6 @@
+/// <summary>Border line styles.</summary>
+internal enum J8
+{
+	Single,
+	Dashed
+}

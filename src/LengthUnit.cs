@@ -1,0 +1,11 @@
+/// <summary>Units of length.</summary>
+internal enum LengthUnit
+{
+	Point,
+	Inch,
+	Pixel,
+	Centimeter,
+	Millimeter,
+	Twip,
+	Emu
+}

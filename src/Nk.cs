@@ -1,0 +1,7 @@
+/// <summary>Line end caps.</summary>
+internal enum Nk
+{
+	Flat,
+	Round,
+	Square
+}

@@ -1,0 +1,7 @@
+/// <summary>How a row height is applied.</summary>
+internal enum ParagraphAlignment
+{
+	Auto,
+	AtLeast,
+	Exact
+}

@@ -1,0 +1,8 @@
+/// <summary>Special characters.</summary>
+internal enum Tc
+{
+	Tab,
+	LineBreak,
+	ColumnBreak,
+	PageBreak
+}

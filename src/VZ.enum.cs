@@ -1,0 +1,6 @@
+/// <summary>Page orientation.</summary>
+internal enum VZ
+{
+	Portrait,
+	Landscape
+}

@@ -1,0 +1,7 @@
+/// <summary>How a text box adapts to its text.</summary>
+internal enum fk
+{
+	None,
+	ResizeShapeToFitText,
+	ShrinkTextOnOverflow
+}

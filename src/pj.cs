@@ -1,0 +1,6 @@
+/// <summary>Units of a table width.</summary>
+internal enum pj
+{
+	Point,
+	Percent
+}

@@ -1,0 +1,8 @@
+/// <summary>What a horizontal position is measured from.</summary>
+internal enum rW
+{
+	Page,
+	Margin,
+	Column,
+	Character
+}

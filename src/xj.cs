@@ -1,0 +1,7 @@
+/// <summary>Direction of text in a cell or text box.</summary>
+internal enum xj
+{
+	Horizontal,
+	TopToBottom,
+	BottomToTop
+}
