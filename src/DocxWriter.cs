@@ -33,6 +33,8 @@ internal sealed class DocxWriter
 	private readonly List<KeyValuePair<string, byte[]>> media = new List<KeyValuePair<string, byte[]>>();
 	private readonly List<KeyValuePair<string, KW>> headers = new List<KeyValuePair<string, KW>>();
 	private readonly Dictionary<string, int> bookmarkIds = new Dictionary<string, int>();
+	private readonly List<string[]> fontRelationships = new List<string[]>();
+	private readonly List<KeyValuePair<string, byte[]>> fontFiles = new List<KeyValuePair<string, byte[]>>();
 	private int drawingId;
 
 	public DocxWriter(DocumentModel document)
@@ -58,6 +60,7 @@ internal sealed class DocxWriter
 				headerParts.Add(Xml(w => WriteHeader(w, part)));
 			}
 
+			byte[] fontTable = Xml(WriteFontTable);
 			Entry(zip, "[Content_Types].xml", Xml(WriteContentTypes));
 			Entry(zip, "_rels/.rels", Xml(WritePackageRelationships));
 			Entry(zip, "docProps/core.xml", Xml(WriteCoreProperties));
@@ -68,7 +71,15 @@ internal sealed class DocxWriter
 			}
 			Entry(zip, "word/styles.xml", Xml(WriteStyles));
 			Entry(zip, "word/settings.xml", Xml(WriteSettings));
-			Entry(zip, "word/fontTable.xml", Xml(WriteFontTable));
+			Entry(zip, "word/fontTable.xml", fontTable);
+			if (fontFiles.Count > 0)
+			{
+				Entry(zip, "word/_rels/fontTable.xml.rels", Xml(WriteFontRelationships));
+				foreach (KeyValuePair<string, byte[]> font in fontFiles)
+				{
+					Entry(zip, "word/" + font.Key, font.Value);
+				}
+			}
 			foreach (KeyValuePair<string, byte[]> item in media)
 			{
 				Entry(zip, "word/" + item.Key, item.Value);
@@ -135,6 +146,7 @@ internal sealed class DocxWriter
 		Default(w, ct, "xml", "application/xml");
 		Default(w, ct, "png", "image/png");
 		Default(w, ct, "jpeg", "image/jpeg");
+		Default(w, ct, "odttf", "application/vnd.openxmlformats-officedocument.obfuscatedFont");
 		Override(w, ct, "/word/document.xml", doc + "document.main+xml");
 		Override(w, ct, "/word/styles.xml", doc + "styles+xml");
 		Override(w, ct, "/word/settings.xml", doc + "settings+xml");
@@ -205,10 +217,10 @@ internal sealed class DocxWriter
 		w.WriteAttributeString("xmlns", "dc", null, dc);
 		w.WriteAttributeString("xmlns", "dcterms", null, dcterms);
 		w.WriteAttributeString("xmlns", "xsi", null, xsi);
-		if (p[BuiltInDocumentProperty.Title] != null) w.WriteElementString("dc", "title", dc, p[BuiltInDocumentProperty.Title]);
-		if (p[BuiltInDocumentProperty.Subject] != null) w.WriteElementString("dc", "subject", dc, p[BuiltInDocumentProperty.Subject]);
-		if (p[BuiltInDocumentProperty.Author] != null) w.WriteElementString("dc", "creator", dc, p[BuiltInDocumentProperty.Author]);
-		if (p[BuiltInDocumentProperty.Keywords] != null) w.WriteElementString("cp", "keywords", cp, p[BuiltInDocumentProperty.Keywords]);
+		if (p[BuiltInDocumentProperty.Title] != null) w.WriteElementString("dc", "title", dc, Clean(p[BuiltInDocumentProperty.Title]));
+		if (p[BuiltInDocumentProperty.Subject] != null) w.WriteElementString("dc", "subject", dc, Clean(p[BuiltInDocumentProperty.Subject]));
+		if (p[BuiltInDocumentProperty.Author] != null) w.WriteElementString("dc", "creator", dc, Clean(p[BuiltInDocumentProperty.Author]));
+		if (p[BuiltInDocumentProperty.Keywords] != null) w.WriteElementString("cp", "keywords", cp, Clean(p[BuiltInDocumentProperty.Keywords]));
 		WriteDate(w, "created", dcterms, xsi, p[BuiltInDocumentProperty.DateContentCreated]);
 		WriteDate(w, "modified", dcterms, xsi, p[BuiltInDocumentProperty.DateLastSaved]);
 		w.WriteEndElement();
@@ -254,6 +266,11 @@ internal sealed class DocxWriter
 	private void WriteSettings(XmlWriter w)
 	{
 		w.WriteStartElement("w", "settings", W);
+		if (fontFiles.Count > 0)
+		{
+			w.WriteStartElement("w", "embedTrueTypeFonts", W);
+			w.WriteEndElement();
+		}
 		w.WriteStartElement("w", "compat", W);
 		w.WriteStartElement("w", "compatSetting", W);
 		w.WriteAttributeString("w", "name", W, "compatibilityMode");
@@ -264,14 +281,86 @@ internal sealed class DocxWriter
 		w.WriteEndElement();
 	}
 
+	/// <summary>
+	/// Lists the document's fonts. Each face of a family is embedded, obfuscated as the format
+	/// requires, in the slot that matches its weight and slant.
+	/// </summary>
 	private void WriteFontTable(XmlWriter w)
 	{
 		w.WriteStartElement("w", "fonts", W);
+		w.WriteAttributeString("xmlns", "r", null, R);
 		foreach (IW family in document.hqz().Families())
 		{
 			w.WriteStartElement("w", "font", W);
-			w.WriteAttributeString("w", "name", W, family.Z());
+			w.WriteAttributeString("w", "name", W, Clean(family.Z()));
+			HashSet<string> slots = new HashSet<string>();
+			foreach (FontDescriptor3 face in family.Faces())
+			{
+				string slot = face.jdh() ? (face.jdj() ? "embedBoldItalic" : "embedBold") : (face.jdj() ? "embedItalic" : "embedRegular");
+				byte[] data;
+				if (!slots.Add(slot) || (data = FontData(face)) == null)
+				{
+					continue;
+				}
+				Guid key = Guid.NewGuid();
+				string keyText = key.ToString("B").ToUpperInvariant();
+				Obfuscate(data, keyText);
+				string part = "fonts/font" + (fontFiles.Count + 1).ToString(CultureInfo.InvariantCulture) + ".odttf";
+				fontFiles.Add(new KeyValuePair<string, byte[]>(part, data));
+				string id = "rId" + (fontRelationships.Count + 1).ToString(CultureInfo.InvariantCulture);
+				fontRelationships.Add(new[] { id, RelBase + "font", part });
+				w.WriteStartElement("w", slot, W);
+				w.WriteAttributeString("r", "id", R, id);
+				w.WriteAttributeString("w", "fontKey", W, keyText);
+				w.WriteEndElement();
+			}
 			w.WriteEndElement();
+		}
+		w.WriteEndElement();
+	}
+
+	private static byte[] FontData(FontDescriptor3 face)
+	{
+		try
+		{
+			using (Stream stream = face.OpenStream())
+			using (MemoryStream copy = new MemoryStream())
+			{
+				stream.CopyTo(copy);
+				return copy.Length > 32 ? copy.ToArray() : null;
+			}
+		}
+		catch (Exception)
+		{
+			// A face whose data cannot be read is listed by name only.
+			return null;
+		}
+	}
+
+	/// <summary>
+	/// XORs the first 32 bytes of the font with the key: the GUID's 32 hex digits read from the
+	/// last pair to the first.
+	/// </summary>
+	private static void Obfuscate(byte[] data, string key)
+	{
+		string hex = key.Replace("{", string.Empty).Replace("}", string.Empty).Replace("-", string.Empty);
+		byte[] bytes = new byte[16];
+		for (int i = 0; i < 16; i++)
+		{
+			bytes[i] = Convert.ToByte(hex.Substring(30 - i * 2, 2), 16);
+		}
+		for (int i = 0; i < 32; i++)
+		{
+			data[i] ^= bytes[i % 16];
+		}
+	}
+
+	private void WriteFontRelationships(XmlWriter w)
+	{
+		w.WriteStartElement("Relationships", PackageRel);
+		foreach (string[] rel in fontRelationships)
+		{
+			Relationship(w, rel[0], rel[1], rel[2], null);
 		}
 		w.WriteEndElement();
 	}
@@ -402,12 +491,12 @@ internal sealed class DocxWriter
 		w.WriteEndElement();
 		w.WriteStartElement("w", "pgMar", W);
 		w.WriteAttributeString("w", "top", W, Twips(margins.D()));
-		w.WriteAttributeString("w", "right", W, Twips(margins.b()));
+		w.WriteAttributeString("w", "right", W, Twips(Math.Max(0.0, margins.b())));
 		w.WriteAttributeString("w", "bottom", W, Twips(margins.Z()));
-		w.WriteAttributeString("w", "left", W, Twips(margins.U()));
-		w.WriteAttributeString("w", "header", W, Twips(margins.y()));
-		w.WriteAttributeString("w", "footer", W, Twips(margins.C()));
-		w.WriteAttributeString("w", "gutter", W, Twips(margins.u()));
+		w.WriteAttributeString("w", "left", W, Twips(Math.Max(0.0, margins.U())));
+		w.WriteAttributeString("w", "header", W, Twips(Math.Max(0.0, margins.y())));
+		w.WriteAttributeString("w", "footer", W, Twips(Math.Max(0.0, margins.C())));
+		w.WriteAttributeString("w", "gutter", W, Twips(Math.Max(0.0, margins.u())));
 		w.WriteEndElement();
 		dj columns = setup.igv();
 		w.WriteStartElement("w", "cols", W);
@@ -563,7 +652,7 @@ internal sealed class DocxWriter
 		{
 			w.WriteStartElement("w", "bookmarkStart", W);
 			w.WriteAttributeString("w", "id", W, BookmarkId(start.GetName()));
-			w.WriteAttributeString("w", "name", W, start.GetName());
+			w.WriteAttributeString("w", "name", W, Clean(start.GetName()));
 			w.WriteEndElement();
 			return;
 		}
@@ -588,7 +677,7 @@ internal sealed class DocxWriter
 			{
 				if (target.Length > 1)
 				{
-					w.WriteAttributeString("w", "anchor", W, target.Substring(1));
+					w.WriteAttributeString("w", "anchor", W, Clean(target.Substring(1)));
 				}
 			}
 			else
@@ -597,7 +686,7 @@ internal sealed class DocxWriter
 			}
 			if (!string.IsNullOrEmpty(link.Tooltip()))
 			{
-				w.WriteAttributeString("w", "tooltip", W, link.Tooltip());
+				w.WriteAttributeString("w", "tooltip", W, Clean(link.Tooltip()));
 			}
 			WriteInlines(w, link.Children());
 			w.WriteEndElement();
@@ -668,10 +757,10 @@ internal sealed class DocxWriter
 		if (f.t != null || f.e != null || f.m != null || f.M != null)
 		{
 			w.WriteStartElement("w", "rFonts", W);
-			if (f.t != null) w.WriteAttributeString("w", "ascii", W, f.t);
-			if (f.e != null) w.WriteAttributeString("w", "hAnsi", W, f.e);
-			if (f.m != null) w.WriteAttributeString("w", "eastAsia", W, f.m);
-			if (f.M != null) w.WriteAttributeString("w", "cs", W, f.M);
+			if (f.t != null) w.WriteAttributeString("w", "ascii", W, Clean(f.t));
+			if (f.e != null) w.WriteAttributeString("w", "hAnsi", W, Clean(f.e));
+			if (f.m != null) w.WriteAttributeString("w", "eastAsia", W, Clean(f.m));
+			if (f.M != null) w.WriteAttributeString("w", "cs", W, Clean(f.M));
 			w.WriteEndElement();
 		}
 		if (f.y.HasValue) Val(w, "b", f.y.Value ? "1" : "0");

@@ -234,7 +234,7 @@ namespace SautinSoft.Pdf
         internal static PdfEmbeddedFile CreateEmbeddedFile()
         {
             var stream = PdfStream.Create();
-            ((PdfBasicContainer)stream).GetDocument();
+            ((PdfBasicContainer)stream).MakeIndirect(true);
             var streamDictionary = stream.Dictionary;
             streamDictionary[PdfName.Type] = PdfName.EmbeddedFile;
             return (new PdfEmbeddedFile(streamDictionary));

@@ -591,7 +591,7 @@ public sealed partial class PdfFileSpecification : PdfObject
     internal static PdfFileSpecification CreateEmpty()
     {
         PdfDictionary pdfDictionary = PdfDictionary.Create();
-        ((PdfBasicContainer)pdfDictionary).GetDocument();
+        ((PdfBasicContainer)pdfDictionary).MakeIndirect(true);
         pdfDictionary[PdfName.Type] = PdfName.Filespec;
         return new PdfFileSpecification(pdfDictionary);
     }

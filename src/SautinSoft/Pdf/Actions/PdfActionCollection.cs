@@ -129,7 +129,7 @@ namespace SautinSoft.Pdf.Actions
 
             // An action that is already attached elsewhere, or that carries its own Next, is
             // rejected. This keeps an insert from splicing a second chain into this one.
-            if (((PdfBasicObject)PdfObjectExtensions.GetDictionary(item)).Deref() != null ||
+            if (PdfObjectExtensions.GetDictionary(item).GetParent() != null ||
                 PdfObjectExtensions.GetDictionary(item)[PdfName.Next] != PdfBasicObject.Null)
             {
                 throw new ArgumentException(

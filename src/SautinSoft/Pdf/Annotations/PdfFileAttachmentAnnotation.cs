@@ -297,7 +297,7 @@ namespace SautinSoft.Pdf.Annotations
         internal static PdfFileAttachmentAnnotation CreateFileAttachment()
         {
             PdfDictionary dictionary = PdfDictionary.Create();
-            dictionary.GetDocument();
+            dictionary.MakeIndirect(true);
             // Type and Subtype make the dictionary a FileAttachment annotation.
             dictionary[PdfName.Type] = PdfName.Annot;
             dictionary[PdfName.Subtype] = PdfName.FileAttachment;

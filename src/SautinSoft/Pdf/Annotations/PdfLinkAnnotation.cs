@@ -181,7 +181,7 @@ public sealed partial class PdfLinkAnnotation : PdfAnnotation
     internal static PdfLinkAnnotation Create()
     {
         PdfDictionary dictionary = PdfDictionary.Create();
-        dictionary.GetDocument();
+        dictionary.MakeIndirect(true);
         dictionary[PdfName.Type] = PdfName.Annot;
         dictionary[PdfName.Subtype] = PdfName.Link;
 

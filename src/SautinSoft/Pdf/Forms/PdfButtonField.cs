@@ -307,7 +307,7 @@ namespace SautinSoft.Pdf.Forms
 		internal static PdfButtonField GetParentDictionary ()
 		{
 			PdfDictionary Dictionary = PdfDictionary.Create ();
-			((PdfBasicContainer) Dictionary).GetDocument ();
+			((PdfBasicContainer) Dictionary).MakeIndirect(true);
 			Dictionary [PdfName.Subtype] = PdfName.Widget;
 			Dictionary [PdfName.FT] = PdfName.Btn;
 			// pushbutton flag

@@ -430,7 +430,7 @@ namespace SautinSoft.Pdf.Forms
         {
             var _dict = PdfDictionary.Create();
 
-            _dict.GetDocument();
+            _dict.MakeIndirect(true);
 
             _dict[PdfName.Subtype] = PdfName.Widget;
             _dict[PdfName.FT] = PdfName.Btn;

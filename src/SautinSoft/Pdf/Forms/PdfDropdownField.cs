@@ -112,7 +112,7 @@ namespace SautinSoft.Pdf.Forms
         internal static PdfDropdownField GetParentDictionary()
         {
             var oa = PdfDictionary.Create();
-            oa.GetDocument();
+            oa.MakeIndirect(true);
             oa[PdfName.Subtype] = PdfName.Widget;
             oa[PdfName.FT] = PdfName.Ch;
             // Bit 18 (131072) is the combo flag that makes a choice field a drop-down rather than

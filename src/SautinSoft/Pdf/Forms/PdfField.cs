@@ -415,7 +415,7 @@ namespace SautinSoft.Pdf.Forms
 						if (pdfDictionary == null)
 						{
 							pdfDictionary = PdfDictionary.Create();
-							pdfDictionary.xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ();
+							pdfDictionary.MakeIndirect(true);
 							PdfBasicObject value;
 							if (dictionary.TryGetValue(PdfName.T, out value))
 							{
@@ -448,7 +448,7 @@ namespace SautinSoft.Pdf.Forms
 									pdfArray.Remove(dictionary.Indirect);
 								}
 								PdfDictionary pdfDictionary2 = PdfDictionary.Create();
-								pdfDictionary2.xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ();
+								pdfDictionary2.MakeIndirect(true);
 								pdfDictionary2[PdfName.T] = value2;
 								fields.AttachToParent(pdfDictionary2, pdfDictionary);
 								pdfField.MoveInheritedEntries(pdfDictionary2);

@@ -289,7 +289,7 @@ public abstract class PdfFieldAppearance : PdfAppearance
         }
 
         this.font = font;
-        stringBuilder.Append(string.Format("/{0} {1} Tf", pdfName, font.Size));
+        stringBuilder.Append(string.Format("{0} {1} Tf", pdfName, font.Size));
         PdfString pdfString = PdfString.Create(stringBuilder.ToString());
         // DA is stored only when it differs from the inherited value and from the form default.
         // Otherwise it is removed, so the field keeps inheriting.

@@ -143,7 +143,7 @@ namespace SautinSoft.Pdf.Forms
         internal static new PdfListBoxField GetParentDictionary()
         {
             PdfDictionary obj = PdfDictionary.Create();
-            obj.GetDocument();
+            obj.MakeIndirect(true);
             obj[PdfName.Subtype] = PdfName.Widget;
             obj[PdfName.FT] = PdfName.Ch;
             // A fresh GUID gives each new widget its own NM value.

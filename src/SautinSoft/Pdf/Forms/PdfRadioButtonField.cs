@@ -625,7 +625,7 @@ namespace SautinSoft.Pdf.Forms
         internal static new PdfRadioButtonField GetParentDictionary()
         {
             var dictionary = PdfDictionary.Create();
-            dictionary.GetDocument();
+            dictionary.MakeIndirect(true);
             dictionary[PdfName.Subtype] = PdfName.Widget;
             dictionary[PdfName.FT] = PdfName.Btn;
             // Bits 1 << 15 and 1 << 14 are the PDF Radio and NoToggleToOff flags. NM gets a new

@@ -355,7 +355,7 @@ namespace SautinSoft.Pdf.Forms
 		internal static PdfSignatureField GetParentDictionary()
 		{
 			PdfDictionary pdfDictionary = PdfDictionary.Create();
-			pdfDictionary.GetDocument();
+			pdfDictionary.MakeIndirect(true);
 			pdfDictionary[PdfName.Subtype] = PdfName.Widget;
 			pdfDictionary[PdfName.FT] = PdfName.Sig;
 			// A fresh GUID per created field keeps /NM unique, so copies never share an annotation

@@ -555,7 +555,7 @@ namespace SautinSoft.Pdf.Forms
         internal static PdfTextField GetParentDictionary()
         {
             var r = PdfDictionary.Create();
-            ((PdfBasicContainer)r).GetDocument();
+            ((PdfBasicContainer)r).MakeIndirect(true);
             r[PdfName.Subtype] = PdfName.Widget;
             r[PdfName.FT] = PdfName.Tx;
             r[PdfName.NM] = PdfString.Create(Guid.NewGuid().ToString());

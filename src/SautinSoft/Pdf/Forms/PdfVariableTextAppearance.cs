@@ -160,6 +160,27 @@ namespace SautinSoft.Pdf.Forms
         }
 
         /// <summary>
+        /// The font used to draw the value: an automatic size (zero) fits one line into the area
+        /// inside the border and its padding, at most 12.
+        /// </summary>
+        internal new PdfFont GetFont()
+        {
+            if (font.Size > 0)
+                return font;
+
+            const double maxSize = 12;
+            var bounds = ((PdfAppearance)this).Annotation().Bounds;
+            var area = InsetQuad(PdfQuad.FromEdges(0, 0, bounds.Width, bounds.Height), out var borderWidth);
+            using (var text = new PdfFormattedText())
+            {
+                text.Font = new PdfFont(font.Face, maxSize);
+                text.Append("X");
+                double scale = text.Height > 0 ? Math.Min(1, Math.Max(0, area.Height - borderWidth * 2) / text.Height) : 1;
+                return new PdfFont(font.Face, maxSize * scale);
+            }
+        }
+
+        /// <summary>
         /// The font used to draw list entries: an automatic size (zero) becomes 12.
         /// </summary>
         internal PdfFont GetActualFont()

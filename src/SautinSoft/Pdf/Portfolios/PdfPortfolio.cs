@@ -400,7 +400,7 @@ namespace SautinSoft.Pdf.Portfolios
         {
             PdfDictionary self = PdfDictionary.Create();
             self[PdfName.Folders] = PdfPortfolio.CreateFolders().Indirect;
-            self.GetDocument();
+            self.MakeIndirect(true);
             PdfPortfolio portfolio = PdfPortfolio.FromDictionary(self);
             KeyValuePair<PdfName, PdfPortfolioField> keyValuePair1 = portfolio.Fields.Add(PdfPortfolioFieldDataType.Name, StringLookup.Z(-1718460627));
             keyValuePair1.Value.Name = StringLookup.Z(-1718239888);
@@ -461,7 +461,7 @@ namespace SautinSoft.Pdf.Portfolios
             pdfDictionary[PdfName.ID] = PdfInteger.Zero2;
             pdfDictionary[PdfName.Name] = PdfString.dcg;
             pdfDictionary[PdfName.Free] = PdfArray.Create(new PdfInteger[] { PdfInteger.Create(1), PdfInteger.Create(int.MaxValue - 1) });
-            pdfDictionary.GetDocument();
+            pdfDictionary.MakeIndirect(true);
             return pdfDictionary;
         }
     }

@@ -293,7 +293,7 @@ namespace SautinSoft.Pdf.Portfolios
         {
             var number = GetId();
 
-            return Name + " (" + (number.HasValue ? $"Number = {number.Value}" : string.Empty);
+            return Name + " (" + (number.HasValue ? $"Number = {number.Value}" : string.Empty) + ")";
         }
 
         /// <summary>
@@ -342,7 +342,7 @@ namespace SautinSoft.Pdf.Portfolios
         {
             var dictionary = PdfDictionary.Create();
 
-            dictionary.GetDocument();
+            dictionary.MakeIndirect(true);
 
             return FromDictionary(dictionary);
         }
