@@ -7,7 +7,7 @@ using System.IO;
 /// </summary>
 internal static class CcittEncoder
 {
-    private static readonly string[] WhiteTerminating =
+    internal static readonly string[] WhiteTerminating =
     {
         "00110101", "000111", "0111", "1000", "1011", "1100", "1110", "1111", "10011", "10100", "00111", "01000",
         "001000", "000011", "110100", "110101", "101010", "101011", "0100111", "0001100", "0001000", "0010111",
@@ -18,14 +18,14 @@ internal static class CcittEncoder
         "01011011", "01001010", "01001011", "00110010", "00110011", "00110100"
     };
 
-    private static readonly string[] WhiteMakeup =
+    internal static readonly string[] WhiteMakeup =
     {
         "11011", "10010", "010111", "0110111", "00110110", "00110111", "01100100", "01100101", "01101000", "01100111",
         "011001100", "011001101", "011010010", "011010011", "011010100", "011010101", "011010110", "011010111",
         "011011000", "011011001", "011011010", "011011011", "010011000", "010011001", "010011010", "011000", "010011011"
     };
 
-    private static readonly string[] BlackTerminating =
+    internal static readonly string[] BlackTerminating =
     {
         "0000110111", "010", "11", "10", "011", "0011", "0010", "00011", "000101", "000100", "0000100", "0000101",
         "0000111", "00000100", "00000111", "000011000", "0000010111", "0000011000", "0000001000", "00001100111",
@@ -38,7 +38,7 @@ internal static class CcittEncoder
         "000001100110", "000001100111"
     };
 
-    private static readonly string[] BlackMakeup =
+    internal static readonly string[] BlackMakeup =
     {
         "0000001111", "000011001000", "000011001001", "000001011011", "000000110011", "000000110100", "000000110101",
         "0000001101100", "0000001101101", "0000001001010", "0000001001011", "0000001001100", "0000001001101",
@@ -50,7 +50,7 @@ internal static class CcittEncoder
     /// <summary>
     /// Make-up codes for 1792 to 2560, shared by both colors.
     /// </summary>
-    private static readonly string[] ExtendedMakeup =
+    internal static readonly string[] ExtendedMakeup =
     {
         "00000001000", "00000001100", "00000001101", "000000010010", "000000010011", "000000010100", "000000010101",
         "000000010110", "000000010111", "000000011100", "000000011101", "000000011110", "000000011111"

@@ -19,10 +19,4 @@ internal interface IContentRenderer
     void Visit(PdfShadingContent shading, PdfMatrix transform);
 
     void Visit(PdfFormContent form, PdfMatrix transform);
-
-    void Process(PdfFormContent form, PdfMatrix transform) => this.Visit(form, transform);
-
-    void Render(PdfShadingContent shading, PdfMatrix transform) => this.Visit(shading, transform);
-
-    void VisitPathSegment(PdfPathContent path, PdfMatrix transform) => this.Visit(path, transform);
 }

@@ -11,7 +11,7 @@ using SkiaSharp;
 /// <summary>
 /// Decodes an image XObject or inline image into RGBA pixels: samples through the Decode array and
 /// the color space, DCT data through Skia, stencil masks in the fill color, and soft, explicit and
-/// color-key masks into alpha.
+/// color-key masks into alpha. CCITT fax data is decoded to one bit per pixel first.
 /// </summary>
 internal static class ImageDecoder
 {
@@ -21,7 +21,7 @@ internal static class ImageDecoder
     }
 
     /// <summary>
-    /// Throws when the data cannot be decoded (JPX, JBIG2, CCITT or damaged data).
+    /// Throws when the data cannot be decoded (JPX, JBIG2 or damaged data).
     /// </summary>
     public static BitmapSource Z(PdfImageContent content)
     {
@@ -59,7 +59,7 @@ internal static class ImageDecoder
 
         if (codec == PdfFilterType.DCTDecode)
             rgba = DecodeWithSkia(ReadSamples(stream, codec), width, height);
-        else if (codec != null)
+        else if (codec != null && codec != PdfFilterType.CCITTFaxDecode)
             throw new NotSupportedException(codec.ToString());
         else
             rgba = DecodeSamples(image, ReadSamples(stream, codec), width, height, out alpha);
@@ -99,13 +99,16 @@ internal static class ImageDecoder
 
     private static byte[] ReadSamples(PdfStream stream, PdfFilterType? codec)
     {
-        if (codec != null && codec != PdfFilterType.DCTDecode)
+        if (codec != null && codec != PdfFilterType.DCTDecode && codec != PdfFilterType.CCITTFaxDecode)
             throw new NotSupportedException(codec.ToString());
         using (Stream data = stream.Open(PdfStreamDataMode.Read, PdfStreamDataState.Decoded))
         using (var memory = new MemoryStream())
         {
             data.CopyTo(memory);
-            return memory.ToArray();
+            // Fax data becomes one bit per pixel, as a 1-bit image holds it.
+            return codec == PdfFilterType.CCITTFaxDecode
+                ? CcittDecoder.Decode(memory.ToArray(), stream.Filters.Last().GetDecodeParms())
+                : memory.ToArray();
         }
     }
 
@@ -162,7 +165,7 @@ internal static class ImageDecoder
         int[] colorKey = null;
         PdfImage mask = image.ExplicitMask;
         if (mask != null && mask.GetArray() != null)
-            colorKey = mask.GetArray().Select(item => (int)((PdfNumber)item).Value).ToArray();
+            colorKey = mask.GetArray().Select(item => (int)((PdfNumber)item).Value >> (bits == 16 ? 8 : 0)).ToArray();
         alpha = colorKey != null ? new byte[width * height] : null;
 
         var rgba = new byte[width * height * 4];

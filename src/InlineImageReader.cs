@@ -322,7 +322,7 @@ internal sealed class InlineImageReader : CalculatorTokenReader
             default:
                 return null;
             case CalculatorTokenReader.TokenKind.ArrayStart:
-                return this.Z(id);
+                return hih(id);
             case CalculatorTokenReader.TokenKind.DictionaryStart:
                 return hih(id);
             case CalculatorTokenReader.TokenKind.Number:

@@ -298,6 +298,7 @@ internal sealed class PdfDocumentSerializer : BitUnpacker
 				stream.Write(memoryStream.GetBuffer(), 0, (int)memoryStream.Length);
 				pdfStream.Filters.AddFilter(PdfFilterType.FlateDecode);
 			}
+			pdfIndirectObject.SetCleared(false);
 		}
 		// lastObjectNumber now includes the new object streams, so WriteIndirectObjects writes
 		// them.
@@ -453,6 +454,7 @@ internal sealed class PdfDocumentSerializer : BitUnpacker
 			// unencrypted.
 			builder.SetEncryption(null);
 			WriteIndirectObject(pdfIndirectObject);
+			pdfIndirectObject.SetCleared(false);
 		}
 		finally
 		{
@@ -1249,6 +1251,7 @@ internal sealed class PdfDocumentSerializer : BitUnpacker
 						Value = pdfIndirectObject,
 						Generation = jo[i].Generation
 					};
+					pdfIndirectObject.SetCleared(false);
 					PdfBasicContainer pdfBasicContainer;
 					if ((pdfBasicContainer = (pdfIndirectObject.Value as PdfBasicContainer)) != null)
 					{

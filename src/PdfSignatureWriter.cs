@@ -81,6 +81,31 @@ internal sealed class PdfSignatureWriter
 
             signatureBytes = this.GetSigner().ComputeSignature(signature.OpenSignedDataStream());
         }
+        else if (builder.GetEncryption() != null)
+        {
+            // The serializer wrote the other strings encrypted, and AES gives them a new length on
+            // every write, so the object is patched in place: /Contents, which is never encrypted,
+            // and /ByteRange are overwritten and padded with spaces to the length they had.
+            Stream stream = builder.Z();
+            byte[] written = new byte[stream.Length - builder.gwl() - objectOffset];
+            stream.Seek(objectOffset + builder.gwl(), SeekOrigin.Begin);
+            stream.ReadExactly(written, 0, written.Length);
+            contentsOffset = objectOffset + IndexOf(written, "/Contents<") + 10L;
+            long contentsEnd = contentsOffset + signature.ContentsLength * 2 + 1L;
+            byte[] contents = Enumerable.Repeat((byte)'0', signature.ContentsLength * 2).Append((byte)'>').ToArray();
+            Overwrite(stream, builder.gwl(), contentsOffset, contents, Array.IndexOf(written, (byte)'>', (int)(contentsOffset - objectOffset)) + 1 - (int)(contentsOffset - objectOffset));
+            long[] byteRange = new long[] { 0L, contentsOffset - 1L, contentsEnd, stream.Length - builder.gwl() - contentsEnd };
+            PdfArray byteRangeArray = PdfArray.Create<PdfInteger>(byteRange.Select(value => PdfInteger.Create((int)value)));
+            dictionary[PdfName.ByteRange] = byteRangeArray;
+            using (var memoryStream = new MemoryStream())
+            {
+                byteRangeArray.WriteTo(new BitUnpacker(memoryStream));
+                int arrayStart = IndexOf(written, "/ByteRange[") + 10;
+                Overwrite(stream, builder.gwl(), objectOffset + arrayStart, memoryStream.ToArray(), Array.IndexOf(written, (byte)']', arrayStart) + 1 - arrayStart);
+            }
+            builder.gwq();
+            signatureBytes = this.GetSigner().ComputeSignature(new XV(stream, builder.gwl(), byteRange));
+        }
         else
         {
             // Otherwise the whole object is rewritten at its original offset, starting with its
@@ -186,10 +211,37 @@ internal sealed class PdfSignatureWriter
         }
 
         builder.gwq();
-        // The in-memory dictionary is updated to match the bytes just written.
-        dictionary[PdfName.Contents] = PdfString.CreateFromBytes(signatureBytes, PdfStringForm.Hexadecimal);
+        // The in-memory dictionary is updated to match the bytes just written, with the zeros
+        // that are left of the reserved space.
+        dictionary[PdfName.Contents] = PdfString.CreateFromBytes(signatureBytes.Concat(new byte[signature.ContentsLength - signatureBytes.Length]).ToArray(), PdfStringForm.Hexadecimal);
         dictionary.Indirect.SetCleared(false);
         signature.LoadContent();
+    }
+
+    static int IndexOf(byte[] data, string text)
+    {
+        byte[] pattern = System.Text.Encoding.ASCII.GetBytes(text);
+        for (int i = 0; i + pattern.Length <= data.Length; i++)
+        {
+            if (data.AsSpan(i, pattern.Length).SequenceEqual(pattern))
+            {
+                return i;
+            }
+        }
+        throw new InvalidOperationException(StringLookup.Z(-1718247969));
+    }
+
+    /// <summary>
+    /// Writes the bytes at the offset and fills the rest of the old value's length with spaces.
+    /// </summary>
+    static void Overwrite(Stream stream, long baseOffset, long offset, byte[] value, int oldLength)
+    {
+        stream.Seek(baseOffset + offset, SeekOrigin.Begin);
+        stream.Write(value, 0, value.Length);
+        for (int i = value.Length; i < oldLength; i++)
+        {
+            stream.WriteByte(32);
+        }
     }
 
     sealed class ContentsOffsetScanner : CalculatorTokenReader

@@ -1464,7 +1464,7 @@ internal sealed partial class PdfToDocxConverter
 		if (options.SelectedPages == null || options.SelectedPages.Length < 1)
 		{
 			firstPage = options.PageIndex;
-			lastPage = Math.Min(options.PageIndex + options.PageCount - 1, pageCount - 1);
+			lastPage = (int)Math.Min((long)options.PageIndex + options.PageCount - 1, pageCount - 1);
 			pageTotal = lastPage - firstPage + 1;
 		}
 		else

@@ -811,8 +811,12 @@ namespace SautinSoft.Pdf
             using (Stream output = suffix.Open(Objects.PdfStreamDataMode.Write, Objects.PdfStreamDataState.Decoded))
             {
                 var writer = new BitUnpacker(output);
+                // "Q" restores the state that the prefix saved, so the page content's own changes
+                // do not move the notice; "cm" places it where its link is.
+                writer.Z("Q");
                 writer.Z("/GS gs");
                 writer.Z(new[] { transform.M11, transform.M12, transform.M21, transform.M22, transform.OffsetX, transform.OffsetY });
+                writer.Z("cm");
                 writer.Z(string.Format("{0} Do", formName));
             }
             // Order matters: the prefix goes first and the suffix that draws the form goes last,

@@ -546,8 +546,10 @@ namespace SautinSoft.Pdf.Forms
             // Every new radio button starts unselected, whether it starts a group or joins one.
             newField.Appearance.State = PdfAppearanceState.Off;
             newField.Print = true;
-            newField.Name = radioButtonName;
+            // The appearance is built before the name joins a group, so that joining sees this
+            // widget's on-state and renames it when another kid already uses that name.
             newField.Appearance.Refresh();
+            newField.Name = radioButtonName;
 
             return newField;
         }

@@ -244,21 +244,27 @@ namespace SautinSoft.Pdf.Objects
 		}
 		internal sealed override void WriteTo(ByteSink writer)
 		{
-			Dictionary.WriteTo(writer);
+			byte[] array = this.data;
+			PdfPasswordEncryption pdfPasswordEncryption = writer.AOFgZ() as PdfPasswordEncryption;
+			// Applies only to password encryption with the EncryptContent flag set. Other
+			// handlers, or no handler, write the bytes as stored.
+			if (this.data.Length > 0 && pdfPasswordEncryption != null && (pdfPasswordEncryption.Options & PdfEncryptionOptions.EncryptContent) == PdfEncryptionOptions.EncryptContent)
+			{
+				array = writer.AOFgZ().Decrypt(array);
+			}
+			// AES adds an IV and padding, so a copy of the dictionary carries the written /Length.
+			PdfDictionary dictionary = Dictionary;
+			if (array.Length != this.data.Length)
+			{
+				dictionary = Dictionary.Clone(true);
+				dictionary[PdfName.Length] = PdfInteger.Create(array.Length);
+			}
+			dictionary.WriteTo(writer);
 			PdfName.J.WriteTo(writer);
 			writer.AOFgZ(false);
 			// With empty data, nothing is written between the two names.
 			if (this.data.Length > 0)
 			{
-				byte[] array = this.data;
-				PdfPasswordEncryption pdfPasswordEncryption = writer.AOFgZ() as PdfPasswordEncryption;
-				// Applies only to password encryption with the EncryptContent flag set. Other
-				// handlers, or no handler, write the bytes as stored.
-				if (pdfPasswordEncryption != null && (pdfPasswordEncryption.Options & PdfEncryptionOptions.EncryptContent) == PdfEncryptionOptions.EncryptContent)
-				{
-					byte[] array2 = writer.AOFgZ().Decrypt(array);
-					array = array2;
-				}
 				writer.Z(array);
 				writer.AOFgZ(false);
 			}
@@ -272,6 +278,7 @@ namespace SautinSoft.Pdf.Objects
 		public static PdfStream Create()
 		{
 			PdfDictionary dictionary = PdfDictionary.Create();
+			dictionary[PdfName.Length] = PdfInteger.Create(0);
 			return new PdfStream(dictionary)
 			{
 				data = Array.Empty<byte>()

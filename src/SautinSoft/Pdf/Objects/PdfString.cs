@@ -207,7 +207,7 @@ namespace SautinSoft.Pdf.Objects
                         date += tz;
                     else
                         date -= tz;
-                    return date.ToUniversalTime();
+                    return DateTime.SpecifyKind(date, DateTimeKind.Utc);
                 }
                 return date;
             }

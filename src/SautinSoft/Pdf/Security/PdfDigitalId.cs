@@ -55,7 +55,8 @@ namespace SautinSoft.Pdf.Security
                     throw new InvalidOperationException("The certificate does not have the private key.");
                 }
 
-                _privateKey = x509Certificate.PrivateKey;
+                // PrivateKey gives only RSA and DSA keys, so an ECDSA key is asked for by its own getter.
+                _privateKey = (object)x509Certificate.GetECDsaPrivateKey() ?? x509Certificate.PrivateKey;
                 _certificate = new PdfCertificate(x509Certificate);
                 return;
             }

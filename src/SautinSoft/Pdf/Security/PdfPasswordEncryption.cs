@@ -823,9 +823,10 @@ namespace SautinSoft.Pdf.Security
                 PdfDictionary standardFilter;
                 byte[] userSalt, ownerSalt;
 
-                // A null or empty password becomes zero bytes, and any other is cut to 127 bytes.
-                byte[] userPassword = string.IsNullOrEmpty(this.Owner.DocumentOpenPassword) ? Array.Empty<byte>() : PdfEncoding.Byte.GetBytes(this.Owner.DocumentOpenPassword).Take(127).ToArray();
-                byte[] ownerPassword = string.IsNullOrEmpty(this.Owner.PermissionsPassword) ? Array.Empty<byte>() : PdfEncoding.Byte.GetBytes(this.Owner.PermissionsPassword).Take(127).ToArray();
+                // A null or empty password becomes zero bytes, and any other is cut to 127 UTF-8
+                // bytes, as CheckPassword reads it.
+                byte[] userPassword = string.IsNullOrEmpty(this.Owner.DocumentOpenPassword) ? Array.Empty<byte>() : System.Text.Encoding.UTF8.GetBytes(this.Owner.DocumentOpenPassword).Take(127).ToArray();
+                byte[] ownerPassword = string.IsNullOrEmpty(this.Owner.PermissionsPassword) ? Array.Empty<byte>() : System.Text.Encoding.UTF8.GetBytes(this.Owner.PermissionsPassword).Take(127).ToArray();
 
                 // Each salt is 16 random bytes. Bytes 0-7 are the validation salt and bytes 8-15
                 // the key salt, matching the offsets 32 and 40 that CheckPassword reads.

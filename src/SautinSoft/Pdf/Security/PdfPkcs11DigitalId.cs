@@ -59,7 +59,6 @@ namespace SautinSoft.Pdf.Security
             // Each list asks for exactly one attribute, so index [0] of each GetAttributeValue
             // result is that attribute.
             var attList1 = new List<CKA>() { CKA.CKA_KEY_TYPE };
-            var attList2 = new List<CKA>() { CKA.CKA_ALLOWED_MECHANISMS };
 
             // The template matches every private key on the token. The key is tied to this
             // certificate only by an equal CKA_ID, checked per object below.
@@ -75,7 +74,9 @@ namespace SautinSoft.Pdf.Security
                     // This key is right.
 
                     var keyType = (CKK)(uint)session.GetAttributeValue(objectHandle, attList1)[0].GetValueAsUlong();
-                    var allowedMechanisms = session.GetAttributeValue(objectHandle, attList2)[0].GetValueAsCkmList();
+                    // The input is already a digest, and a hash-and-sign mechanism would hash it
+                    // again, so none counts as allowed and the raw mechanism of the key type is used.
+                    var allowedMechanisms = new List<CKM>();
 
                     // Prefer a combined hash-and-sign mechanism, which hashes its input on the
                     // token. The raw mechanisms used as fallbacks sign the input bytes as given.
@@ -205,9 +206,37 @@ namespace SautinSoft.Pdf.Security
 
                     // Specification of the signature scheme
                     var signingMechanism = session.Factories.MechanismFactory.Create(ckm);
+                    byte[] input = hash;
+                    if (ckm == CKM.CKM_RSA_PKCS)
+                    {
+                        // Raw PKCS#1 pads the input as given, so the hash goes in a DigestInfo
+                        // that names its algorithm.
+                        input = new Org.BouncyCastle.Asn1.X509.DigestInfo(new Org.BouncyCastle.Asn1.X509.AlgorithmIdentifier(HashAlgorithmMapper.ToObjectIdentifier(hashAlgorithm), Org.BouncyCastle.Asn1.DerNull.Instance), hash).GetDerEncoded();
+                    }
+                    else if (ckm == CKM.CKM_RSA_PKCS_PSS)
+                    {
+                        // Raw PSS needs the hash and MGF1 of the digest; the salt is as long as
+                        // the digest.
+                        var (hashMechanism, mgf) = hashAlgorithm switch
+                        {
+                            PdfHashAlgorithm.SHA256 => (CKM.CKM_SHA256, CKG.CKG_MGF1_SHA256),
+                            PdfHashAlgorithm.SHA384 => (CKM.CKM_SHA384, CKG.CKG_MGF1_SHA384),
+                            PdfHashAlgorithm.SHA512 => (CKM.CKM_SHA512, CKG.CKG_MGF1_SHA512),
+                            _ => (CKM.CKM_SHA_1, CKG.CKG_MGF1_SHA1)
+                        };
+                        signingMechanism = session.Factories.MechanismFactory.Create(ckm, session.Factories.MechanismParamsFactory.CreateCkRsaPkcsPssParams((ulong)hashMechanism, (ulong)mgf, (ulong)hash.Length));
+                    }
 
                     // Sign the hash
-                    byte[] signature = session.Sign(signingMechanism, objectHandle, hash);
+                    byte[] signature = session.Sign(signingMechanism, objectHandle, input);
+
+                    // (EC)DSA tokens return r || s, and CMS carries the two as a DER sequence.
+                    if (keyType != CKK.CKK_RSA)
+                    {
+                        int half = signature.Length / 2;
+                        signature = new Org.BouncyCastle.Asn1.DerSequence(new Org.BouncyCastle.Asn1.DerInteger(new Org.BouncyCastle.Math.BigInteger(1, signature, 0, half)),
+                            new Org.BouncyCastle.Asn1.DerInteger(new Org.BouncyCastle.Math.BigInteger(1, signature, half, half))).GetDerEncoded();
+                    }
 
                     // return the signature
                     return signature;

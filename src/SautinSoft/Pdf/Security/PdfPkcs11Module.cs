@@ -17,6 +17,15 @@ namespace SautinSoft.Pdf.Security
         private IPkcs11Library pkcs11Library;
         private ReadOnlyCollection<PdfPkcs11Token> tokens;
 
+        static PdfPkcs11Module()
+        {
+            // Pkcs11Interop opens modules through "libdl", which glibc 2.34 and later ship only as
+            // libdl.so.2, so that name is tried when the plain one is missing.
+            System.Runtime.InteropServices.NativeLibrary.SetDllImportResolver(typeof(Pkcs11InteropFactories).Assembly, (name, assembly, searchPath) =>
+                name == "libdl" && !System.Runtime.InteropServices.NativeLibrary.TryLoad(name, assembly, searchPath, out _) &&
+                System.Runtime.InteropServices.NativeLibrary.TryLoad("libdl.so.2", out IntPtr handle) ? handle : IntPtr.Zero);
+        }
+
         /// <summary>
         /// Initializes a new instance of the <see cref="PdfPkcs11Module"/> class.
         /// </summary>
