@@ -58,9 +58,18 @@ internal static class BO
 			foreach (TextObject text in items.OfType<TextObject>().OrderBy(t => t.hzo()))
 			{
 				string key = text.Z().jok() + "|" + Math.Round(text.D()) + "|" + Math.Round(((LayerItem)text).Z()) + "|" + Math.Round(text.u());
-				TextObject original;
-				if (seen.TryGetValue(key, out original)
-					&& Math.Abs(((LayerItem)original).Z() - ((LayerItem)text).Z()) < 1.0 && Math.Abs(original.D() - text.D()) < 1.0)
+				TextObject original = null;
+				// A copy less than 1 apart can round to the next whole number, so the keys around
+				// this one are searched too.
+				for (int i = 0; i < 9 && original == null; i++)
+				{
+					if (!seen.TryGetValue(text.Z().jok() + "|" + (Math.Round(text.D()) + i / 3 - 1) + "|" + (Math.Round(((LayerItem)text).Z()) + i % 3 - 1) + "|" + Math.Round(text.u()), out original)
+						|| !(Math.Abs(((LayerItem)original).Z() - ((LayerItem)text).Z()) < 1.0 && Math.Abs(original.D() - text.D()) < 1.0))
+					{
+						original = null;
+					}
+				}
+				if (original != null)
 				{
 					original.ify(true);
 					duplicates.Add(text);

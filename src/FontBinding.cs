@@ -7,7 +7,7 @@ using SautinSoft.Pdf.Objects;
 
 /// <summary>
 /// A link annotation's area and target. An address (a web link or a file) is the hyperlink's
-/// target (jxj); a destination inside the document gives the bookmark name of its page as jxi.
+/// target; a destination inside the document gives '#' and the bookmark name of its page.
 /// </summary>
 internal sealed class FontBinding
 {
@@ -60,8 +60,8 @@ internal sealed class FontBinding
 
 	public PdfQuad Z() { return area; }
 
-	/// <summary>The external address, or null for a link inside the document.</summary>
-	public string jxj() { return address; }
+	/// <summary>The external address; for a link inside the document, '#' and the page's bookmark name.</summary>
+	public string jxj() { return address ?? name; }
 
 	/// <summary>The hyperlink target: the address, or '#' and a bookmark name.</summary>
 	public string jxi() { return name; }

@@ -83,11 +83,12 @@ internal static partial class PathFlattener
 	}
 
 	/// <summary>
-	/// The outer contour of a clipper polygon, scaled back by 10000 to page units.
+	/// The outer contour of a clipper polygon, scaled back by 10000 to page units and closed by
+	/// repeating its first point (a rectangle gives five points).
 	/// </summary>
 	public static PdfPoint[] ToPoints(ClipPolygon polygon)
 	{
-		return polygon.Contour.Select(p => new PdfPoint(p.X / 10000.0, p.Y / 10000.0)).ToArray();
+		return polygon.Contour.Concat(polygon.Contour.Take(1)).Select(p => new PdfPoint(p.X / 10000.0, p.Y / 10000.0)).ToArray();
 	}
 
 	/// <summary>

@@ -285,32 +285,15 @@ internal sealed class SampledFunction : PdfFunction
 			{
 				return 0;
 			}
-			int value;
-			if (bitOffset + count <= 8)
+			// Samples are packed high-order bit first.
+			int value = 0;
+			for (; count > 0 && !IsAtEnd(); count--)
 			{
-				value = (data[position] >> bitOffset) & ((1 << count) - 1);
-				bitOffset += count;
-				if (bitOffset > 7)
+				value = (value << 1) | ((data[position] >> (7 - bitOffset)) & 1);
+				if (++bitOffset > 7)
 				{
 					bitOffset = 0;
 					position++;
-				}
-			}
-			else
-			{
-				value = data[position] >> bitOffset;
-				count -= 8 - bitOffset;
-				bitOffset = 0;
-				position++;
-				while (count > 8 && !IsAtEnd())
-				{
-					value = (value << 8) | ReadByte();
-					count -= 8;
-				}
-				if (count > 0 && !IsAtEnd())
-				{
-					value = (value << count) | (data[position] & ((1 << count) - 1));
-					bitOffset = count;
 				}
 			}
 			return value;

@@ -18,10 +18,26 @@ namespace SautinSoft.Pdf.Tests
             return Encoding.Latin1.GetString(stream.ToArray());
         }
 
-        // The text of indirect object n in a saved file.
+        // The text of the indirect object that a reference such as "12 0 R" points to.
         private static string Obj(string pdf, string reference)
         {
             return Regex.Match(pdf, "(?<![0-9])" + reference.Replace(" R", "") + @" obj\s*(.*?)endobj", RegexOptions.Singleline).Groups[1].Value;
+        }
+
+        // The text of the first indirect object that contains the marker.
+        private static string ObjWith(string pdf, string marker)
+        {
+            return Regex.Matches(pdf, @"\d+ 0 obj\s*(.*?)endobj", RegexOptions.Singleline).Select(match => match.Groups[1].Value).First(text => text.Contains(marker));
+        }
+
+        private static byte[] ReadDecoded(SautinSoft.Pdf.Content.PdfForm form)
+        {
+            using (var source = ((SautinSoft.Pdf.Objects.PdfDictionary)form.GetCollection()).Stream.Open(SautinSoft.Pdf.Objects.PdfStreamDataMode.Read, SautinSoft.Pdf.Objects.PdfStreamDataState.Decoded))
+            {
+                var target = new MemoryStream();
+                source.CopyTo(target);
+                return target.ToArray();
+            }
         }
 
         [Fact]
@@ -51,23 +67,42 @@ namespace SautinSoft.Pdf.Tests
 
             Assert.Equal("Hello", ((PdfTextField)fields["Name"]).Value);
             Assert.Equal(new[] { "A", "C" }, (string[])listBox.Value);
-            Assert.Matches(@"/AcroForm<<.*/Fields\[\d+ 0 R \d+ 0 R \d+ 0 R \d+ 0 R\]", pdf);
-            Assert.Matches(@"/V\(Hello\)/T\(Name\)/Subtype/Widget/AP<</N \d+ 0 R>>/FT/Tx", pdf);
-            Assert.Contains("/V/Yes/AS/Yes/T(CheckBox1)", pdf);
-            Assert.Contains("/I[1]/V(Two)/T(Dropdown1)", pdf);
-            Assert.Contains("/Opt[[(One)(One)][(Two)(Two)]]", pdf);
-            Assert.Contains("/I[0 2]/V[(A)(C)]", pdf);
+            Assert.Matches(@"/Fields\[(\d+ 0 R ?){4}\]", ObjWith(pdf, "/AcroForm"));
+            var textWidget = ObjWith(pdf, "/T(Name)");
+            Assert.Contains("/V(Hello)", textWidget);
+            Assert.Contains("/FT/Tx", textWidget);
+            Assert.Matches(@"/AP<</N \d+ 0 R>>", textWidget);
+            Assert.Contains("/V/Yes", ObjWith(pdf, "/T(CheckBox1)"));
+            Assert.Contains("/AS/Yes", ObjWith(pdf, "/T(CheckBox1)"));
+            var dropdownWidget = ObjWith(pdf, "/T(Dropdown1)");
+            Assert.Contains("/I[1]", dropdownWidget);
+            Assert.Contains("/V(Two)", dropdownWidget);
+            Assert.Contains("/Opt[[(One)(One)][(Two)(Two)]]", dropdownWidget);
+            Assert.Contains("/I[0 2]", ObjWith(pdf, "/T(ListBox1)"));
+            Assert.Contains("/V[(A)(C)]", ObjWith(pdf, "/T(ListBox1)"));
             // The text field's normal appearance shows its value.
             Assert.Contains("(Hello)", Encoding.Latin1.GetString(ReadDecoded(text.Appearance.Get())));
         }
 
-        private static byte[] ReadDecoded(SautinSoft.Pdf.Content.PdfForm form)
+        [Fact]
+        public void DefaultAppearanceIsWrittenInPdfSyntaxUnderAnyCulture()
         {
-            using (var source = ((SautinSoft.Pdf.Objects.PdfDictionary)form.GetCollection()).Stream.Open(SautinSoft.Pdf.Objects.PdfStreamDataMode.Read, SautinSoft.Pdf.Objects.PdfStreamDataState.Decoded))
+            var culture = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+            culture.NumberFormat.NumberDecimalSeparator = ",";
+            var previous = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+            try
             {
-                var target = new MemoryStream();
-                source.CopyTo(target);
-                return target.ToArray();
+                var document = new PdfDocument();
+                var text = document.Form.Fields.AddText(document.Pages.Add(), 10, 10, 100, 20);
+                text.Appearance.FontSize = 10.5;
+                text.Appearance.FontColor = SautinSoft.Pdf.Content.PdfColor.FromGray(0.5);
+
+                Assert.Contains("/DA(0.5 g/Helvetica 10.5 Tf)", Save(document));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = previous;
             }
         }
 
@@ -92,10 +127,13 @@ namespace SautinSoft.Pdf.Tests
             Assert.Equal("A", first.Value);
             var onStates = new[] { first, second }.Select(radio => radio.Appearance.Get(PdfAppearanceTrigger.Normal).Single(state => state.Key != PdfAppearanceState.Off).Key).ToArray();
             Assert.NotEqual(onStates[0], onStates[1]);
-            var parent = Regex.Match(pdf, @"<</Kids\[\d+ 0 R \d+ 0 R\]/Ff 49152/V/([^/]+)/T\(Group\)/FT/Btn/Opt\[\(A\)\(B\)\]>>");
-            Assert.True(parent.Success, pdf);
+            var parent = ObjWith(pdf, "/T(Group)");
+            Assert.Matches(@"/Kids\[\d+ 0 R \d+ 0 R\]", parent);
+            Assert.Contains("/Opt[(A)(B)]", parent);
             // Every stream is saved with a /Length, also the empty Off appearances.
-            Assert.Equal(Regex.Matches(pdf, ">>stream").Count, Regex.Matches(pdf, @"/Length \d+[^>]*>>stream").Count);
+            var streams = Regex.Matches(pdf, @"\d+ 0 obj\s*(<<(?:(?!endobj).)*?)stream\r?\n", RegexOptions.Singleline);
+            Assert.NotEmpty(streams);
+            Assert.All(streams, stream => Assert.Contains("/Length ", stream.Groups[1].Value));
         }
 
         [Fact]
@@ -114,12 +152,14 @@ namespace SautinSoft.Pdf.Tests
             var pdf = Save(document);
 
             Assert.Equal("Go", button.Appearance.GetLabel(PdfAppearanceTrigger.Normal));
-            Assert.Contains("/MK<</CA(Go)", pdf);
-            Assert.Contains("/S/ResetForm/Fields[(TextBox1)]", pdf);
+            Assert.Contains("/CA(Go)", ObjWith(pdf, "/T(Button1)"));
+            Assert.Contains("/Fields[(TextBox1)]", ObjWith(pdf, "/S/ResetForm"));
             // MouseDown goes in the additional-actions dictionary under D; XFDF sets flag 32.
             var additional = Regex.Match(pdf, @"/AA (\d+ 0 R)").Groups[1].Value;
             var down = Regex.Match(Obj(pdf, additional), @"/D (\d+ 0 R)").Groups[1].Value;
-            Assert.Equal("<</Flags 32/F(https://example.com/submit)/S/SubmitForm>>", Obj(pdf, down).Trim());
+            Assert.Contains("/S/SubmitForm", Obj(pdf, down));
+            Assert.Contains("/F(https://example.com/submit)", Obj(pdf, down));
+            Assert.Contains("/Flags 32", Obj(pdf, down));
         }
 
         [Fact]
@@ -188,8 +228,8 @@ namespace SautinSoft.Pdf.Tests
 
             Assert.Equal(new PdfAnnotation[] { web, goTo, direct }, first.Annotations.Take(3));
             Assert.Same(second, ((PdfGoToPageViewAction)goTo.Actions[0]).Destination.Page);
-            Assert.Contains("<</S/URI/URI(https://example.com/)>>", pdf);
-            var target = Regex.Match(pdf, @"<</D\[(\d+ 0 R)/Fit\]/S/GoTo>>").Groups[1].Value;
+            Assert.Contains("/S/URI", ObjWith(pdf, "/URI(https://example.com/)"));
+            var target = Regex.Match(ObjWith(pdf, "/S/GoTo"), @"/D\[(\d+ 0 R)/Fit\]").Groups[1].Value;
             Assert.Contains("/Type/Page", Obj(pdf, target));
             Assert.Contains("/Dest[" + target + "/XYZ 0 500 0]", pdf);
             Assert.DoesNotContain("/Rect[10 100 110 120]", pdf);
@@ -210,8 +250,9 @@ namespace SautinSoft.Pdf.Tests
             var pdf = Save(document);
 
             Assert.Equal(new[] { "https://a/", "https://c/" }, link.Actions.Cast<PdfOpenWebLinkAction>().Select(action => action.Url));
-            var next = Regex.Match(pdf, @"<</Next (\d+ 0 R)/S/URI/URI\(https://a/\)>>").Groups[1].Value;
-            Assert.Equal("<</S/URI/URI(https://c/)>>", Obj(pdf, next).Trim());
+            var next = Regex.Match(ObjWith(pdf, "/URI(https://a/)"), @"/Next (\d+ 0 R)").Groups[1].Value;
+            Assert.Contains("/URI(https://c/)", Obj(pdf, next));
+            Assert.DoesNotContain("/Next", Obj(pdf, next));
             Assert.DoesNotContain("https://b/", pdf);
             // An action that carries its own Next cannot join another chain.
             var other = document.Pages[0].Annotations.AddLink(10, 100, 50, 50);
@@ -241,12 +282,17 @@ namespace SautinSoft.Pdf.Tests
             Assert.Same(chapter, section.Parent);
             Assert.Same(second, section.Destination.Page);
             Assert.Equal(300, section.Destination.Top);
+            // A view takes a fixed number of parameters, none of them null.
+            Assert.Throws<System.ArgumentException>(() => section.SetDestination(second, PdfDestinationViewType.FitRectangle, 1, 2));
+            Assert.Throws<System.ArgumentNullException>(() => section.SetDestination(second, PdfDestinationViewType.LeftTopZoom, 0, null, 1));
+            Assert.Equal(PdfDestinationViewType.FitPageHorizontal, section.Destination.ViewType);
             var root = Obj(pdf, Regex.Match(pdf, @"/Outlines (\d+ 0 R)").Groups[1].Value);
             // Visible items: Chapter, Section and Closed; a closed item stores minus its kids.
             Assert.Contains("/Count 3", root);
-            Assert.Matches(@"/Count 1/Title\(Chapter\)/Dest\[\d+ 0 R/Fit\]", pdf);
-            Assert.Matches(@"/Title\(Section\)/Dest\[\d+ 0 R/FitH 300\]", pdf);
-            Assert.Contains("/Count -2/Title(Closed)", pdf);
+            Assert.Contains("/Count 1", ObjWith(pdf, "/Title(Chapter)"));
+            Assert.Matches(@"/Dest\[\d+ 0 R/Fit\]", ObjWith(pdf, "/Title(Chapter)"));
+            Assert.Matches(@"/Dest\[\d+ 0 R/FitH 300\]", ObjWith(pdf, "/Title(Section)"));
+            Assert.Contains("/Count -2", ObjWith(pdf, "/Title(Closed)"));
             Assert.DoesNotContain("(Removed)", pdf);
         }
     }

@@ -148,7 +148,7 @@ namespace SautinSoft.Pdf.Tests
             {
                 int length = Integer(match.Groups[2].Value, "Length");
                 int start = match.Index + match.Length;
-                StringAssert(pdf.Substring(start + length).TrimStart('\r', '\n').StartsWith("endstream", StringComparison.Ordinal));
+                Assert.StartsWith("endstream", pdf.Substring(start + length).TrimStart('\r', '\n'));
                 byte[] plain = decrypt(int.Parse(match.Groups[1].Value), Encoding.Latin1.GetBytes(pdf.Substring(start, length)));
                 using var inflater = new ZLibStream(new MemoryStream(plain), CompressionMode.Decompress);
                 var inflated = new MemoryStream();
@@ -157,47 +157,32 @@ namespace SautinSoft.Pdf.Tests
             }
         }
 
-        private static void StringAssert(bool condition) => Assert.True(condition);
-
         [Fact]
-        public void Rc4EncryptionFollowsTheStandardSecurityHandler()
+        public void Rc4AndAes128EncryptionFollowTheStandardSecurityHandler()
         {
-            foreach (var (level, revision, keyBytes) in new[] { (PdfEncryptionLevel.RC4_40, 2, 5), (PdfEncryptionLevel.RC4_128, 3, 16) })
+            foreach (var (level, revision, keyBytes, user) in new[] { (PdfEncryptionLevel.RC4_40, 2, 5, "user"), (PdfEncryptionLevel.RC4_128, 3, 16, "user"), (PdfEncryptionLevel.AES_128, 4, 16, "") })
             {
-                string pdf = Save(o => Encrypt(o, level, "user", "owner"));
+                bool aes = level == PdfEncryptionLevel.AES_128;
+                string pdf = Save(o => Encrypt(o, level, user, "owner"));
                 string encrypt = EncryptDictionary(pdf);
                 Assert.Contains("/Filter/Standard", encrypt);
                 Assert.Equal(revision, Integer(encrypt, "R"));
+                Assert.Equal(aes, encrypt.Contains("/CFM/AESV2") && encrypt.Contains("/StmF/StdCF"));
                 Assert.DoesNotContain("Secret title", pdf);
 
-                // The user password and the owner password both lead to the same file key.
-                byte[] fileKey = FileKey("user", encrypt, DocumentId(pdf), keyBytes, revision, true);
+                // The owner password recovers the padded user password, which gives the file key.
+                byte[] fileKey = FileKey(user, encrypt, DocumentId(pdf), keyBytes, revision, true);
                 byte[] ownerDigest = MD5.HashData(Encoding.ASCII.GetBytes("owner").Concat(Padding).Take(32).ToArray());
                 for (int i = 0; revision >= 3 && i < 50; i++)
                     ownerDigest = MD5.HashData(ownerDigest.AsSpan(0, keyBytes));
                 byte[] recovered = Literal(encrypt, "O");
                 for (int round = revision == 2 ? 0 : 19; round >= 0; round--)
                     recovered = Rc4(ownerDigest.Take(keyBytes).Select(b => (byte)(b ^ round)).ToArray(), recovered);
-                Assert.Equal(Encoding.ASCII.GetBytes("user").Concat(Padding).Take(32), recovered);
+                Assert.Equal(Encoding.ASCII.GetBytes(user).Concat(Padding).Take(32), recovered);
 
-                Assert.Equal("Secret title", CheckRc4Family(pdf, fileKey, revision, false));
-                CheckStreams(pdf, (number, data) => Rc4(ObjectKey(fileKey, number, false), data));
+                Assert.Equal("Secret title", CheckRc4Family(pdf, fileKey, revision, aes));
+                CheckStreams(pdf, (number, data) => aes ? AesDecrypt(ObjectKey(fileKey, number, true), data) : Rc4(ObjectKey(fileKey, number, false), data));
             }
-        }
-
-        [Fact]
-        public void Aes128EncryptionWritesCryptFiltersAndStreamLengths()
-        {
-            string pdf = Save(o => Encrypt(o, PdfEncryptionLevel.AES_128, "", "owner"));
-            string encrypt = EncryptDictionary(pdf);
-            Assert.Matches(@"/CFM/AESV2", encrypt);
-            Assert.Equal(4, Integer(encrypt, "R"));
-            Assert.Contains("/StmF/StdCF", encrypt);
-
-            // An empty open password is the padding alone.
-            byte[] fileKey = FileKey("", encrypt, DocumentId(pdf), 16, 4, true);
-            Assert.Equal("Secret title", CheckRc4Family(pdf, fileKey, 4, true));
-            CheckStreams(pdf, (number, data) => AesDecrypt(ObjectKey(fileKey, number, true), data));
         }
 
         [Fact]
@@ -323,7 +308,7 @@ namespace SautinSoft.Pdf.Tests
                 ? new CmsSignedData(contents)
                 : new CmsSignedData(new CmsProcessableByteArray(signedBytes), contents);
             var signerInfo = cms.GetSignerInfos().GetSigners().Cast<SignerInformation>().Single();
-            var certificate = cms.GetCertificates("Collection").GetMatches(null).Cast<Org.BouncyCastle.X509.X509Certificate>().First();
+            var certificate = cms.GetCertificates("Collection").GetMatches(signerInfo.SignerID).Cast<Org.BouncyCastle.X509.X509Certificate>().Single();
             Assert.True(signerInfo.Verify(certificate));
             return new Signed { Field = field, Output = output, Pdf = pdf, SignedBytes = signedBytes, Signer = signerInfo, Certificate = certificate };
         }
@@ -448,6 +433,28 @@ namespace SautinSoft.Pdf.Tests
             signer.SignatureFormat = PdfSignatureFormat.CAdES;
             Assert.Throws<InvalidOperationException>(() => signer.SignatureLevel = PdfSignatureLevel.PAdES_B_T);
             Assert.Throws<InvalidOperationException>(() => signer.SignatureFormat = PdfSignatureFormat.PKCS1);
+        }
+
+        [Fact]
+        public void SecurityStoreWritesValidationDataIntoTheDss()
+        {
+            using var authority = CreateRsaCertificate(true);
+            byte[] crl = new CertificateRevocationListBuilder().Build(authority, 1, DateTimeOffset.UtcNow.AddDays(1), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            var info = new PdfSignatureValidationInfo(new[] { new PdfCertificate(authority) }, new[] { new PdfCertificateRevocationList(crl) }, null);
+            string pdf = Save(o => { }, document =>
+            {
+                // Certificates are kept once; revocation lists are not compared.
+                document.SecurityStore.AddValidationInfo(info);
+                document.SecurityStore.AddValidationInfo(info);
+            });
+            var dss = Regex.Match(pdf, @"/DSS<<([^>]*)>>").Groups[1].Value;
+            Assert.Equal(2, Regex.Matches(Regex.Match(dss, @"/CRLs\[([^\]]*)\]").Value, " R").Count);
+            int certificate = int.Parse(Regex.Match(dss, @"/Certs\[(\d+) 0 R\]").Groups[1].Value);
+            var stream = Regex.Match(pdf, "\n" + certificate + @" 0 obj\r?\n<<[^\n]*/Length (\d+)>>stream\r?\n");
+            using var inflater = new ZLibStream(new MemoryStream(Encoding.Latin1.GetBytes(pdf.Substring(stream.Index + stream.Length, int.Parse(stream.Groups[1].Value)))), CompressionMode.Decompress);
+            var data = new MemoryStream();
+            inflater.CopyTo(data);
+            Assert.Equal(authority.RawData, data.ToArray());
         }
 
         [DllImport("libc")]

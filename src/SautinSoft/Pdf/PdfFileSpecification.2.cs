@@ -163,7 +163,7 @@ namespace SautinSoft.Pdf
 					{
 						throw ExceptionFactory.CollectionModified();
 					}
-					yield return new KeyValuePair<PdfString, PdfEmbeddedFile>((PdfString)ObjectEnumerations.GetResolvedItem(array, i, PdfBasicObjectType.String), PdfEmbeddedFile.FromDictionary((PdfDictionary)ObjectEnumerations.GetResolvedItem(array, i + 1, PdfBasicObjectType.Dictionary)));
+					yield return new KeyValuePair<PdfString, PdfEmbeddedFile>((PdfString)ObjectEnumerations.GetResolvedItem(array, i, PdfBasicObjectType.String), PdfEmbeddedFile.FromDictionary(((PdfStream)ObjectEnumerations.GetResolvedItem(array, i + 1, PdfBasicObjectType.Stream)).Dictionary));
 				}
 			}
 

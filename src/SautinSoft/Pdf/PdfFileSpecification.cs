@@ -458,7 +458,7 @@ public sealed partial class PdfFileSpecification : PdfObject
             else
             {
                 // The thumbnail is stored as an indirect reference to the image stream.
-                dictionary[PdfName.Thumb] = value.GetDictionary().Indirect;
+                dictionary[PdfName.Thumb] = value.GetDictionary().MakeIndirect(true);
             }
         }
     }

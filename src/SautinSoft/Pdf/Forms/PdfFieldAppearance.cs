@@ -250,15 +250,15 @@ public abstract class PdfFieldAppearance : PdfAppearance
         {
             if (color.Space is Gq)
             {
-                stringBuilder.Append(string.Format("{0} g", color.Z()[0]));
+                stringBuilder.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} g", color.Z()[0]));
             }
             else if (color.Space is CmykColorSpace)
             {
-                stringBuilder.Append(string.Format("{0} {1} {2} {3} k", color.Z()[0], color.Z()[1], color.Z()[2], color.Z()[3]));
+                stringBuilder.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2} {3} k", color.Z()[0], color.Z()[1], color.Z()[2], color.Z()[3]));
             }
             else if (color.TryGetRgb(out var r, out var g, out var b))
             {
-                stringBuilder.Append(string.Format("{0} {1} {2} rg", r, g, b));
+                stringBuilder.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2} rg", r, g, b));
             }
         }
 
@@ -289,7 +289,7 @@ public abstract class PdfFieldAppearance : PdfAppearance
         }
 
         this.font = font;
-        stringBuilder.Append(string.Format("{0} {1} Tf", pdfName, font.Size));
+        stringBuilder.Append(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} Tf", pdfName, font.Size));
         PdfString pdfString = PdfString.Create(stringBuilder.ToString());
         // DA is stored only when it differs from the inherited value and from the form default.
         // Otherwise it is removed, so the field keeps inheriting.

@@ -76,7 +76,7 @@ namespace SautinSoft.Pdf.Portfolios
                 if (value.Data is double number)
                     data = PdfNumber.Create(number);
                 else if (value.Data is DateTimeOffset date)
-                    data = PdfString.Create(date);
+                    data = PdfString.Create("D:" + PdfString.Create(date).ToString());
                 else
                     data = PdfString.Create((string)value.Data);
 

@@ -281,7 +281,7 @@ namespace SautinSoft.Pdf.Portfolios
                 }
 
                 // The thumbnail is stored as an indirect reference to the image's dictionary.
-                folderDictionary[PdfName.Thumb] = PdfObjectExtensions.GetDictionary(value).Indirect;
+                folderDictionary[PdfName.Thumb] = PdfObjectExtensions.GetDictionary(value).MakeIndirect(true);
             }
         }
 

@@ -20,10 +20,17 @@ namespace SautinSoft.Pdf.Security
         static PdfPkcs11Module()
         {
             // Pkcs11Interop opens modules through "libdl", which glibc 2.34 and later ship only as
-            // libdl.so.2, so that name is tried when the plain one is missing.
-            System.Runtime.InteropServices.NativeLibrary.SetDllImportResolver(typeof(Pkcs11InteropFactories).Assembly, (name, assembly, searchPath) =>
-                name == "libdl" && !System.Runtime.InteropServices.NativeLibrary.TryLoad(name, assembly, searchPath, out _) &&
-                System.Runtime.InteropServices.NativeLibrary.TryLoad("libdl.so.2", out IntPtr handle) ? handle : IntPtr.Zero);
+            // libdl.so.2, so that name is tried when the plain one is missing. A resolver that the
+            // application has already set for Pkcs11Interop is left in place.
+            try
+            {
+                System.Runtime.InteropServices.NativeLibrary.SetDllImportResolver(typeof(Pkcs11InteropFactories).Assembly, (name, assembly, searchPath) =>
+                    name == "libdl" && !System.Runtime.InteropServices.NativeLibrary.TryLoad(name, assembly, searchPath, out _) &&
+                    System.Runtime.InteropServices.NativeLibrary.TryLoad("libdl.so.2", out IntPtr handle) ? handle : IntPtr.Zero);
+            }
+            catch (InvalidOperationException)
+            {
+            }
         }
 
         /// <summary>
