@@ -70,6 +70,15 @@ namespace SautinSoft.Pdf.Tests
 
         private static XmlDocument OpenPackage(byte[] docx) => OpenPackage(docx, out _);
 
+        private static XmlDocument Part(byte[] docx, string name)
+        {
+            var part = new XmlDocument();
+            using (var zip = new ZipArchive(new MemoryStream(docx)))
+            using (Stream s = zip.GetEntry(name).Open())
+                part.Load(s);
+            return part;
+        }
+
         private static List<XmlElement> All(XmlNode node, string localName) => (node is XmlDocument d ? d.DocumentElement : (XmlElement)node).GetElementsByTagName("*").OfType<XmlElement>().Where(e => e.LocalName == localName).ToList();
 
         private static string Text(XmlNode node) => string.Concat(All(node, "t").Select(t => t.InnerText));
@@ -128,11 +137,18 @@ namespace SautinSoft.Pdf.Tests
         public void DocxExtensionSavesWordPackageByPath()
         {
             using PdfDocument document = MakeDocument("By path");
+            document.Info.Title = "Report <1> & more";
+            document.Info.Author = "Ann";
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".docx");
             try
             {
                 document.Save(path);
-                Assert.Equal("By path", Text(OpenPackage(File.ReadAllBytes(path))));
+                byte[] docx = File.ReadAllBytes(path);
+                Assert.Equal("By path", Text(OpenPackage(docx)));
+                // The document information goes to the core properties part.
+                XmlDocument core = Part(docx, "docProps/core.xml");
+                Assert.Equal("Report <1> & more", All(core, "title").Single().InnerText);
+                Assert.Equal("Ann", All(core, "creator").Single().InnerText);
             }
             finally
             {
@@ -242,11 +258,7 @@ namespace SautinSoft.Pdf.Tests
             // The tinted page's header holds one shape as large as the page, behind the text; the
             // next page gets an empty header of its own so that the tint does not carry over.
             Assert.Equal(new[] { "word/header1.xml", "word/header2.xml" }, parts.Where(p => p.StartsWith("word/header")));
-            var header = new XmlDocument();
-            using (var zip = new ZipArchive(new MemoryStream(docx)))
-            using (Stream s = zip.GetEntry("word/header1.xml").Open())
-                header.Load(s);
-            XmlElement anchor = All(header, "anchor").Single();
+            XmlElement anchor = All(Part(docx, "word/header1.xml"), "anchor").Single();
             Assert.Equal("1", anchor.GetAttribute("behindDoc"));
             Assert.Equal("CCCCFF", All(anchor, "srgbClr").Single().GetAttribute("val"));
             string pageWidth = All(OpenPackage(docx), "pgSz")[0].GetAttribute("w", W);
@@ -271,10 +283,7 @@ namespace SautinSoft.Pdf.Tests
             Assert.Equal(new[] { "Web link", "Page link" }, links.Select(Text));
             // A shape under a link to a page links to that page's bookmark, as text does.
             Assert.Equal(links[1].GetAttribute("anchor", W), shapeLink.GetAttribute("anchor", W));
-            var rels = new XmlDocument();
-            using (var zip = new ZipArchive(new MemoryStream(docx)))
-            using (Stream s = zip.GetEntry("word/_rels/document.xml.rels").Open())
-                rels.Load(s);
+            XmlDocument rels = Part(docx, "word/_rels/document.xml.rels");
             XmlElement rel = rels.DocumentElement.ChildNodes.OfType<XmlElement>().Single(r => r.GetAttribute("Id") == links[0].GetAttribute("id", "http://schemas.openxmlformats.org/officeDocument/2006/relationships"));
             Assert.Equal("https://example.com/a?b=1&c=2", rel.GetAttribute("Target"));
             Assert.Equal("External", rel.GetAttribute("TargetMode"));
@@ -309,7 +318,7 @@ namespace SautinSoft.Pdf.Tests
             Assert.Single(All(body, "wsp"));
             // The embedded subset is an obfuscated font: XOR of its first 32 bytes with the
             // reversed bytes of the font key gives back the TrueType header.
-            XmlElement embed = All(OpenFontTable(docx), "embedRegular").Single();
+            XmlElement embed = All(Part(docx, "word/fontTable.xml"), "embedRegular").Single();
             string key = embed.GetAttribute("fontKey", W).Trim('{', '}').Replace("-", "");
             byte[] font;
             using (var zip = new ZipArchive(new MemoryStream(docx)))
@@ -326,15 +335,6 @@ namespace SautinSoft.Pdf.Tests
             Assert.Equal("Embedded", Text(body));
             Assert.DoesNotContain(parts, p => p.StartsWith("word/media/") || p.StartsWith("word/fonts/"));
             Assert.Empty(All(body, "drawing"));
-        }
-
-        private static XmlDocument OpenFontTable(byte[] docx)
-        {
-            var table = new XmlDocument();
-            using (var zip = new ZipArchive(new MemoryStream(docx)))
-            using (Stream s = zip.GetEntry("word/fontTable.xml").Open())
-                table.Load(s);
-            return table;
         }
     }
 }

@@ -79,5 +79,16 @@ namespace SautinSoft.Pdf.Tests
             encoded[1] ^= 1;
             Assert.Throws<InvalidPdfFilterEncodedDataException>(() => Decode(encoded));
         }
+
+        [Fact]
+        public void TrailerAndWindowSizeAreChecked()
+        {
+            // The zlib stream of no bytes: header, an empty fixed block, Adler-32 1.
+            Assert.Empty(Decode(new byte[] { 0x78, 0x9C, 0x03, 0x00, 0x00, 0x00, 0x00, 0x01 }));
+            // With no output to keep, a wrong trailer throws.
+            Assert.Throws<InvalidPdfFilterEncodedDataException>(() => Decode(new byte[] { 0x78, 0x9C, 0x03, 0x00, 0x00, 0x00, 0x00, 0x02 }));
+            // 0x88 asks for a 64 KiB window, more than deflate allows.
+            Assert.Throws<InvalidPdfFilterEncodedDataException>(() => Decode(new byte[] { 0x88, 0x1C, 0x03, 0x00, 0x00, 0x00, 0x00, 0x01 }));
+        }
     }
 }

@@ -32,38 +32,31 @@ namespace SautinSoft.Pdf.Filters
 		internal override PdfDictionary GetDecodeParms() => this.parms;
 
 		/// <summary>
-		/// Skips the two zlib header bytes when present (raw deflate data is read from the start)
-		/// and ignores the Adler-32 trailer. Data cut short or damaged after some output keeps the
-		/// output decoded so far; damage before any output throws.
+		/// Reads a zlib stream (header, deflate blocks, Adler-32 trailer) when the data starts with a
+		/// valid zlib header, else raw deflate data from the start. Data cut short or damaged after
+		/// some output (a wrong trailer too) keeps the output decoded so far; damage before any
+		/// output throws.
 		/// </summary>
 		private protected override byte[] Decode(byte[] encodedData)
 		{
-			int offset = 0;
-			if (encodedData.Length >= 2 && (encodedData[0] & 0x0F) == 8 && ((encodedData[0] << 8) + encodedData[1]) % 31 == 0)
-			{
-				offset = (encodedData[1] & 0x20) != 0 ? 6 : 2;
-			}
+			bool wrapped = encodedData.Length >= 2 && (encodedData[0] & 0x0F) == 8 && ((encodedData[0] << 8) + encodedData[1]) % 31 == 0;
 			MemoryStream output = new MemoryStream();
-			if (encodedData.Length > offset)
+			ZStream stream = new ZStream { InputBuffer = encodedData, AvailableIn = encodedData.Length, Output = output };
+			Inflater inflater = new Inflater(wrapped);
+			inflater.Initialize(stream, 15);
+			try
 			{
-				using (DeflateStream inflater = new DeflateStream(new MemoryStream(encodedData, offset, encodedData.Length - offset, false), CompressionMode.Decompress))
+				// All the input is there at once: decoding stops at the end of the stream or where
+				// the input runs out. A dictionary request (2) fails on the next call.
+				while (inflater.Decode(FlushMode.Finish) != 1 && stream.AvailableIn > 0)
 				{
-					byte[] buffer = new byte[16384];
-					try
-					{
-						int read;
-						while ((read = inflater.Read(buffer, 0, buffer.Length)) > 0)
-						{
-							output.Write(buffer, 0, read);
-						}
-					}
-					catch (InvalidDataException ex)
-					{
-						if (output.Length == 0)
-						{
-							throw new InvalidPdfFilterEncodedDataException(ex.Message, ex);
-						}
-					}
+				}
+			}
+			catch (ZStreamException ex)
+			{
+				if (output.Length == 0)
+				{
+					throw new InvalidPdfFilterEncodedDataException(ex.Message, ex);
 				}
 			}
 			byte[] result = output.ToArray();
