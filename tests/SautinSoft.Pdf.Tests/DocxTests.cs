@@ -4,7 +4,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Xml;
-using SautinSoft.Pdf.Annotations;
 using SautinSoft.Pdf.Content;
 using SkiaSharp;
 using Xunit;
