@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Runtime.InteropServices;
 using SkiaSharp;
 
@@ -207,9 +206,9 @@ internal static class BitmapFactory
                         Buffer.BlockCopy(rgba, i * 4, raw, i * samples, samples);
                 }
                 if (compression == FilterParams.LZW)
-                    raw = LzwEncode(raw);
+                    raw = new SautinSoft.Pdf.Filters.PdfLZWDecodeFilter().y(raw);
                 else if (compression == FilterParams.DEFLATE)
-                    raw = Deflate(raw);
+                    raw = new SautinSoft.Pdf.Filters.PdfFlateDecodeFilter().y(raw);
             }
 
             // The page data, then the two resolution rationals and the bits-per-sample array.
@@ -271,81 +270,6 @@ internal static class BitmapFactory
 
         file.Position = 0;
         file.CopyTo(output);
-    }
-
-    private static byte[] Deflate(byte[] data)
-    {
-        var memory = new MemoryStream();
-        using (var zlib = new ZLibStream(memory, CompressionLevel.Optimal, true))
-            zlib.Write(data, 0, data.Length);
-        return memory.ToArray();
-    }
-
-    /// <summary>
-    /// TIFF LZW: codes packed most significant bit first, 256 clears, 257 ends; the width grows when
-    /// the next free code reaches 512, 1024 and 2048, which a decoder sees one code early.
-    /// </summary>
-    private static byte[] LzwEncode(byte[] data)
-    {
-        var output = new MemoryStream();
-        var table = new Dictionary<int, int>();
-        int codeWidth = 9, nextCode = 258, bitBuffer = 0, bitCount = 0;
-        void Emit(int code)
-        {
-            bitBuffer = (bitBuffer << codeWidth) | code;
-            bitCount += codeWidth;
-            while (bitCount >= 8)
-            {
-                output.WriteByte((byte)(bitBuffer >> (bitCount - 8)));
-                bitCount -= 8;
-            }
-            bitBuffer &= (1 << bitCount) - 1;
-        }
-
-        Emit(256);
-        int prefix = -1;
-        foreach (byte value in data)
-        {
-            if (prefix < 0)
-            {
-                prefix = value;
-                continue;
-            }
-            int key = (prefix << 8) | value;
-            if (table.TryGetValue(key, out int code))
-            {
-                prefix = code;
-                continue;
-            }
-            Emit(prefix);
-            table[key] = nextCode++;
-            prefix = value;
-            if (nextCode == 4094)
-            {
-                Emit(256);
-                table.Clear();
-                nextCode = 258;
-                codeWidth = 9;
-            }
-            else if (nextCode == 512 || nextCode == 1024 || nextCode == 2048)
-                codeWidth++;
-        }
-        if (prefix >= 0)
-        {
-            Emit(prefix);
-            nextCode++;
-            if (nextCode == 4094)
-            {
-                Emit(256);
-                codeWidth = 9;
-            }
-            else if (nextCode == 512 || nextCode == 1024 || nextCode == 2048)
-                codeWidth++;
-        }
-        Emit(257);
-        if (bitCount > 0)
-            output.WriteByte((byte)(bitBuffer << (8 - bitCount)));
-        return output.ToArray();
     }
 
     /// <summary>

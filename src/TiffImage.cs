@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 
 /// <summary>
 /// Decodes the first image of a TIFF file into packed pixels (red in the low byte, then green,
@@ -120,7 +119,7 @@ internal sealed class TiffImage
             }
             return true;
         }
-        catch (Exception exception) when (exception is IndexOutOfRangeException || exception is InvalidDataException)
+        catch (Exception exception) when (exception is IndexOutOfRangeException || exception is InvalidDataException || exception is SautinSoft.Pdf.Filters.InvalidPdfFilterEncodedDataException)
         {
             reader.Handler?.Report(exception.Message);
             return false;
@@ -216,15 +215,10 @@ internal sealed class TiffImage
         switch (compression)
         {
             case 5:
-                return LzwDecode(data, start, length, expected);
+                return new SautinSoft.Pdf.Filters.PdfLZWDecodeFilter().C(data.AsSpan(start, length).ToArray());
             case 8:
             case 32946:
-                using (var input = new ZLibStream(new MemoryStream(data, start, length), CompressionMode.Decompress))
-                using (var output = new MemoryStream())
-                {
-                    input.CopyTo(output);
-                    return output.ToArray();
-                }
+                return new SautinSoft.Pdf.Filters.PdfFlateDecodeFilter().C(data.AsSpan(start, length).ToArray());
             case 32773:
                 {
                     var output = new List<byte>(expected);
@@ -252,67 +246,5 @@ internal sealed class TiffImage
                     return output;
                 }
         }
-    }
-
-    /// <summary>
-    /// TIFF LZW: codes most significant bit first, 256 clears, 257 ends, and the width grows one code early.
-    /// </summary>
-    private static byte[] LzwDecode(byte[] data, int start, int length, int expected)
-    {
-        var output = new MemoryStream(expected);
-        var table = new List<byte[]>(4096);
-        void ResetTable()
-        {
-            table.Clear();
-            for (int i = 0; i < 256; i++)
-                table.Add(new[] { (byte)i });
-            table.Add(null);
-            table.Add(null);
-        }
-
-        ResetTable();
-        int width = 9, buffer = 0, bits = 0, previous = -1;
-        for (int i = start, end = start + length; ;)
-        {
-            while (bits < width && i < end)
-            {
-                buffer = (buffer << 8) | data[i++];
-                bits += 8;
-            }
-            if (bits < width)
-                break;
-            int code = (buffer >> (bits - width)) & ((1 << width) - 1);
-            bits -= width;
-            if (code == 256)
-            {
-                ResetTable();
-                width = 9;
-                previous = -1;
-                continue;
-            }
-            if (code == 257)
-                break;
-            byte[] entry;
-            if (previous < 0)
-                entry = code < table.Count ? table[code] : throw new InvalidDataException();
-            else
-            {
-                byte[] prior = table[previous];
-                entry = code < table.Count ? table[code] : null;
-                byte[] added = new byte[prior.Length + 1];
-                Buffer.BlockCopy(prior, 0, added, 0, prior.Length);
-                added[prior.Length] = entry != null ? entry[0] : prior[0];
-                if (table.Count < 4096)
-                    table.Add(added);
-                entry ??= added;
-            }
-            if (entry == null)
-                throw new InvalidDataException();
-            output.Write(entry, 0, entry.Length);
-            previous = code;
-            if (table.Count + 1 >= (1 << width) && width < 12)
-                width++;
-        }
-        return output.ToArray();
     }
 }
