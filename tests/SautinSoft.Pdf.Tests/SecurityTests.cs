@@ -3,6 +3,9 @@ using System.IO;
 using System.IO.Compression;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -11,6 +14,7 @@ using System.Text.RegularExpressions;
 using Org.BouncyCastle.Cms;
 using Org.BouncyCastle.Crypto.Engines;
 using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Tsp;
 using Net.Pkcs11Interop.Common;
 using Net.Pkcs11Interop.HighLevelAPI;
 using SautinSoft.Pdf.Forms;
@@ -277,6 +281,7 @@ namespace SautinSoft.Pdf.Tests
             public MemoryStream Output;
             public string Pdf;
             public byte[] SignedBytes;
+            public byte[] Contents;
             public SignerInformation Signer;
             public Org.BouncyCastle.X509.X509Certificate Certificate;
         }
@@ -284,10 +289,23 @@ namespace SautinSoft.Pdf.Tests
         /// <summary>Signs a new document, saves it, and checks the byte range and the CMS signature independently.</summary>
         private static Signed Sign(PdfSigner signer, Action<PdfSaveOptions> configure = null)
         {
+            Signed signed = SignAndSave(field => field.Sign(signer), configure);
+            var cms = signer.SignatureFormat == PdfSignatureFormat.PKCS7_SHA1
+                ? new CmsSignedData(signed.Contents)
+                : new CmsSignedData(new CmsProcessableByteArray(signed.SignedBytes), signed.Contents);
+            signed.Signer = cms.GetSignerInfos().GetSigners().Cast<SignerInformation>().Single();
+            signed.Certificate = cms.GetCertificates("Collection").GetMatches(signed.Signer.SignerID).Cast<Org.BouncyCastle.X509.X509Certificate>().Single();
+            Assert.True(signed.Signer.Verify(signed.Certificate));
+            return signed;
+        }
+
+        /// <summary>Signs a new document's field, saves it, and checks that the byte range covers all but /Contents.</summary>
+        private static Signed SignAndSave(Action<PdfSignatureField> sign, Action<PdfSaveOptions> configure = null)
+        {
             var document = new PdfDocument();
             var page = document.Pages.Add();
             var field = document.Form.Fields.AddSignature(page, 100, 500, 200, 50);
-            field.Sign(signer);
+            sign(field);
             var options = new PdfSaveOptions();
             configure?.Invoke(options);
             var output = new MemoryStream();
@@ -303,14 +321,7 @@ namespace SautinSoft.Pdf.Tests
             Assert.Equal('>', pdf[range[2] - 1]);
             byte[] signedBytes = bytes.Take(range[1]).Concat(bytes.Skip(range[2])).ToArray();
             byte[] contents = Convert.FromHexString(pdf.Substring(range[1] + 1, range[2] - range[1] - 2));
-
-            var cms = signer.SignatureFormat == PdfSignatureFormat.PKCS7_SHA1
-                ? new CmsSignedData(contents)
-                : new CmsSignedData(new CmsProcessableByteArray(signedBytes), contents);
-            var signerInfo = cms.GetSignerInfos().GetSigners().Cast<SignerInformation>().Single();
-            var certificate = cms.GetCertificates("Collection").GetMatches(signerInfo.SignerID).Cast<Org.BouncyCastle.X509.X509Certificate>().Single();
-            Assert.True(signerInfo.Verify(certificate));
-            return new Signed { Field = field, Output = output, Pdf = pdf, SignedBytes = signedBytes, Signer = signerInfo, Certificate = certificate };
+            return new Signed { Field = field, Output = output, Pdf = pdf, SignedBytes = signedBytes, Contents = contents };
         }
 
         [Fact]
@@ -455,6 +466,56 @@ namespace SautinSoft.Pdf.Tests
             var data = new MemoryStream();
             inflater.CopyTo(data);
             Assert.Equal(authority.RawData, data.ToArray());
+        }
+
+        private static string FreeLocalAddress(out int port)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return "http://127.0.0.1:" + port + "/";
+        }
+
+        /// <summary>Time stamps come from the local time-stamp server in stubs/TimestampServer.</summary>
+        [Fact]
+        public void CadesSignatureAtLevelBTCarriesATimestampOfItsSignatureValue()
+        {
+            var timestamper = new PdfTimestamper(FreeLocalAddress(out int port));
+            using var server = Stubs.TimestampServer.Start(port);
+            using var certificate = CreateRsaCertificate();
+            Signed signed = Sign(new PdfSigner(certificate) { SignatureFormat = PdfSignatureFormat.CAdES, Timestamper = timestamper, SignatureLevel = PdfSignatureLevel.PAdES_B_T });
+            var attribute = signed.Signer.UnsignedAttributes[Org.BouncyCastle.Asn1.Pkcs.PkcsObjectIdentifiers.IdAASignatureTimeStampToken];
+            var token = new TimeStampToken(new CmsSignedData(attribute.AttrValues[0].GetDerEncoded()));
+            byte[] signatureHash = SHA512.HashData(signed.Signer.GetSignature());
+            Assert.Equal(signatureHash, token.TimeStampInfo.GetMessageImprintDigest());
+            // The signature read back from the saved bytes finds the same token.
+            Assert.Equal(signatureHash, signed.Field.Value.Content.TimestampToken.GetHash(out _));
+        }
+
+        [Fact]
+        public void DocumentTimestampHoldsATokenForTheByteRange()
+        {
+            var timestamper = new PdfTimestamper(FreeLocalAddress(out int port)) { HashAlgorithm = PdfHashAlgorithm.SHA256 };
+            using var server = Stubs.TimestampServer.Start(port);
+            Signed signed = SignAndSave(field => field.Timestamp(timestamper));
+            Assert.Contains("/SubFilter/ETSI.RFC3161", signed.Pdf);
+            var token = new TimeStampToken(new CmsSignedData(signed.Contents));
+            Assert.Equal(SHA256.HashData(signed.SignedBytes), token.TimeStampInfo.GetMessageImprintDigest());
+        }
+
+        [Fact]
+        public void TimestamperFailsWhenNoServerAnswersOrTheServerRejects()
+        {
+            var timestamper = new PdfTimestamper(FreeLocalAddress(out int port));
+            var unanswered = Assert.Throws<AggregateException>(() => timestamper.GetTimestampToken(new MemoryStream(new byte[] { 1 })));
+            Assert.IsType<HttpRequestException>(unanswered.InnerException);
+
+            // The server refuses MD5 imprints with a rejection reply (PKI status 2), which carries no token.
+            using var server = Stubs.TimestampServer.Start(port);
+            timestamper.HashAlgorithm = PdfHashAlgorithm.MD5;
+            var rejected = Assert.Throws<InvalidOperationException>(() => timestamper.GetTimestampToken(new MemoryStream(new byte[] { 1 })));
+            Assert.Contains("Status: 2", rejected.Message);
         }
 
         [DllImport("libc")]

@@ -65,7 +65,7 @@ namespace SautinSoft.Pdf.Forms
         {
             this.computeFunc = computeFunc;
             this.estimateFunc = () => estimateLength;
-            this.SignatureFormat = signatureFormat;
+            this.signatureFormat = signatureFormat;
             this.UpdateDate = false;
         }
 
@@ -336,8 +336,8 @@ namespace SautinSoft.Pdf.Forms
             }
             set
             {
-                // These are the only three values signatureFormat can hold, and the switch in
-                // Compute relies on that.
+                // Callers may set only these three; the internal constructor also takes RFC3161
+                // and PKCS1, whose signers compute through their own function, not Compute.
                 if (value != PdfSignatureFormat.PKCS7 &&
                     value != PdfSignatureFormat.PKCS7_SHA1 &&
                     value != PdfSignatureFormat.CAdES)
