@@ -54,7 +54,7 @@ internal sealed class AffineMatrix : ITransformable, IFunctionCollection, Alignm
             {
                 m_items[0], m_items[2], 0, m_items[4],
                 m_items[1], m_items[3], 0, m_items[5],
-                1, 0, 0, 0,
+                0, 0, 1, 0,
                 0, 0, 0, 1
             };
         }
