@@ -13,9 +13,9 @@ internal class BitUnpacker : ByteSink
 	/// </summary>
 	internal static IEnumerable<byte> Unpack(int value)
 	{
-		yield return (byte)(value >> 6 & 55);
-		yield return (byte)(value >> 3 & 55);
-		yield return (byte)(value & 55);
+		yield return (byte)(value >> 6 & 7);
+		yield return (byte)(value >> 3 & 7);
+		yield return (byte)(value & 7);
 	}
 
 	#endregion
