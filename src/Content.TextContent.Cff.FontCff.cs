@@ -4,13 +4,13 @@ internal sealed class StyleFlagFont : DateTimeFormatBase
         : base(document, name, true) { }
 
     /// <summary>
-    /// XOR toggles the Symbolic flag, clearing it if the base flags already carry it.
+    /// OR sets the Symbolic flag, keeping it if the base flags already carry it.
     /// </summary>
     public override FieldValue ComputeFlags(FieldFormatContext flags)
     {
         FieldValue descriptorFlags = DateTimeFormatBase.GetBaseFlags(flags);
         if (DateTimeFormatBase.IsSymbolFont(GetDescriptor().Family, GetDescriptor().Name ?? string.Empty))
-            descriptorFlags ^= FieldValue.Symbolic;
+            descriptorFlags |= FieldValue.Symbolic;
         return descriptorFlags;
     }
 }
