@@ -99,8 +99,7 @@ internal sealed class ContentGroup : ElementBase, IContentSource, IDocumentScope
     {
         RenderResult ha = Render();
 
-        ServiceProvider.gsd(((IPropertyHost)this).Z(), Description);
-        return ServiceProvider.u(((IPropertyHost)this).Z(), ha, default(CancellationToken));
+        return ServiceProvider.u(ServiceProvider.gsd(((IPropertyHost)this).Z(), Description), ha, default(CancellationToken));
     }
 
     public Task<IDocument> RenderAsync(IDocumentScope before)
