@@ -65,13 +65,13 @@ internal sealed partial class FormattedLineSource : ContentSource
                         using Stream stream = font.Source().jcs();
                         stream.CopyTo(destination);
                     }
-                    // The temp file is deleted as soon as the family is built. A failed delete is
-                    // ignored so that font resolution still succeeds, and the file is left behind.
+                    // The temp file stays while WPF may still load the family from it, and is
+                    // deleted only if building the family fails. A failed delete is ignored.
                     try
                     {
                         family = new FontFamily(new System.Uri(fileName), font.lqFgu());
                     }
-                    finally
+                    catch
                     {
                         try
                         {
@@ -80,6 +80,7 @@ internal sealed partial class FormattedLineSource : ContentSource
                         catch
                         {
                         }
+                        throw;
                     }
                 }
             }
