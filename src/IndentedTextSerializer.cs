@@ -90,7 +90,7 @@ internal sealed class IndentedTextSerializer : MarkupSerializer
     public override string Serialize(IElement element, bool selfClosing)
     {
         string indent = string.Empty;
-        var previous = ((ContentNode)element).PreviousSibling as CharacterDataNode;
+        var previous = ((ContentNode)element).PreviousSibling as TextNode;
 
         if (((ContentNode)element).ParentNode != null)
         {
@@ -110,7 +110,7 @@ internal sealed class IndentedTextSerializer : MarkupSerializer
         // Lowered first, so the closing tag lines up with its opening tag.
         this.indentLevel--;
         string indent = string.Empty;
-        var last = ((ContentNode)element).LastChild as CharacterDataNode;
+        var last = ((ContentNode)element).LastChild as TextNode;
 
         if (((ContentNode)element).HasChildNodes)
         {
