@@ -118,8 +118,8 @@ internal static class PageImageExporter
                     // lower-left corners are aligned, then each axis is scaled by the ratio of
                     // sizes. A box 50 wide in a rectangle 100 wide scales x by 2.
                     var placement = PdfMatrix.CreateTranslation(bounds.Left - formBounds.Left, bounds.Bottom - formBounds.Bottom);
-                    placement.Scale(bounds.Width / (formBounds.Right - formBounds.Left), bounds.Height / (formBounds.Top - formBounds.Bottom), 0, 0);
-                    var annotationTransform = placement * form.Transform;
+                    placement.Scale(bounds.Width / (formBounds.Right - formBounds.Left), bounds.Height / (formBounds.Top - formBounds.Bottom), formBounds.Left, formBounds.Bottom);
+                    var annotationTransform = form.Transform * placement;
                     // Each annotation starts from a reset renderer.
                     renderer.Reset();
                     // The annotation placement is applied ahead of the full page-to-bitmap
