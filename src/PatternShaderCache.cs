@@ -126,15 +126,15 @@ internal sealed partial class PatternShaderCache : IDisposable
             IContentRenderer renderer = new ContentCanvasRenderer(canvas, this);
             var stepX = Math.Abs(pattern.XStep);
             var stepY = Math.Abs(pattern.YStep);
-            for (var y = bottom; y < top; y += stepY)
+            // Every cell of the lattice (multiples of the steps) whose box overlaps the tile is drawn
+            // once, clipped to its box, so cells wider than the steps wrap into the tile.
+            for (var y = (Math.Floor((bottom - top) / stepY) + 1) * stepY; y < top - bottom; y += stepY)
             {
-                for (var x = left; x < right; x += stepX)
+                for (var x = (Math.Floor((left - right) / stepX) + 1) * stepX; x < right - left; x += stepX)
                 {
                     canvas.RestoreToCount(-1);
-                    pattern.Content.Render(renderer, PdfMatrix.CreateTranslation(x, -y));
-                    canvas.RestoreToCount(-1);
-                    pattern.Content.Render(renderer, PdfMatrix.CreateTranslation(-x, y));
-                    canvas.RestoreToCount(-1);
+                    canvas.Save();
+                    canvas.ClipRect(new SKRect((float)(left + x), (float)(bottom + y), (float)(right + x), (float)(top + y)));
                     pattern.Content.Render(renderer, PdfMatrix.CreateTranslation(x, y));
                 }
             }
