@@ -53,6 +53,7 @@ internal sealed partial class ContentCanvasRenderer : IContentRenderer
 
     void IContentRenderer.Visit()
     {
+        ApplyPendingClip();
         canvas.Restore();
     }
 

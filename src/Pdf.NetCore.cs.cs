@@ -45,7 +45,6 @@ internal sealed class SkiaContentRenderer : IContentRenderer
         _fontDescriptorProvider = fontDescriptorProvider ?? new Func<PdfBasicFont, FontDescriptor3>(GetDefaultFontDescriptor);
         _clipper = new PathClipper();
         _clipStack = new Stack<List<PdfPoint[]>>();
-        _isText = true;
         _root = 1;
         _horizontalLines = new ShapeCollection();
         _rotated90Lines = new ShapeCollection();
@@ -178,11 +177,13 @@ internal sealed class SkiaContentRenderer : IContentRenderer
     /// </summary>
     void IContentRenderer.Visit(PdfContentGroup group)
     {
+        ApplyPendingTextClip();
         PushClip();
     }
 
     void IContentRenderer.Visit()
     {
+        ApplyPendingTextClip();
         PopClip();
     }
 

@@ -5,6 +5,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Xml;
 using SautinSoft.Pdf.Content;
+using SautinSoft.Pdf.Objects;
 using SkiaSharp;
 using Xunit;
 
@@ -334,6 +335,37 @@ namespace SautinSoft.Pdf.Tests
             Assert.Equal("Embedded", Text(body));
             Assert.DoesNotContain(parts, p => p.StartsWith("word/media/") || p.StartsWith("word/fonts/"));
             Assert.Empty(All(body, "drawing"));
+        }
+
+        [Fact]
+        public void TextClipHoldsUntilTheEndOfItsGroup()
+        {
+            // A 200 x 100 pt red rectangle after an invisible clipping "." far above it: kept when the clip was made inside
+            // q ... Q, dropped when it was made before an empty q Q.
+            bool KeepsRectangle(string clip)
+            {
+                using var document = new PdfDocument();
+                PdfPage page = document.Pages.Add();
+                PdfStream contents = PdfStream.Create();
+                using (Stream data = contents.Open(PdfStreamDataMode.Write, PdfStreamDataState.Decoded))
+                {
+                    byte[] bytes = System.Text.Encoding.Latin1.GetBytes(clip + " 1 0 0 rg 100 300 200 100 re f");
+                    data.Write(bytes, 0, bytes.Length);
+                }
+                page.GetDictionary()[PdfName.Contents] = PdfIndirectObject.Create(contents);
+                PdfDictionary font = PdfDictionary.Create(), fonts = PdfDictionary.Create(), resources = PdfDictionary.Create();
+                font[PdfName.Type] = PdfName.Font;
+                font[PdfName.Subtype] = PdfName.Create("Type1");
+                font[PdfName.Create("BaseFont")] = PdfName.Create("Helvetica");
+                fonts[PdfName.Create("F1")] = font;
+                resources[PdfName.Font] = fonts;
+                page.GetDictionary()[PdfName.Resources] = resources;
+                page.InvalidateContent();
+                XmlDocument body = OpenPackage(Save(document, new DocxSaveOptions()));
+                return All(body, "extent").Any(e => e.GetAttribute("cx") + "x" + e.GetAttribute("cy") == "2540000x1270000");
+            }
+            Assert.True(KeepsRectangle("q BT 7 Tr /F1 12 Tf 100 700 Td (.) Tj ET Q"));
+            Assert.False(KeepsRectangle("BT 7 Tr /F1 12 Tf 100 700 Td (.) Tj ET q Q"));
         }
     }
 }
