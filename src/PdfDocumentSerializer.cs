@@ -1173,6 +1173,10 @@ internal sealed class PdfDocumentSerializer : BitUnpacker
 			{
 				// The handler is keyed from document.Id.CreationBytes, so an Id must exist at this
 				// point.
+				if (document.Id == null)
+				{
+					document.SetId(new Guid(IdGenerator.GenerateBytes(16)));
+				}
 				pdfPasswordEncryption3.InitializeHandler(document.Id.CreationBytes);
 				if (pdfPasswordEncryption3.EncryptionLevel.Equals(PdfEncryptionLevel.AES_256))
 				{

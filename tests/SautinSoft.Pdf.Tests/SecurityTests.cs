@@ -240,6 +240,14 @@ namespace SautinSoft.Pdf.Tests
         }
 
         [Fact]
+        public void EncryptedSaveWithoutIdUpdateStillWritesAnId()
+        {
+            string pdf = Save(o => { o.UpdateId = false; Encrypt(o, PdfEncryptionLevel.AES_128, "user", "owner"); });
+            Assert.Contains("/Encrypt ", pdf);
+            Assert.Equal(16, DocumentId(pdf).Length);
+        }
+
+        [Fact]
         public void EncryptionLevelAndSaveVersionRules()
         {
             var options = new PdfSaveOptions();
