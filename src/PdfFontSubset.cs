@@ -123,18 +123,22 @@ internal sealed class PdfFontSubset
 	/// <summary>
 	/// Writes one single-code range per glyph, sorted by key. Glyph 0x41 with text "A" gives
 	/// "&lt;0041&gt; &lt;0041&gt; &lt;0041&gt;". Entries with no text are left out and not counted.
+	/// A simple font's codes are one byte: its map declares the code space &lt;00&gt; &lt;FF&gt;
+	/// and writes "&lt;41&gt; &lt;41&gt; &lt;0041&gt;".
 	/// </summary>
-	private static void Update(PdfStream stream, IDictionary<Int32, Char[]> cids)
+	private static void Update(PdfStream stream, IDictionary<Int32, Char[]> cids, Boolean singleByte = false)
 	{
 		using (Stream s0 = stream.Open(PdfStreamDataMode.Write, PdfStreamDataState.Decoded))
 		using (StreamWriter sw = new StreamWriter(s0, Encoding.ASCII))
 		{
 			sw.Write("#C\n");
 			sw.Write("/CIDInit /ProcSet findresource begin\n");
+			if (singleByte)
+				sw.Write("1 begincodespacerange\n<00> <FF>\nendcodespacerange\n");
 			KeyValuePair<Int32, Char[]>[] mappings = cids.Where(kvp => kvp.Value.Length > 0).OrderBy(kvp => kvp.Key).ToArray();
 			sw.Write("{0} beginbfrange\n", mappings.Length);
 			foreach (var map in mappings)
-				sw.Write("<{0:X4}> <{0:X4}> <{1}>\n", map.Key, String.Join(String.Empty, map.Value.Select(ch => $@"{ (Int32)ch:X4}")));
+				sw.Write(singleByte ? "<{0:X2}> <{0:X2}> <{1}>\n" : "<{0:X4}> <{0:X4}> <{1}>\n", map.Key, String.Join(String.Empty, map.Value.Select(ch => $@"{ (Int32)ch:X4}")));
 			sw.Write("endbfrange\n");
 			sw.Write("end");
 		}
@@ -212,7 +216,7 @@ internal sealed class PdfFontSubset
 							toUnicode.Filters.AddFilter(PdfFilterType.FlateDecode);
 							fontDictionary[PdfName.ToUnicode] = toUnicode.ToIndirect(true);
 						}
-						PdfFontSubset.Update(toUnicode, map);
+						PdfFontSubset.Update(toUnicode, map, true);
 					}
 					else
 						fontDictionary.Remove(PdfName.ToUnicode);
