@@ -86,9 +86,9 @@ internal abstract partial class PdfFunction : PdfObject
 
     public double[] GetRange()
     {
-        // The extra argument is false only for Sampled and Stitching functions. A null entry makes
+        // The extra argument is false only for Sampled and PostScript functions. A null entry makes
         // the method return null.
-        PdfArray pdfArray = (PdfArray)DictionaryChain.GetEntryResolved(PdfObjectExtensions.GetDictionary(this), PdfName.Range, this.GetFunctionType() != FunctionKind.Sampled && this.GetFunctionType() != FunctionKind.Stitching, new PdfBasicObjectType[]
+        PdfArray pdfArray = (PdfArray)DictionaryChain.GetEntryResolved(PdfObjectExtensions.GetDictionary(this), PdfName.Range, this.GetFunctionType() != FunctionKind.Sampled && this.GetFunctionType() != FunctionKind.PostScript, new PdfBasicObjectType[]
         {
             PdfBasicObjectType.Array
         });
