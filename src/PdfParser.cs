@@ -66,6 +66,8 @@ internal sealed class PdfParser : CalculatorTokenReader
 
     private PdfCrossReferenceType crossReferenceType;
 
+    private HashSet<long> visitedXrefStreams = new HashSet<long>();
+
     /// <summary>The trailer dictionary read so far.</summary>
     private PdfDictionary C { get; set; }
 
@@ -206,8 +208,10 @@ internal sealed class PdfParser : CalculatorTokenReader
             }
             this.C = null;
             this.objectTable.u();
+            this.visitedXrefStreams.Clear();
             this.crossReferenceType = PdfCrossReferenceType.Table;
             long offset = this.xrefOffset;
+            HashSet<long> visitedTables = new HashSet<long> { offset };
             this.C = this.ReadCrossReferenceTable(offset);
             PdfDictionary trailer = this.C;
             for (; ; )
@@ -218,7 +222,7 @@ internal sealed class PdfParser : CalculatorTokenReader
                 {
                     return;
                 }
-                if ((long)previous == offset)
+                if (!visitedTables.Add((long)previous))
                 {
                     throw new IOException(StringLookup.Z(-1718247591));
                 }
@@ -353,6 +357,7 @@ internal sealed class PdfParser : CalculatorTokenReader
 
     private bool ReadCrossReferenceStream(long offset)
     {
+        this.visitedXrefStreams.Add(offset);
         base.Z(offset);
         if (!this.hhx())
         {
@@ -490,7 +495,7 @@ internal sealed class PdfParser : CalculatorTokenReader
                 }
             }
         }
-        if (previous == -1L)
+        if (previous == -1L || this.visitedXrefStreams.Contains(previous))
         {
             return true;
         }
