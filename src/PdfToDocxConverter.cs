@@ -1606,6 +1606,7 @@ internal sealed partial class PdfToDocxConverter
 						converter.SetPageBackground(section, RO.Z(background, backgroundOpacity));
 					}
 					double edge;
+					converter.floatingLayer = new ObjectLayer();
 					switch (options.LayoutMode)
 					{
 						case DocxLayoutMode.Flowing:

@@ -338,6 +338,24 @@ namespace SautinSoft.Pdf.Tests
         }
 
         [Fact]
+        public void ShapesOfOnePageAreNotGroupedWithTheNextPagesShapes()
+        {
+            using PdfDocument document = MakeDocument("First page", "Second page");
+            for (int i = 0; i < 2; i++)
+            {
+                PdfPathContent rectangle = document.Pages[i].Content.Elements.AddPath();
+                rectangle.AddRectangle(100, 300 + i * 50, 200, 100);
+                rectangle.Format.Fill.IsApplied = true;
+            }
+
+            XmlDocument body = OpenPackage(Save(document, new DocxSaveOptions { LayoutMode = DocxLayoutMode.Continuous }));
+
+            // One 200 x 100 pt rectangle per page; the second page's is not grouped with the first's.
+            Assert.Empty(All(body, "wgp"));
+            Assert.Equal(2, All(body, "extent").Count(e => e.GetAttribute("cx") == "2540000" && e.GetAttribute("cy") == "1270000"));
+        }
+
+        [Fact]
         public void TextClipHoldsUntilTheEndOfItsGroup()
         {
             // A 200 x 100 pt red rectangle after an invisible clipping "." far above it: kept when the clip was made inside
