@@ -193,7 +193,7 @@ internal sealed class PgmImageReader : IndexRange
 			byte b = this.ReadByte();
 			if (b == 35)
 			{
-				while (b != 10 && b != 13)
+				while (b != 10 && b != 13 && this.position <= this.stream.Length)
 				{
 					b = this.ReadByte();
 				}
@@ -217,7 +217,7 @@ internal sealed class PgmImageReader : IndexRange
 	{
 		int num = 0;
 		byte b = 0;
-		for (b = this.ReadByte(); b != 32 && b != 10 && b != 9 && b != 13; b = this.ReadByte())
+		for (b = this.ReadByte(); b != 32 && b != 10 && b != 9 && b != 13 && this.position <= this.stream.Length; b = this.ReadByte())
 		{
 			num = num * 10 + (b - 48);
 		}
