@@ -158,8 +158,8 @@ internal sealed class PngEncoder
         content.WriteByte(0);
         content.WriteByte(0);
 
-        using (DeflateStream deflate = new DeflateStream(content, CompressionMode.Compress))
-            deflate.Write(profile, 0, profile.Length);
+        using (ZOutputStream zlib = new ZOutputStream(content, 5))
+            zlib.Write(profile, 0, profile.Length);
 
         this.WriteChunk(profileChunkType, content.ToArray());
     }
