@@ -442,7 +442,7 @@ internal sealed partial class PostScriptFunction : PdfFunction
                                 }
 
                             case OperatorCode.Round:
-                                PushNumber(Math.Round(PopNumber()));
+                                PushNumber(Math.Floor(PopNumber() + 0.5));
                                 break;
 
                             case OperatorCode.Sin:
