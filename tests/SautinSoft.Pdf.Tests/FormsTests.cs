@@ -5,6 +5,7 @@ using System.Text.RegularExpressions;
 using SautinSoft.Pdf.Actions;
 using SautinSoft.Pdf.Annotations;
 using SautinSoft.Pdf.Forms;
+using SautinSoft.Pdf.Objects;
 using Xunit;
 
 namespace SautinSoft.Pdf.Tests
@@ -258,6 +259,49 @@ namespace SautinSoft.Pdf.Tests
             var other = document.Pages[0].Annotations.AddLink(10, 100, 50, 50);
             Assert.Throws<System.ArgumentException>(() => other.Actions.Add(link.Actions[0]));
         }
+
+        private static PdfDictionary UriAction(string url, PdfBasicObject next = null)
+        {
+            var action = PdfDictionary.Create();
+            action[PdfName.S] = PdfName.URI;
+            action[PdfName.URI] = PdfString.Create(url);
+            if (next != null)
+                action[PdfName.Next] = next;
+            return action;
+        }
+
+        private static PdfArray Actions(params PdfBasicObject[] actions)
+        {
+            var array = PdfArray.Create();
+            foreach (var action in actions)
+                array.Add(action);
+            return array;
+        }
+
+        [Fact]
+        public void RemovingTheFirstActionKeepsTheChainOfTheActionThatTakesItsPlace()
+        {
+            var link = new PdfDocument().Pages.Add().Annotations.AddLink(10, 10, 50, 50);
+            // Chains as a file holds them, with direct dictionaries: a -> [b -> d, c] and a -> [b -> [x], c].
+            foreach (var (b, expected) in new[] { (UriAction("b", UriAction("d")), "b d c"), (UriAction("b", Actions(UriAction("x"))), "b x c") })
+            {
+                link.GetDictionary()[PdfName.A] = UriAction("a", Actions(b, UriAction("c")));
+                link.Actions.RemoveAt(0);
+                Assert.Equal(expected, string.Join(" ", link.Actions.Cast<PdfOpenWebLinkAction>().Select(action => action.Url)));
+            }
+        }
+
+        [Fact]
+        public void RemovingAnActionInANextArrayKeepsTheArrayThatFollowsIt()
+        {
+            var link = new PdfDocument().Pages.Add().Annotations.AddLink(10, 10, 50, 50);
+            link.GetDictionary()[PdfName.A] = UriAction("a", Actions(UriAction("b", Actions(UriAction("x"), UriAction("y"))), UriAction("c")));
+
+            link.Actions.RemoveAt(1);
+
+            Assert.Equal(new[] { "a", "x", "y", "c" }, link.Actions.Cast<PdfOpenWebLinkAction>().Select(action => action.Url));
+        }
+
 
         [Fact]
         public void OutlinesNestPointToPagesAndCountOpenItems()

@@ -223,6 +223,18 @@ namespace SautinSoft.Pdf.Actions
                                 current.Remove(PdfName.Next);
                             }
                         }
+                        else if (item.Deref() is PdfArray nextArray)
+                        {
+                            // An array in an array is not walked, so its elements take the
+                            // removed action's slot one by one.
+                            var elements = nextArray.ToList();
+                            nextArray.Clear();
+                            array.RemoveAt(i);
+                            for (int k = 0; k < elements.Count; k++)
+                            {
+                                array.Insert(i + k, elements[k]);
+                            }
+                        }
                         else
                         {
                             // The successor takes the removed action's slot and keeps its place in
@@ -285,7 +297,29 @@ namespace SautinSoft.Pdf.Actions
 
                             if (array.Any(e => e.Deref() is PdfDictionary))
                             {
-                                dictionary[PdfName.Next] = array.MakeIndirect(true);
+                                var last = dictionary;
+                                PdfBasicObject lastNext;
+                                while ((lastNext = DictionaryChain.GetEntryResolved(last, PdfName.Next, true,
+                                    new[] { PdfBasicObjectType.Dictionary, PdfBasicObjectType.Array })) is PdfDictionary lastDictionary)
+                                {
+                                    last = lastDictionary;
+                                }
+
+                                if (lastNext is PdfArray lastArray)
+                                {
+                                    // Direct elements still belong to array, so they are detached
+                                    // before lastArray takes them.
+                                    var elements = array.ToList();
+                                    array.Clear();
+                                    foreach (var element in elements)
+                                    {
+                                        lastArray.Add(element);
+                                    }
+                                }
+                                else
+                                {
+                                    last[PdfName.Next] = array.MakeIndirect(true);
+                                }
                             }
                         }
                         else
