@@ -302,6 +302,20 @@ namespace SautinSoft.Pdf.Tests
             Assert.Equal(new[] { "a", "x", "y", "c" }, link.Actions.Cast<PdfOpenWebLinkAction>().Select(action => action.Url));
         }
 
+        [Fact]
+        public void LaunchActionWithoutFileSpecificationHasNoFilePath()
+        {
+            var link = new PdfDocument().Pages.Add().Annotations.AddLink(10, 10, 50, 50);
+            // A Launch action may name its target only in a platform dictionary such as Win.
+            var win = PdfDictionary.Create();
+            win[PdfName.F] = PdfString.Create("app.exe");
+            var launch = PdfDictionary.Create();
+            launch[PdfName.S] = PdfName.Launch;
+            launch[PdfName.Win] = win;
+            link.GetDictionary()[PdfName.A] = launch;
+
+            Assert.Null(Assert.IsType<PdfOpenFileAction>(link.Actions.Single()).FilePath);
+        }
 
         [Fact]
         public void OutlinesNestPointToPagesAndCountOpenItems()

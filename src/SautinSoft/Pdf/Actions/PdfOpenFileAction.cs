@@ -25,10 +25,12 @@ namespace SautinSoft.Pdf.Actions
                 {
                     return text.ToString();
                 }
-                else
+                else if (fileSpec is PdfDictionary dictionary)
                 {
-                    return PdfFileSpecification.FromDictionary((PdfDictionary)fileSpec).Name;
+                    return PdfFileSpecification.FromDictionary(dictionary).Name;
                 }
+
+                return null;
             }
             set
             {
