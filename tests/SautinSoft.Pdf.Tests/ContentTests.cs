@@ -380,5 +380,18 @@ namespace SautinSoft.Pdf.Tests
             // 0x9F has no PDFDoc character, so the bytes read as a byte string.
             Assert.Equal("A\u009F", PdfString.CreateFromBytes(new byte[] { 0x41, 0x9F }, PdfStringForm.Literal).ToString());
         }
+
+        [Fact]
+        public void AllRemoveTakesOutAGroupWithItsElements()
+        {
+            using var document = new PdfDocument();
+            PdfPage page = document.Pages.Add();
+            PdfContentGroup group = page.Content.Elements.AddGroup();
+            group.Elements.AddPath().AddRectangle(0, 0, 10, 10);
+            page.Content.Elements.AddPath().AddRectangle(20, 20, 10, 10);
+
+            Assert.Equal(1, page.Content.Elements.All().Remove(element => element is PdfContentGroup));
+            Assert.IsType<PdfPathContent>(page.Content.Elements.Single());
+        }
     }
 }

@@ -668,6 +668,14 @@ namespace SautinSoft.Pdf.Content
                 this.initialTransform = transform;
             }
 
+            private static bool IsInside(PdfContentElement element, PdfContentElement group)
+            {
+                for (var c = element?.Collection; c != null; c = ((PdfContentElement)c.GetOwner()).Collection)
+                    if ((object)c.GetOwner() == group)
+                        return true;
+                return false;
+            }
+
             /// <summary>
             /// Removes all elements in the collection that match the conditions defined by the specified predicate.
             /// </summary>
@@ -698,6 +706,9 @@ namespace SautinSoft.Pdf.Content
 
                         if (predicate(element, transform))
                         {
+                            while (IsInside(enumerator.Current, element))
+                                enumerator.MoveNext();
+
                             var collection = element.Collection;
                             collection.Remove(element);
                             removed++;
@@ -751,6 +762,9 @@ namespace SautinSoft.Pdf.Content
 
                         if (predicate(element))
                         {
+                            while (IsInside(enumerator.Current, element))
+                                enumerator.MoveNext();
+
                             var collection = element.Collection;
                             collection.Remove(element);
                             removed++;
