@@ -393,5 +393,85 @@ namespace SautinSoft.Pdf.Tests
             Assert.Equal(1, page.Content.Elements.All().Remove(element => element is PdfContentGroup));
             Assert.IsType<PdfPathContent>(page.Content.Elements.Single());
         }
+
+        private static PdfStream FormStream(string operators, PdfArray matrix, PdfDictionary resources)
+        {
+            PdfStream form = CreateStream(Encoding.ASCII.GetBytes(operators), PdfStreamDataState.Decoded);
+            form.Dictionary[PdfName.Type] = PdfName.XObject;
+            form.Dictionary[PdfName.Subtype] = PdfName.Create("Form");
+            form.Dictionary[PdfName.BBox] = Array(PdfInteger.Create(0), PdfInteger.Create(0), PdfInteger.Create(100), PdfInteger.Create(100));
+            if (matrix != null)
+                form.Dictionary[PdfName.Matrix] = matrix;
+            if (resources != null)
+                form.Dictionary[PdfName.Resources] = resources;
+            return form;
+        }
+
+        // Where each filled path lands: its bounds under the transforms of the groups around it.
+        private static (double Left, double Bottom, double Right, double Top)[] PlacedFills(PdfContent content)
+        {
+            var placed = new System.Collections.Generic.List<(double, double, double, double)>();
+            var walk = content.Elements.All().GetEnumerator();
+            while (walk.MoveNext())
+            {
+                if (walk.Current is PdfPathContent path && !path.Format.Clip.IsApplied)
+                {
+                    PdfQuad quad = walk.Transform.Transform(path.Bounds);
+                    placed.Add((quad.Left, quad.Bottom, quad.Right, quad.Top));
+                }
+            }
+            return placed.ToArray();
+        }
+
+        private static PdfArray Scale2 => Array(PdfInteger.Create(2), PdfInteger.Create(0), PdfInteger.Create(0), PdfInteger.Create(2), PdfInteger.Create(0), PdfInteger.Create(0));
+
+        [Fact]
+        public void FlattenedNestedFormKeepsItsMatrix()
+        {
+            using var document = new PdfDocument();
+            PdfStream inner = FormStream("0 0 10 10 re f", Scale2, PdfDictionary.Create());
+            PdfStream outer = FormStream("/Fm1 Do", null, Dictionary(("XObject", Dictionary(("Fm1", PdfIndirectObject.Create(inner))))));
+            PdfContent content = ReadContent(document, "/Fm0 Do", Dictionary(("XObject", Dictionary(("Fm0", PdfIndirectObject.Create(outer))))));
+
+            content.Elements.OfType<PdfFormContent>().Single().Flatten();
+
+            Assert.Equal(new[] { (0.0, 0.0, 20.0, 20.0) }, PlacedFills(content));
+        }
+
+        [Fact]
+        public void FlattenedFormAppliesItsMatrixAfterTheTransformsInsideIt()
+        {
+            using var document = new PdfDocument();
+            PdfStream inner = FormStream("0 0 10 10 re f", null, PdfDictionary.Create());
+            // Inside a form scaled by 2: a shifted path and a shifted nested form.
+            PdfStream outer = FormStream("1 0 0 1 10 0 cm 0 0 5 5 re f 1 0 0 1 -5 0 cm /Fm1 Do", Scale2,
+                Dictionary(("XObject", Dictionary(("Fm1", PdfIndirectObject.Create(inner))))));
+            PdfContent content = ReadContent(document, "/Fm0 Do", Dictionary(("XObject", Dictionary(("Fm0", PdfIndirectObject.Create(outer))))));
+
+            content.Elements.OfType<PdfFormContent>().Single().Flatten();
+
+            Assert.Equal(new[] { (20.0, 0.0, 30.0, 10.0), (10.0, 0.0, 30.0, 20.0) }, PlacedFills(content));
+        }
+
+        [Fact]
+        public void FlatteningAFormWithoutResourcesKeepsTheImageItTakesFromThePage()
+        {
+            using var document = new PdfDocument();
+            PdfStream image = CreateStream(new byte[] { 0 }, PdfStreamDataState.Decoded);
+            image.Dictionary[PdfName.Type] = PdfName.XObject;
+            image.Dictionary[PdfName.Subtype] = PdfName.Image;
+            image.Dictionary[PdfName.Create("Width")] = PdfInteger.Create(1);
+            image.Dictionary[PdfName.Create("Height")] = PdfInteger.Create(1);
+            image.Dictionary[PdfName.ColorSpace] = PdfName.DeviceGray;
+            image.Dictionary[PdfName.Create("BitsPerComponent")] = PdfInteger.Create(8);
+            // A form without Resources uses those of the page that draws it.
+            PdfStream form = FormStream("10 0 0 10 0 0 cm /Im0 Do", null, null);
+            PdfContent content = ReadContent(document, "/Fm0 Do",
+                Dictionary(("XObject", Dictionary(("Fm0", PdfIndirectObject.Create(form)), ("Im0", PdfIndirectObject.Create(image))))));
+
+            PdfContentGroup group = content.Elements.OfType<PdfFormContent>().Single().Flatten();
+
+            Assert.Single(group.Elements.All().OfType<PdfImageContent>());
+        }
     }
 }

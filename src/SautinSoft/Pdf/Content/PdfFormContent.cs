@@ -119,8 +119,8 @@ namespace SautinSoft.Pdf.Content
 
                     // Since we are copying a group of other elements, we need to
                     // combine this group's transform matrix with the form's one 
-                    // for proper positioning on the page, hence Transform = matrix * Transform.
-                    dstGroup.Transform = formMatrix * dstGroup.Transform;
+                    // for proper positioning on the page, hence Transform = Transform * matrix.
+                    dstGroup.Transform = dstGroup.Transform * formMatrix;
 
                     // Recursively call this routine to process nested elements
                     FlattenGroup(sourceGroup.Elements, dstGroup.Elements, PdfMatrix.Identity, flattenForms, visualTextEdit);
@@ -133,16 +133,17 @@ namespace SautinSoft.Pdf.Content
                     dstGroup.Format = nestedForm.Format;
 
                     // The nested form's content is clipped by its own bounding box.
-                    dstGroup.Transform = formMatrix * nestedForm.Transform;
+                    dstGroup.Transform = nestedForm.Transform * formMatrix;
                     PdfPathContent rect = dstGroup.Elements.AddPath();
                     var bbox = nestedForm.Form.BoundingBox;
                     rect.AddRectangle(bbox.Left, bbox.Bottom, bbox.Width, bbox.Height);
                     rect.Format.Clip.IsApplied = true;
+                    rect.Transform = nestedForm.Form.Transform;
 
                     PdfContent nestedFormContent = nestedForm.Content;
                     if (nestedFormContent != null)
                     {
-                        FlattenGroup(nestedFormContent.Elements, dstGroup.Elements, PdfMatrix.Identity, flattenForms, visualTextEdit);
+                        FlattenGroup(nestedFormContent.Elements, dstGroup.Elements, nestedForm.Form.Transform, flattenForms, visualTextEdit);
                     }
                 }
                 else
@@ -151,7 +152,7 @@ namespace SautinSoft.Pdf.Content
                     PdfVisualContentElement copiedElement = dstCollection.AddClone(element) as PdfVisualContentElement;
                     if (copiedElement != null)
                     {
-                        copiedElement.Transform = formMatrix * copiedElement.Transform;
+                        copiedElement.Transform = copiedElement.Transform * formMatrix;
 
                         // Handle text edits
                         if (copiedElement is PdfTextContent copiedText)
@@ -188,7 +189,6 @@ namespace SautinSoft.Pdf.Content
                 // Edit mode stays open through the whole flatten. At the end it is closed only
                 // when the holder is not a page.
                 parentContent.BeginEdit();
-                parentContent.GetContext().XObjects().Clear();
             }
 
             // Create the group which will hold all flattened elements.
