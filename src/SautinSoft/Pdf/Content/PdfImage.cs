@@ -359,7 +359,7 @@ namespace SautinSoft.Pdf.Content
                     using (Stream pdfImageStream = pdfImage.Open(PdfStreamDataMode.Write, PdfStreamDataState.Decoded))
                     {
                         Stream pdfImageMaskStream = null;
-                        if (image.jns() == AlphaMode.ASSOCALPHA)
+                        if (image.jns() == AlphaMode.ASSOCALPHA || image.jns() == AlphaMode.UNASSALPHA)
                         {
                             pdfImageMask = PdfStream.Create();
                             pdfImageMask.Dictionary[PdfName.Subtype] = PdfName.Image;
