@@ -117,7 +117,7 @@ namespace SautinSoft.Pdf.Facades
 			{
 				// The end is clamped to the last page. Start 3, Count 10 on a 5-page source gives
 				// pages 3 and 4. Count 0, or a start past the end, adds nothing.
-				var end = Math.Min(range.Start + range.Count - 1, pageCount - 1);
+				var end = (int)Math.Min((long)range.Start + range.Count - 1, pageCount - 1);
 				if (range.Start <= end)
 				{
 					for (var i = range.Start; i <= end; i++)
