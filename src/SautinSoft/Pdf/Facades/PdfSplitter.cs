@@ -40,7 +40,7 @@ namespace SautinSoft.Pdf.Facades
 				{
 					// This is the inclusive last index, clamped to the document. Start 3, Count 10
 					// on 5 pages yields pages 3 and 4.
-					var len = Math.Min(range.Start + range.Count - 1, pageCount - 1);
+					var len = (int)Math.Min((long)range.Start + range.Count - 1, pageCount - 1);
 					for (var i = range.Start; i <= len; i++)
 					{
 						var outDoc = new PdfDocument();
@@ -94,7 +94,7 @@ namespace SautinSoft.Pdf.Facades
 				}
 				using var doc = PdfDocument.Load(path, options);
 				// A start past the last page leaves the loop empty.
-				var len = Math.Min(startPage + pageCount - 1, doc.Pages.Count - 1);
+				var len = (int)Math.Min((long)startPage + pageCount - 1, doc.Pages.Count - 1);
 				for (var i = startPage; i <= len; i++)
 				{
 					using var outDoc = new PdfDocument();
