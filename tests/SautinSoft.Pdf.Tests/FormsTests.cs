@@ -353,5 +353,18 @@ namespace SautinSoft.Pdf.Tests
             Assert.Contains("/Count -2", ObjWith(pdf, "/Title(Closed)"));
             Assert.DoesNotContain("(Removed)", pdf);
         }
+
+        [Fact]
+        public void CheckBoxIsCheckedByItsExportValue()
+        {
+            var document = new PdfDocument();
+            var checkBox = document.Form.Fields.AddCheckBox(document.Pages.Add(), 100, 560, 15, 15);
+            checkBox.ExportValue = "Agree";
+
+            checkBox.Value = "Agree";
+
+            Assert.True(checkBox.Checked);
+            Assert.Contains("/V/Yes", ObjWith(Save(document), "/T(CheckBox1)"));
+        }
     }
 }

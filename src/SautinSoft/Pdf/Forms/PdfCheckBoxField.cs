@@ -228,9 +228,9 @@ namespace SautinSoft.Pdf.Forms
 
         private protected override void WriteValue(object value)
         {
-            // Only the text of Yes checks the box. Any other value, including null or another
-            // export name, unchecks it.
-            SetChecked(object.Equals(value, PdfName.Yes.ToText()));
+            // The text of Yes or of this box's export value checks the box. Any other value,
+            // including null, unchecks it.
+            SetChecked(value != null && (object.Equals(value, PdfName.Yes.ToText()) || object.Equals(value, ExportValue)));
         }
 
         internal override PdfAnnotation CloneFor(PdfDocument doc)
