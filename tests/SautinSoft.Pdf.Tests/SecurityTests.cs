@@ -592,5 +592,18 @@ namespace SautinSoft.Pdf.Tests
                 Directory.Delete(directory, true);
             }
         }
+
+        [Fact]
+        public void VisibleSignatureShowsTheDistinguishedName()
+        {
+            using var certificate = CreateRsaCertificate();
+            Signed signed = SignAndSave(field => field.Sign(new PdfSigner(certificate) { DistinguishedName = "CN=Security Tests, O=Tests" }));
+
+            var layer = (SautinSoft.Pdf.Objects.PdfDictionary)signed.Field.Appearance.SignatureLayer.GetCollection();
+            using var content = layer.Stream.Open(SautinSoft.Pdf.Objects.PdfStreamDataMode.Read, SautinSoft.Pdf.Objects.PdfStreamDataState.Decoded);
+            var decoded = new MemoryStream();
+            content.CopyTo(decoded);
+            Assert.Contains("(DN: CN=Security Tests, O=Tests)", Encoding.Latin1.GetString(decoded.ToArray()));
+        }
     }
 }

@@ -958,15 +958,24 @@ namespace SautinSoft.Pdf.Forms
 				text.FontSize = FontSize == 0 ? 12 : FontSize;
 				text.Color = FontColor;
 
-				// Lines come in a fixed order: name, reason, location, date, library version. Null
-				// or empty values are skipped. Each later entry starts a new line only if
-				// something came before it. Labels are written only when IncludeLabels is set and
-				// the label is not empty.
+				// Lines come in a fixed order: name, distinguished name, reason, location, date,
+				// library version. Null or empty values are skipped. Each later entry starts a new
+				// line only if something came before it. Labels are written only when IncludeLabels
+				// is set and the label is not empty.
 				if (!string.IsNullOrEmpty(Name))
 				{
 					if (IncludeLabels && !string.IsNullOrEmpty(NameLabel))
 						text.Append(NameLabel);
 					text.Append(Name);
+				}
+
+				if (!string.IsNullOrEmpty(DistinguishedName))
+				{
+					if (text.Length > 0)
+						text.AppendLine();
+					if (IncludeLabels && !string.IsNullOrEmpty(DistinguishedNameLabel))
+						text.Append(DistinguishedNameLabel);
+					text.Append(DistinguishedName);
 				}
 
 				if (!string.IsNullOrEmpty(Reason))
