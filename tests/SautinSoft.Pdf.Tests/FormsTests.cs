@@ -366,5 +366,21 @@ namespace SautinSoft.Pdf.Tests
             Assert.True(checkBox.Checked);
             Assert.Contains("/V/Yes", ObjWith(Save(document), "/T(CheckBox1)"));
         }
+
+        [Fact]
+        public void CombOfCharactersOfAFieldUnderAParentIsReadAndDrawnInCells()
+        {
+            var document = new PdfDocument();
+            var text = document.Form.Fields.AddText(document.Pages.Add(), 100, 600, 100, 20);
+            text.Name = "Group.Code";
+            text.CombOfCharacters = 5;
+            text.Value = "ABC";
+
+            Save(document);
+
+            Assert.Equal(5, text.CombOfCharacters);
+            // Comb layout draws each character on its own.
+            Assert.Contains("(A)", Encoding.Latin1.GetString(ReadDecoded(text.Appearance.Get())));
+        }
     }
 }

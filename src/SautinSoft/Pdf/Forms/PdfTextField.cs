@@ -73,7 +73,10 @@ namespace SautinSoft.Pdf.Forms
                 // an integer MaxLen still yields null.
                 if (this.HasFlag(0x1000000))
                 {
-                    var r = DictionaryChain.GetEntryResolved(this.Dict, PdfName.MaxLen, true, new[] { PdfBasicObjectType.Number }) as PdfInteger;
+                    var r = DictionaryChain.EnumerateParents(this.Dict, true)
+                        .Select(dict => DictionaryChain.GetEntryResolved(dict, PdfName.MaxLen, true, new[] { PdfBasicObjectType.Number }))
+                        .OfType<PdfInteger>()
+                        .FirstOrDefault();
                     if (r != null)
                     {
                         return r.Value;
