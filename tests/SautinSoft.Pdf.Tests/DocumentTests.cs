@@ -239,6 +239,19 @@ namespace SautinSoft.Pdf.Tests
         }
 
         [Fact]
+        public void NamesWithEqualHashesStayDistinctKeys()
+        {
+            // "bVsS" and "eGea" have the same hash code.
+            PdfName first = PdfName.Create("bVsS"), second = PdfName.Create("eGea");
+            Assert.NotEqual(first, second);
+            var dictionary = PdfDictionary.Create();
+            dictionary[first] = PdfInteger.Create(1);
+            dictionary[second] = PdfInteger.Create(2);
+            Assert.Equal(2, dictionary.Count);
+            Assert.Equal(PdfInteger.Create(1), dictionary[first]);
+        }
+
+        [Fact]
         public void MergerAndSplitterRejectInputThatIsNotPdf()
         {
             var notPdf = Encoding.ASCII.GetBytes("plain text, not a document");

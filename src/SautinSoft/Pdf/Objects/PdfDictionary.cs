@@ -280,7 +280,7 @@ namespace SautinSoft.Pdf.Objects
 			int hashCode = key.GetHashCode();
 			for (BucketEntry bucketEntry = buckets[(hashCode & 0x7FFFFFFF) % buckets.Length]; bucketEntry != null; bucketEntry = bucketEntry.Next)
 			{
-				if (bucketEntry.Entry.Key.GetHashCode() == hashCode)
+				if (bucketEntry.Entry.Key.GetHashCode() == hashCode && bucketEntry.Entry.Key.Equals(key))
 				{
 					return bucketEntry;
 				}
@@ -407,7 +407,7 @@ namespace SautinSoft.Pdf.Objects
 			BucketEntry previous = null;
 			while (bucketEntry != null)
 			{
-				if (bucketEntry.Entry.Key.GetHashCode() == hashCode)
+				if (bucketEntry.Entry.Key.GetHashCode() == hashCode && bucketEntry.Entry.Key.Equals(key))
 				{
 					EnsureWritable();
 					// Unlinks the node from its predecessor, or from the slot itself when it heads

@@ -550,7 +550,7 @@ namespace SautinSoft.Pdf.Objects
 		public static readonly PdfName MK = Create("MK");
 		public static readonly PdfName ML = Create("ML");
 		public static readonly PdfName MMType1 = Create("MMType1");
-		public static readonly PdfName MN = Create("ML");
+		public static readonly PdfName MN = Create("MN");
 		public static readonly PdfName ModDate = Create("ModDate");
 		public static readonly PdfName Movie = Create("Movie");
 		public static readonly PdfName MR = Create("MR");
@@ -1229,7 +1229,7 @@ namespace SautinSoft.Pdf.Objects
 		public bool Equals(PdfName other)
 		{
 			// A null argument gives false.
-			return other != null && this.GetHashCode() == other.GetHashCode();
+			return other != null && this.IsPlain() == other.IsPlain() && this.m_value.SequenceEqual(other.m_value);
 		}
 
 		public override bool Equals(object obj)
