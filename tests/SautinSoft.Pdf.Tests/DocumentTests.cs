@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml.Linq;
 using SautinSoft.Pdf.Content;
 using SautinSoft.Pdf.Facades;
 using SautinSoft.Pdf.Objects;
@@ -126,6 +127,18 @@ namespace SautinSoft.Pdf.Tests
                 inherited.MediaBox = null;
                 Assert.Equal(180, inherited.Rotate);
                 Assert.Equal(new PdfSize(100, 200), inherited.Size);
+            }
+        }
+
+        [Fact]
+        public void MetadataAddStoresTheProperty()
+        {
+            using (var document = new PdfDocument())
+            {
+                var producer = XName.Get("Producer", "http://ns.adobe.com/pdf/1.3/");
+                document.Metadata.Add(new XElement(producer, "Report tool"));
+                Assert.True(document.Metadata.IsValid);
+                Assert.Equal("Report tool", document.Metadata[producer].Value);
             }
         }
 
