@@ -74,12 +74,8 @@ namespace SautinSoft.Pdf.Security
                     // This key is right.
 
                     var keyType = (CKK)(uint)session.GetAttributeValue(objectHandle, attList1)[0].GetValueAsUlong();
-                    // The input is already a digest, and a hash-and-sign mechanism would hash it
-                    // again, so none counts as allowed and the raw mechanism of the key type is used.
-                    var allowedMechanisms = new List<CKM>();
-
-                    // Prefer a combined hash-and-sign mechanism, which hashes its input on the
-                    // token. The raw mechanisms used as fallbacks sign the input bytes as given.
+                    // A combined hash-and-sign mechanism hashes its input on the token, so it is
+                    // replaced below by the raw mechanism, which signs the input bytes as given.
                     switch (keyType)
                     {
                         case CKK.CKK_RSA:
@@ -132,12 +128,11 @@ namespace SautinSoft.Pdf.Security
                                     break;
                             }
 
-                            // The key's CKA_ALLOWED_MECHANISMS decides whether the combined
-                            // mechanism can be used. If it is not listed, only the padding choice
-                            // is kept.
-                            if (!allowedMechanisms.Contains(ckm))
+                            // The input is already a digest, so a combined mechanism is not used.
+                            // Only the padding choice is kept.
+                            if (ckm != CKM.CKM_RSA_PKCS && ckm != CKM.CKM_RSA_PKCS_PSS)
                             {
-                                // when ckm is not present in the retrieved mechanism list, the given hash is signed directly
+                                // when ckm is a combined mechanism, the given hash is signed directly
                                 if (PdfRSASignaturePadding.Pss.Equals(rsaSignaturePadding))
                                 {
                                     ckm = CKM.CKM_RSA_PKCS_PSS; // Sign the given hash with RSA PKCS#1-PSS
@@ -167,9 +162,9 @@ namespace SautinSoft.Pdf.Security
                                     break;
                             }
 
-                            if (!allowedMechanisms.Contains(ckm))
+                            if (ckm != CKM.CKM_ECDSA)
                             {
-                                // when ckm is not present in the retrieved mechanism list, the given hash is signed directly
+                                // when ckm is a combined mechanism, the given hash is signed directly
                                 ckm = CKM.CKM_ECDSA;
                             }
                             break;
@@ -191,9 +186,9 @@ namespace SautinSoft.Pdf.Security
                                     break;
                             }
 
-                            if (!allowedMechanisms.Contains(ckm))
+                            if (ckm != CKM.CKM_DSA)
                             {
-                                // when ckm is not present in the retrieved mechanism list, the given hash is signed directly
+                                // when ckm is a combined mechanism, the given hash is signed directly
                                 ckm = CKM.CKM_DSA;
                             }
                             break;
