@@ -123,9 +123,12 @@ namespace SautinSoft.Pdf.Security
                 {
                     // Token sessions belong to the loaded library, so they are closed before the
                     // library is unloaded.
-                    foreach (PdfPkcs11Token token in Tokens)
+                    if (tokens != null)
                     {
-                        token.CloseSession();
+                        foreach (PdfPkcs11Token token in Tokens)
+                        {
+                            token.CloseSession();
+                        }
                     }
 
                     pkcs11Library.Dispose();
