@@ -95,10 +95,14 @@ internal sealed class TextFlowNode : InlineLayoutNode
         // Fixed tabs and embedded output never overflow.
         if (this.IsFixed() || settings.Embedded)
         {
-            // A Center tab needs a text run among its siblings, and that run's stretch is turned
-            // off. With no text run, the cast yields null and GetOptions throws.
+            // A Center tab turns off the stretch of the first text run among its siblings. With no
+            // text run, nothing is changed.
             if (this.element.GetKind() == TabKind.Center)
-                ((TextRunNode)base.EnumerateSiblings(false).FirstOrDefault(node => node is TextRunNode)).GetOptions().Stretch = false;
+            {
+                var run = (TextRunNode)base.EnumerateSiblings(false).FirstOrDefault(node => node is TextRunNode);
+                if (run != null)
+                    run.GetOptions().Stretch = false;
+            }
 
             return LayoutResult.Fit;
         }
