@@ -177,6 +177,10 @@ internal static class TokenParserExtensions
                 }
                 ReaderHelper.C(reader);
                 value = reader.ReadObject();
+                if (value == null)
+                {
+                    return null;
+                }
                 list.Add(value);
                 c = ReaderHelper.u(reader);
             }
