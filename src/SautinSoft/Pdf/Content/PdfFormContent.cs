@@ -116,6 +116,9 @@ namespace SautinSoft.Pdf.Content
                 if (element is PdfContentGroup sourceGroup)
                 {
                     PdfContentGroup dstGroup = dstCollection.AddClone(sourceGroup) as PdfContentGroup;
+                    // The clone brings copies of the group's elements; the call below copies them
+                    // again one by one, so the clone starts empty.
+                    dstGroup.Elements.Clear();
 
                     // Since we are copying a group of other elements, we need to
                     // combine this group's transform matrix with the form's one 
