@@ -408,7 +408,7 @@ public sealed partial class PdfFileSpecification : PdfObject
                 return null;
             }
             int? folder = null;
-            // The folder id is taken from the key text only when the key starts with "<E",
+            // The folder id is taken from the key text only when the key starts with "<",
             // contains '>', and the text from index 1 up to '>' parses as an int. Otherwise the
             // result is null.
             string text = keyValuePair.Key.ToString().TrimStart(Array.Empty<char>());
