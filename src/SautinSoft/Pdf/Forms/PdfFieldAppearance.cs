@@ -75,7 +75,7 @@ public abstract class PdfFieldAppearance : PdfAppearance
     /// The background is read from BG in MK. The array length picks the space: 1 is gray, 3 is RGB,
     /// 4 is CMYK. Any other length, or a missing BG, yields null. Missing items read as 0.
     /// </summary>
-    private protected PdfColor? adh5hajpl9efctzbrp8w5y3hznlargawFgu()
+    private protected PdfColor? GetBackgroundColor()
     {
         PdfDictionary pdfDictionary = GetAppearanceDictionary(false);
         PdfArray pdfArray = pdfDictionary != null ? DictionaryChain.GetEntryResolved(pdfDictionary, PdfName.BG, true, new PdfBasicObjectType[] { PdfBasicObjectType.Array }) as PdfArray : null;
@@ -95,7 +95,7 @@ public abstract class PdfFieldAppearance : PdfAppearance
         return null;
     }
 
-    private protected void adh5hajpl9efctzbrp8w5y3hznlargawFgu(PdfColor? value)
+    private protected void SetBackgroundColor(PdfColor? value)
     {
         if (value.HasValue)
         {

@@ -128,8 +128,8 @@ namespace SautinSoft.Pdf.Forms
 		/// </summary>
 		public PdfColor? BackgroundColor
 		{
-			get { return adh5hajpl9efctzbrp8w5y3hznlargawFgu(); }
-			set { adh5hajpl9efctzbrp8w5y3hznlargawFgu(value); }
+			get { return GetBackgroundColor(); }
+			set { SetBackgroundColor(value); }
 		}
 
 		/// <summary>

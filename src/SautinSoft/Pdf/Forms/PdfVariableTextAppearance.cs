@@ -24,8 +24,8 @@ namespace SautinSoft.Pdf.Forms
         /// </summary>
         public PdfColor? BackgroundColor
         {
-            get => adh5hajpl9efctzbrp8w5y3hznlargawFgu();
-            set => adh5hajpl9efctzbrp8w5y3hznlargawFgu(value);
+            get => GetBackgroundColor();
+            set => SetBackgroundColor(value);
         }
 
         /// <summary>
