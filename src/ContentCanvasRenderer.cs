@@ -135,7 +135,7 @@ internal sealed partial class ContentCanvasRenderer : IContentRenderer
                             // font's jls() matrix is applied before that scaling.
                             glyphMatrix.Scale(fontSize * text.Format.Text.HorizontalScaling, fontSize, 0.0, 0.0);
                             glyphMatrix = type3Font.jls() * glyphMatrix;
-                            content.k9kbmexpck5cmwn3sr5h9b8p6tuh8we4FgZ(this, glyphMatrix);
+                            content.Render(this, glyphMatrix);
                             this.canvas.Restore();
                         }
                     }
@@ -352,7 +352,7 @@ internal sealed partial class ContentCanvasRenderer : IContentRenderer
         // in form space.
         transform = form.Form.Transform * transform;
         this.ClipToQuad(PdfQuad.FromRectangle(form.Form.BoundingBox), transform);
-        content.k9kbmexpck5cmwn3sr5h9b8p6tuh8we4FgZ(this, transform);
+        content.Render(this, transform);
         this.canvas.Restore();
     }
 

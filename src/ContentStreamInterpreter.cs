@@ -637,7 +637,7 @@ internal sealed partial class ContentStreamInterpreter
             // An unresolved name leaves y unchanged. Otherwise y is replaced by the value the
             // colour space produces.
             if (colorSpace != null)
-                processor.currentState().y = colorSpace.gy4b376azbswpdy7mfh35jasrahvtkalFgZ();
+                processor.currentState().y = colorSpace.InitialColor;
         }
     }
 
@@ -1263,7 +1263,7 @@ internal sealed partial class ContentStreamInterpreter
         {
             PdfColorSpace colorSpace = processor.GetColorSpace((PdfName)args[0]);
             if (colorSpace != null)
-                processor.currentState().C = colorSpace.gy4b376azbswpdy7mfh35jasrahvtkalFgZ();
+                processor.currentState().C = colorSpace.InitialColor;
         }
     }
     

@@ -18,7 +18,7 @@ static partial class DictionaryChain {
             if (!(value is PdfIndirectObject)) {
                 throw InvalidPdfDictionaryEntryException.CreateUnexpectedType(dictionary, name, value, new PdfBasicObjectType[] { PdfBasicObjectType.IndirectObject });
             }
-            value = value.jpa2yjrzqjz5kytp4eapd96x4jb8lab7FgZ();
+            value = value.Deref();
             if (value != SautinSoft.Pdf.Objects.PdfBasicObject.Null) {
                 // An empty types array accepts any object type.
                 if (types.Length != 0 && !System.Linq.Enumerable.Any<SautinSoft.Pdf.Objects.PdfBasicObjectType>(types, delegate (SautinSoft.Pdf.Objects.PdfBasicObjectType type) {
@@ -71,7 +71,7 @@ static partial class DictionaryChain {
     /// </summary>
     public static SautinSoft.Pdf.Objects.PdfBasicObject GetEntryResolved(this PdfDictionary dictionary, SautinSoft.Pdf.Objects.PdfName name, bool optional, params SautinSoft.Pdf.Objects.PdfBasicObjectType[] types) {
         if (dictionary.TryGetValue(name, out var value)) {
-            if ((value = value.jpa2yjrzqjz5kytp4eapd96x4jb8lab7FgZ()) != SautinSoft.Pdf.Objects.PdfBasicObject.Null) {
+            if ((value = value.Deref()) != SautinSoft.Pdf.Objects.PdfBasicObject.Null) {
                 if (types.Length != 0 && !System.Linq.Enumerable.Any<SautinSoft.Pdf.Objects.PdfBasicObjectType>(types, delegate (SautinSoft.Pdf.Objects.PdfBasicObjectType type) {
                     return type == value.ObjectType;
                 })) {

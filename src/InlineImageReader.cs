@@ -107,7 +107,7 @@ internal sealed class InlineImageReader : CalculatorTokenReader
                 return colorSpaceName;
             }
             SautinSoft.Pdf.Content.Colors.PdfColorSpace pdfColorSpace = interpreter.GetColorSpace(pdfName2);
-            if (pdfColorSpace != null && pdfColorSpace.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ() is SautinSoft.Pdf.Objects.PdfArray pdfArray3)
+            if (pdfColorSpace != null && pdfColorSpace.GetCollection() is SautinSoft.Pdf.Objects.PdfArray pdfArray3)
             {
                 if (pdfArray3.Indirect != null)
                 {

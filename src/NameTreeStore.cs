@@ -124,7 +124,7 @@ internal sealed class NameTreeStore<T0> : PdfTree<PdfString, T0>, IList, ICollec
 
         PdfArray kids = DictionaryChain.GetEntryResolved(node, PdfName.Kids, true, PdfBasicObjectType.Array) as PdfArray;
         // Kids that are not dictionaries are dropped.
-        IEnumerable<PdfDictionary> enumerable = ((kids == null) ? null : kids.Select(item => item.jpa2yjrzqjz5kytp4eapd96x4jb8lab7FgZ()).OfType<PdfDictionary>());
+        IEnumerable<PdfDictionary> enumerable = ((kids == null) ? null : kids.Select(item => item.Deref()).OfType<PdfDictionary>());
         if (enumerable != null)
         {
             foreach (PdfDictionary item in enumerable)
@@ -141,7 +141,7 @@ internal sealed class NameTreeStore<T0> : PdfTree<PdfString, T0>, IList, ICollec
 
     private protected override bool RemoveKey(PdfString key)
     {
-        if (ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ() == null)
+        if (GetCollection() == null)
         {
             return false;
         }
@@ -159,10 +159,10 @@ internal sealed class NameTreeStore<T0> : PdfTree<PdfString, T0>, IList, ICollec
         }).Select(entry => (text: entry.Key.ToString(PdfEncoding.Byte), key: entry.Key, value: entry.Value)).ToArray();
         // Ordinal order compares char codes, so "B" (0x42) sorts before "a" (0x61).
         Array.Sort(array, (first, second) => string.Compare(first.text, second.text, StringComparison.Ordinal));
-        PdfDictionary pdfDictionary = ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ() as PdfDictionary;
+        PdfDictionary pdfDictionary = GetCollection() as PdfDictionary;
         if (pdfDictionary == null)
         {
-            pdfDictionary = (PdfDictionary)ajzj7qle6msphkqp5vremzmb9jb7djfvFgu();
+            pdfDictionary = (PdfDictionary)GetBasicCollection();
         }
         else
         {
@@ -199,10 +199,10 @@ internal sealed class NameTreeStore<T0> : PdfTree<PdfString, T0>, IList, ICollec
                 : EnumerateEntries())
             .Select(entry => (text: entry.Key.ToString(PdfEncoding.Byte), key: entry.Key, value: entry.Value)).ToArray();
         Array.Sort(array, (first, second) => string.Compare(first.text, second.text, StringComparison.Ordinal));
-        PdfDictionary pdfDictionary = ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ() as PdfDictionary;
+        PdfDictionary pdfDictionary = GetCollection() as PdfDictionary;
         if (pdfDictionary == null)
         {
-            pdfDictionary = (PdfDictionary)ajzj7qle6msphkqp5vremzmb9jb7djfvFgu();
+            pdfDictionary = (PdfDictionary)GetBasicCollection();
         }
         else
         {

@@ -99,8 +99,8 @@ internal static class PageImageExporter
             // The argument order matters because matrix products do not commute.
             transform = PdfMatrix.Multiply(page.Transform, transform);
             var renderer = new ContentCanvasRenderer(canvas, cache);
-            page.Content.k9kbmexpck5cmwn3sr5h9b8p6tuh8we4FgZ(renderer, transform);
-            var document = ((PdfBasicContainer)page.GetBasicCollection9()).GetDocument();
+            page.Content.Render(renderer, transform);
+            var document = ((PdfBasicContainer)page.GetBasicCollection()).GetDocument();
             foreach (var annotation in page.Annotations)
             {
                 // Annotations without an appearance form are skipped.
@@ -124,7 +124,7 @@ internal static class PageImageExporter
                     renderer.Reset();
                     // The annotation placement is applied ahead of the full page-to-bitmap
                     // transform.
-                    content.k9kbmexpck5cmwn3sr5h9b8p6tuh8we4FgZ(renderer, annotationTransform * transform);
+                    content.Render(renderer, annotationTransform * transform);
                 }
             }
 

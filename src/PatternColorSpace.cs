@@ -16,7 +16,7 @@ internal sealed class PatternColorSpace : PdfColorSpace
     }
     public PdfColorSpace ResolveBaseSpace()
     {
-        if (ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ() == null)
+        if (GetCollection() == null)
             return null;
         // Item 1 is the underlying space, either a name or an array. A bare name is wrapped in a
         // one-element array so FromArray handles both forms.

@@ -623,12 +623,12 @@ internal sealed class PdfContentWriter : ByteSink
 		}
 		mark.Tag.Z().WriteTo(this);
 		// With no properties, only the tag and the operator are written.
-		if (mark.Properties.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ().Count == 0)
+		if (mark.Properties.GetCollection().Count == 0)
 		{
 			Z((mark.MarkType == PdfContentMarkType.Point) ? StringLookup.Z(-1718227182) : StringLookup.Z(-1718227195));
 			return;
 		}
-		if (mark.Properties.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ() is PdfDictionary pdfDictionary)
+		if (mark.Properties.GetCollection() is PdfDictionary pdfDictionary)
 		{
 			// A dictionary without indirect references is written inline. Anything else is
 			// registered under a generated name whose index is the current count of ics() entries,
@@ -642,7 +642,7 @@ internal sealed class PdfContentWriter : ByteSink
 			}
 			((PdfBasicContainer)pdfDictionary).Z(false);
 		}
-		PdfName pdfName = ((mark.Properties.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ() is PdfDictionary) ? PdfName.Create(string.Format(StringLookup.Z(-1718227143), content.GetContext().ics().Count)) : PdfName.Create(string.Format(StringLookup.Z(-1718227155), content.GetContext().ics().Count)));
+		PdfName pdfName = ((mark.Properties.GetCollection() is PdfDictionary) ? PdfName.Create(string.Format(StringLookup.Z(-1718227143), content.GetContext().ics().Count)) : PdfName.Create(string.Format(StringLookup.Z(-1718227155), content.GetContext().ics().Count)));
 		content.GetContext().ics().C(pdfName, mark.Properties);
 		pdfName.WriteTo(this);
 		Z((mark.MarkType == PdfContentMarkType.Point) ? StringLookup.Z(-1718226990) : StringLookup.Z(-1718227003));
@@ -834,23 +834,23 @@ internal sealed class PdfContentWriter : ByteSink
 		// generated. Entries are made indirect.
 		if (fontNames.Count > 0)
 		{
-			content.GetContext().GetDictionary()[PdfName.Font] = PdfDictionary.Create(fontNames.Select((KeyValuePair<PdfBasicFont, PdfName> w) => new PdfDictionaryEntry(w.Value, w.Key.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ().MakeIndirect(true))));
+			content.GetContext().GetDictionary()[PdfName.Font] = PdfDictionary.Create(fontNames.Select((KeyValuePair<PdfBasicFont, PdfName> w) => new PdfDictionaryEntry(w.Value, w.Key.GetCollection().MakeIndirect(true))));
 		}
 		if (C.Count > 0)
 		{
-			content.GetContext().GetDictionary()[PdfName.XObject] = PdfDictionary.Create(C.Select((KeyValuePair<PdfExternalObject, PdfName> w) => new PdfDictionaryEntry(w.Value, w.Key.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ().MakeIndirect(true))));
+			content.GetContext().GetDictionary()[PdfName.XObject] = PdfDictionary.Create(C.Select((KeyValuePair<PdfExternalObject, PdfName> w) => new PdfDictionaryEntry(w.Value, w.Key.GetCollection().MakeIndirect(true))));
 		}
 		if (y.Count > 0)
 		{
-			content.GetContext().GetDictionary()[PdfName.ColorSpace] = PdfDictionary.Create(y.Select((KeyValuePair<PdfColorSpace, PdfName> w) => new PdfDictionaryEntry(w.Value, w.Key.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ().MakeIndirect(true))));
+			content.GetContext().GetDictionary()[PdfName.ColorSpace] = PdfDictionary.Create(y.Select((KeyValuePair<PdfColorSpace, PdfName> w) => new PdfDictionaryEntry(w.Value, w.Key.GetCollection().MakeIndirect(true))));
 		}
 		if (patternNames.Count > 0)
 		{
-			content.GetContext().GetDictionary()[PdfName.Pattern] = PdfDictionary.Create(patternNames.Select((KeyValuePair<PdfPattern, PdfName> w) => new PdfDictionaryEntry(w.Value, w.Key.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ().MakeIndirect(true))));
+			content.GetContext().GetDictionary()[PdfName.Pattern] = PdfDictionary.Create(patternNames.Select((KeyValuePair<PdfPattern, PdfName> w) => new PdfDictionaryEntry(w.Value, w.Key.GetCollection().MakeIndirect(true))));
 		}
 		if (shadingNames.Count > 0)
 		{
-			content.GetContext().GetDictionary()[PdfName.Shading] = PdfDictionary.Create(shadingNames.Select((KeyValuePair<PdfShading, PdfName> w) => new PdfDictionaryEntry(w.Value, w.Key.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ().MakeIndirect(true))));
+			content.GetContext().GetDictionary()[PdfName.Shading] = PdfDictionary.Create(shadingNames.Select((KeyValuePair<PdfShading, PdfName> w) => new PdfDictionaryEntry(w.Value, w.Key.GetCollection().MakeIndirect(true))));
 		}
 		if (graphicsStates.Count > 0)
 		{

@@ -78,5 +78,5 @@ internal sealed class ResourceCollection<TResource> : PdfOptionalCollection<KeyV
         value = null;
         return false;
     }
-    private KeyValuePair<PdfName, TResource> CreatePair(PdfDictionaryEntry entry) => new KeyValuePair<PdfName, TResource>(entry.Key, valueFactory.Invoke(entry.Value.jpa2yjrzqjz5kytp4eapd96x4jb8lab7FgZ()));
+    private KeyValuePair<PdfName, TResource> CreatePair(PdfDictionaryEntry entry) => new KeyValuePair<PdfName, TResource>(entry.Key, valueFactory.Invoke(entry.Value.Deref()));
 }

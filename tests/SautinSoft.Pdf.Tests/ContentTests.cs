@@ -127,7 +127,7 @@ namespace SautinSoft.Pdf.Tests
             page.Content.EndEdit(true);
 
             PdfTextContent drawn = page.Content.Elements.OfType<PdfTextContent>().Single();
-            PdfDictionary fontDictionary = drawn.Format.Text.GetFont(out double size).ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ();
+            PdfDictionary fontDictionary = drawn.Format.Text.GetFont(out double size).GetDictionary();
             Assert.Equal(14, size);
             Assert.Equal(PdfName.Create("TrueType"), fontDictionary[PdfName.Subtype]);
             var descriptor = (PdfDictionary)((PdfIndirectObject)fontDictionary[PdfName.FontDescriptor]).Value;
@@ -306,7 +306,7 @@ namespace SautinSoft.Pdf.Tests
 
             PdfBasicFont resolved = texts[0].Format.Text.GetFont(out _);
             Assert.Equal("Times-Roman", resolved.BaseFontName);
-            Assert.Same(times, resolved.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ());
+            Assert.Same(times, resolved.GetDictionary());
             Assert.Equal("Hey", TextOf(texts[0]));
             // An unknown font name still gives a font, so the text is kept and measured.
             Assert.Equal("Hey", TextOf(texts[1]));

@@ -68,7 +68,7 @@ namespace SautinSoft.Pdf
 		/// <inheritdoc/>
 		private protected override bool RemoveKey(PdfString key)
 		{
-			if (GetBasicCollection7() == null)
+			if (GetCollection() == null)
 				return false;
 
 			return Remove(this.GetDictionary(), key);
@@ -116,7 +116,7 @@ namespace SautinSoft.Pdf
 				.Select(p => (Name: p.Key.ToString(PdfEncoding.Byte), Key: p.Key, Value: p.Value)).ToArray();
 			Array.Sort(entries, (a, b) => string.Compare(a.Name, b.Name, StringComparison.Ordinal));
 
-			var root = GetBasicCollection7() as PdfDictionary;
+			var root = GetCollection() as PdfDictionary;
 			if (root == null)
 				root = (PdfDictionary) GetBasicCollection();
 			else

@@ -31,8 +31,6 @@ public sealed partial class PdfFileSpecification : PdfObject
         return dictionary;
     }
 
-    internal PdfBasicCollection GetBasicCollection7() => dictionary;
-
     /// <summary>
     /// Maps the AFRelationship name to the enum. A missing entry, an Unspecified entry and any name
     /// not listed here all read as Unspecified.

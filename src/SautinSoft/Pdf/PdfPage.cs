@@ -23,8 +23,6 @@ namespace SautinSoft.Pdf
 		/// <summary>The content wrapper, rebuilt when the page's resources change.</summary>
 		private PdfContent C;
 
-		internal PdfBasicCollection GetBasicCollection9() => this.GetBasicCollection();
-
 		#region Constructors
 
 		private PdfPage(PdfDictionary pageDict)
@@ -211,7 +209,7 @@ namespace SautinSoft.Pdf
 		{
 			PdfForm form;
 
-			PdfDocument source = ((PdfBasicContainer)this.GetBasicCollection9()).GetDocument();
+			PdfDocument source = ((PdfBasicContainer)this.GetBasicCollection()).GetDocument();
 			// End initializing if document is initializing
 			if (source.GetAppearance()?.Z().Page == this)
 				source.GetAppearance().EndInit();

@@ -177,7 +177,7 @@ namespace SautinSoft.Pdf
 				// The rectangle's array is adopted into this node's document before it is stored.
 				this.pageDictionary[PdfName.MediaBox] =
 				PdfObjectExtensions2.AdoptContainer(
-					value.GetBasicCollection10(),
+					value.GetCollection(),
 					this.GetBasicCollection().GetDocument()).
 					MakeIndirect(false);
 			}
@@ -224,7 +224,7 @@ namespace SautinSoft.Pdf
 
 				this.pageDictionary[PdfName.CropBox] =
 				PdfObjectExtensions2.AdoptContainer(
-					value.GetBasicCollection10(),
+					value.GetCollection(),
 					this.GetBasicCollection().GetDocument()).
 					MakeIndirect(false);
 			}

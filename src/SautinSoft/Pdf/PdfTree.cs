@@ -65,12 +65,6 @@ namespace SautinSoft.Pdf
 			return root;
 		}
 
-		private protected PdfBasicCollection ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ() => this.GetCollection();
-
-		private protected PdfBasicCollection ajzj7qle6msphkqp5vremzmb9jb7djfvFgu() => this.GetBasicCollection();
-
-		private protected PdfBasicCollection GetBasicCollection7() => this.GetCollection();
-
 		/// <summary>Gets the number of entries in the tree.</summary>
 		public int Count => this.EnumerateEntries().Count();
 

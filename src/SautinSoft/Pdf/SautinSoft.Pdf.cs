@@ -23,11 +23,6 @@ namespace SautinSoft.Pdf
             return this.rectangleArray;
         }
 
-        internal PdfBasicCollection GetBasicCollection10()
-        {
-            return this.rectangleArray;
-        }
-
         /// <summary>
         /// Left coordinate of the rectangle.
         /// </summary>

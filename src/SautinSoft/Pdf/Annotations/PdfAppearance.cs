@@ -378,8 +378,8 @@ namespace SautinSoft.Pdf.Annotations
                         new KeyValuePair<PdfAppearanceState, PdfForm>(new PdfAppearanceState(), PdfForm.FromStream( appearanceStream )),
                     } );
                 case PdfDictionary appearanceDic:
-                    return Array.AsReadOnly( ((IEnumerable<PdfDictionaryEntry>)appearanceDic).Where( entry => entry.Value.jpa2yjrzqjz5kytp4eapd96x4jb8lab7FgZ() is PdfStream )
-                                                        .Select( entry => new KeyValuePair<PdfAppearanceState, PdfForm>(new PdfAppearanceState( entry.Key ), PdfForm.FromStream( (PdfStream)entry.Value.jpa2yjrzqjz5kytp4eapd96x4jb8lab7FgZ() ) ) )
+                    return Array.AsReadOnly( ((IEnumerable<PdfDictionaryEntry>)appearanceDic).Where( entry => entry.Value.Deref() is PdfStream )
+                                                        .Select( entry => new KeyValuePair<PdfAppearanceState, PdfForm>(new PdfAppearanceState( entry.Key ), PdfForm.FromStream( (PdfStream)entry.Value.Deref() ) ) )
                                                         .ToArray());
                 default:
                     return Array.AsReadOnly( Array.Empty<KeyValuePair<PdfAppearanceState, PdfForm>>() );

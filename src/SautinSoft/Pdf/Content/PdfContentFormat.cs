@@ -25,7 +25,7 @@ namespace SautinSoft.Pdf.Content
                     ? PdfObjectExtensions2.AdoptColor(source.y.Value, GetElement().GetDocument())
                     : (PdfColor?)null;
 
-                GetElement().k9kbmexpck5cmwn3sr5h9b8p6tuh8we4FgZ(new Action<PdfVisualContentElement, ContentScope>((element, properties) =>
+                GetElement().ApplyFormat(new Action<PdfVisualContentElement, ContentScope>((element, properties) =>
                 {
                     properties.u.K = source.u.K;
                     properties.y = brush;
@@ -60,7 +60,7 @@ namespace SautinSoft.Pdf.Content
                     ? PdfObjectExtensions2.AdoptColor(source.C.Value, GetElement().GetDocument())
                     : (PdfColor?)null;
 
-                GetElement().k9kbmexpck5cmwn3sr5h9b8p6tuh8we4FgZ(new Action<PdfVisualContentElement, ContentScope>((element, properties) =>
+                GetElement().ApplyFormat(new Action<PdfVisualContentElement, ContentScope>((element, properties) =>
                 {
                     properties.u.ckw = source.u.ckw;
                     properties.u.ckx = source.u.ckx;
@@ -91,7 +91,7 @@ namespace SautinSoft.Pdf.Content
             {
                 var source = value.GetElement().Z();
 
-                GetElement().k9kbmexpck5cmwn3sr5h9b8p6tuh8we4FgZ(new Action<PdfVisualContentElement, ContentScope>((element, properties) =>
+                GetElement().ApplyFormat(new Action<PdfVisualContentElement, ContentScope>((element, properties) =>
                 {
                     properties.p = source.p;
 
@@ -113,7 +113,7 @@ namespace SautinSoft.Pdf.Content
             {
                 var source = value.Z().Z();
 
-                GetElement().k9kbmexpck5cmwn3sr5h9b8p6tuh8we4FgZ(new Action<PdfVisualContentElement, ContentScope>((element, properties) =>
+                GetElement().ApplyFormat(new Action<PdfVisualContentElement, ContentScope>((element, properties) =>
                 {
                     properties.u.J = source.u.J;
                     properties.U = source.U;

@@ -34,11 +34,6 @@ public abstract class PdfContentResource : PdfObject
 		return baseObject;
 	}
 
-	internal PdfBasicCollection ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ()
-	{
-		return baseObject;
-	}
-
 	internal override PdfBasicCollection GetCollection()
 	{
 		return baseObject;

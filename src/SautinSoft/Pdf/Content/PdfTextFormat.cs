@@ -140,7 +140,7 @@ public sealed class PdfTextFormat
 		if (font != null)
 		{
 			value = PdfArray.Create();
-			value.Add(font.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ().MakeIndirect(true));
+			value.Add(font.GetCollection().MakeIndirect(true));
 			value.Add(PdfNumber.Create(size));
 		}
 		element.ApplyFormat(delegate(PdfVisualContentElement target, ContentScope scope)

@@ -118,22 +118,12 @@ public abstract class PdfVisualContentElement : PdfContentElement
 		ApplyFormat(action, forceSetSource);
 	}
 
-	internal void k9kbmexpck5cmwn3sr5h9b8p6tuh8we4FgZ(Action<PdfVisualContentElement, ContentScope> action, bool notify)
-	{
-		ApplyFormat(action, notify);
-	}
-
 	/// <summary>
 	/// Hands the element to the renderer with the transform from element space to device space.
 	/// </summary>
 	internal abstract void Accept(IContentRenderer renderer, PdfMatrix transform);
 
 	internal void Render(IContentRenderer renderer, PdfMatrix transform)
-	{
-		Accept(renderer, transform);
-	}
-
-	internal void k9kbmexpck5cmwn3sr5h9b8p6tuh8we4FgZ(IContentRenderer renderer, PdfMatrix transform)
 	{
 		Accept(renderer, transform);
 	}

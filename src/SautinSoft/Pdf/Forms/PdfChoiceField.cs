@@ -135,7 +135,7 @@ namespace SautinSoft.Pdf.Forms
 			{
 				case PdfArray array:
 					// Return array of selected choices.
-					return array.Select(value => (value.jpa2yjrzqjz5kytp4eapd96x4jb8lab7FgZ() as PdfString)?.ToString()).ToArray();
+					return array.Select(value => (value.Deref() as PdfString)?.ToString()).ToArray();
 				case PdfString text:
 					// Return selected choice.
 					return text.ToString();
@@ -178,7 +178,7 @@ namespace SautinSoft.Pdf.Forms
 			{
 				case PdfArray array:
 					// Return array of selected choices.
-					return array.Select(value => (value.jpa2yjrzqjz5kytp4eapd96x4jb8lab7FgZ() as PdfString)?.ToString()).ToArray();
+					return array.Select(value => (value.Deref() as PdfString)?.ToString()).ToArray();
 				case PdfString text:
 					// Return selected choice.
 					return text.ToString();

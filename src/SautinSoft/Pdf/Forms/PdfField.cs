@@ -329,7 +329,7 @@ namespace SautinSoft.Pdf.Forms
 					cnx[PdfName.DA] = pdfString;
 				}
 			}
-			cnx.xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ().Form.Fields.RemoveFromParents(cnx);
+			cnx.GetDocument().Form.Fields.RemoveFromParents(cnx);
 		}
 		/// <summary>
 		/// The reverse of EnsureFieldEntries: FT, Ff and DA move up to the new parent unless that
@@ -362,10 +362,10 @@ namespace SautinSoft.Pdf.Forms
 				cnx.Remove(PdfName.DA);
 				if (!DictionaryChain.EnumerateParents(parent, true).Any((PdfDictionary d) => d.ContainsKey(PdfName.DA)))
 				{
-					parent[PdfName.DA] = ((pdfBasicObject3 is PdfBasicContainer) ? ((PdfBasicContainer)pdfBasicObject3).xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ(true) : pdfBasicObject3);
+					parent[PdfName.DA] = ((pdfBasicObject3 is PdfBasicContainer) ? ((PdfBasicContainer)pdfBasicObject3).MakeIndirect(true) : pdfBasicObject3);
 				}
 			}
-			cnx.xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ().Form.Fields.AttachToParent(cnx, parent);
+			cnx.GetDocument().Form.Fields.AttachToParent(cnx, parent);
 		}
 		/// <summary>
 		/// Returns 0 on success, 1 when another field of a different FieldType already has exactly
@@ -375,7 +375,7 @@ namespace SautinSoft.Pdf.Forms
 		internal int TrySetName(string fullName)
 		{
 			PdfDictionary pdfDictionary = null;
-			PdfFieldCollection fields = cnx.xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ().Form.Fields;
+			PdfFieldCollection fields = cnx.GetDocument().Form.Fields;
 			// An empty name moves the field to the root of the form. EnsureFieldEntries runs first
 			// so that it keeps its inherited type, flags and DA.
 			if (string.IsNullOrEmpty(fullName))
@@ -510,7 +510,7 @@ namespace SautinSoft.Pdf.Forms
 				while (i < array.Length - 1)
 				{
 					PdfDictionary pdfDictionary5 = PdfDictionary.Create();
-					pdfDictionary5.xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ(true);
+					pdfDictionary5.MakeIndirect(true);
 					pdfDictionary5[PdfName.T] = PdfString.Create(array[i]);
 					fields.AttachToParent(pdfDictionary5, pdfDictionary3);
 					pdfDictionary3 = pdfDictionary5;
@@ -531,7 +531,7 @@ namespace SautinSoft.Pdf.Forms
 		private protected override void CopyFrom(PdfAnnotation annotation)
 		{
 			base.CopyFrom(annotation);
-			PdfDocument pdfDocument = this.GetDictionary().xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ();
+			PdfDocument pdfDocument = this.GetDictionary().GetDocument();
 			PdfDocument pdfDocument2 = pdfDocument;
 			PdfName pdfName = DictionaryChain.GetEntryResolved(annotation.GetDictionary(), PdfName.H, true, new PdfBasicObjectType[]
 			{
@@ -548,7 +548,7 @@ namespace SautinSoft.Pdf.Forms
 			if (pdfDictionary != null)
 			{
 				// MK and BS are adopted into this document rather than shared with the source.
-				this.GetDictionary()[PdfName.MK] = PdfObjectExtensions2.AdoptContainer(pdfDictionary, pdfDocument2).xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ(false);
+				this.GetDictionary()[PdfName.MK] = PdfObjectExtensions2.AdoptContainer(pdfDictionary, pdfDocument2).MakeIndirect(false);
 			}
 			PdfDictionary pdfDictionary2 = DictionaryChain.GetEntryResolved(annotation.GetDictionary(), PdfName.BS, true, new PdfBasicObjectType[]
 			{
@@ -556,7 +556,7 @@ namespace SautinSoft.Pdf.Forms
 			}) as PdfDictionary;
 			if (pdfDictionary2 != null)
 			{
-				this.GetDictionary()[PdfName.BS] = PdfObjectExtensions2.AdoptContainer(pdfDictionary2, pdfDocument2).xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ(false);
+				this.GetDictionary()[PdfName.BS] = PdfObjectExtensions2.AdoptContainer(pdfDictionary2, pdfDocument2).MakeIndirect(false);
 			}
 			// DA, FT, T and Ff are read through the source's whole parent chain and flattened onto
 			// this single dictionary. H, MK, BS, TU and TM are read only from the source's own
@@ -571,7 +571,7 @@ namespace SautinSoft.Pdf.Forms
 			// document under the same resource name, unless the name is already taken there.
 			if (pdfString != null)
 			{
-				PdfDocument pDocument = annotation.GetDictionary().xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ();
+				PdfDocument pDocument = annotation.GetDictionary().GetDocument();
 				if (pDocument != null && pDocument != pdfDocument2)
 				{
 					PdfResources pdfResources = pDocument.Form.huc(false);
@@ -591,7 +591,7 @@ namespace SautinSoft.Pdf.Forms
 							select entry).Select(entry => entry.Key).FirstOrDefault();
 							if (pdfName2 != null && !pdfResources2.Fonts().y(pdfName2))
 							{
-								PdfBasicFont value = PdfBasicFont.FromDictionary((PdfDictionary)(object)PdfObjectExtensions2.AdoptContainer(fontFromStream.ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ(), pdfDocument2));
+								PdfBasicFont value = PdfBasicFont.FromDictionary((PdfDictionary)(object)PdfObjectExtensions2.AdoptContainer(fontFromStream.GetCollection(), pdfDocument2));
 								pdfResources2.Fonts().C(pdfName2, value);
 							}
 						}

@@ -363,7 +363,7 @@ namespace SautinSoft.Pdf.Forms
         {
             appearance2.EndInit();
             var widget = PdfRadioButtonField.GetParentDictionary();
-            widget.GetDictionary().Indirect.xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ(document);
+            widget.GetDictionary().Indirect.SetDocument(document);
             widget.CopyFrom((PdfAnnotation)this);
             return widget;
         }

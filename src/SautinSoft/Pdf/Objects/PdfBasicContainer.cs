@@ -50,12 +50,6 @@ namespace SautinSoft.Pdf.Objects
 
 		internal PdfBasicContainer Initialize() => MakeIndirect(true);
 
-		internal PdfBasicContainer xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ() => MakeIndirect(true);
-
-		internal PdfBasicContainer xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ(bool create) => MakeIndirect(create);
-
-		internal void xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ(PdfDocument document) => SetDocument(document);
-
 		/// <summary>
 		/// Marks the collection (for a stream, its dictionary) read-only or writable again.
 		/// </summary>

@@ -68,8 +68,6 @@ namespace SautinSoft.Pdf.Objects
 
 		internal PdfBasicObject Resolve() => GetUnwrappedValue();
 
-		internal PdfBasicObject jpa2yjrzqjz5kytp4eapd96x4jb8lab7FgZ() => GetUnwrappedValue();
-
 		/// <summary>
 		/// Values are immutable and are returned as they are; containers are copied with shared
 		/// indirect references.

@@ -50,15 +50,6 @@ namespace SautinSoft.Pdf.Objects
 			}
 		}
 
-		/// <summary>
-		/// Returns the document of the dictionary (the container form of this name makes the
-		/// container indirect instead).
-		/// </summary>
-		internal new PdfDocument xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ()
-		{
-			return GetDocument();
-		}
-
 		internal override bool ContainsIndirect()
 		{
 			foreach (var value in Values)

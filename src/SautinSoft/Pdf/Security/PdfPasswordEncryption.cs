@@ -219,7 +219,7 @@ namespace SautinSoft.Pdf.Security
         internal static PdfPasswordEncryption CreateWithLevel(PdfEncryptionLevel level)
         {
             PdfDictionary dictionary = PdfDictionary.Create();
-            ((PdfBasicContainer)dictionary).xc9f3tplk5uynlx3wjwjrmpvgmbvhnzaFgZ();
+            ((PdfBasicContainer)dictionary).MakeIndirect(true);
             return new PdfPasswordEncryption(dictionary) { encryptionLevel = level };
         }
 

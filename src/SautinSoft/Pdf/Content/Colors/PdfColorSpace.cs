@@ -55,11 +55,6 @@ public abstract partial class PdfColorSpace : PdfContentResource
     /// </summary>
     internal abstract double[] DefaultDecode { get; }
 
-    internal PdfColor gy4b376azbswpdy7mfh35jasrahvtkalFgZ()
-    {
-        return this.InitialColor;
-    }
-
     /// <summary>
     /// Gets the <b>DeviceGray</b> color space.
     /// </summary>

@@ -103,7 +103,7 @@ public sealed class PdfTilingPattern : PdfPattern
                 throw new ArgumentNullException(nameof(value));
             // The rectangle's collection is adopted into the pattern's document and stored as a
             // direct object.
-            this.GetDictionary()[PdfName.BBox] = PdfObjectExtensions2.AdoptContainer(value.GetBasicCollection10(), this.GetDictionary().GetDocument()).MakeIndirect(false);
+            this.GetDictionary()[PdfName.BBox] = PdfObjectExtensions2.AdoptContainer(value.GetCollection(), this.GetDictionary().GetDocument()).MakeIndirect(false);
         }
     }
 

@@ -35,12 +35,6 @@ namespace SautinSoft.Pdf.Content.Text
 			return this.dictionary;
 		}
 
-		/// <summary>The font dictionary.</summary>
-		internal PdfDictionary ajzj7qle6msphkqp5vremzmb9jb7djfvFgZ()
-		{
-			return this.dictionary;
-		}
-
 		internal PdfFontSubset GetSubset()
 		{
 			return this.subset;
