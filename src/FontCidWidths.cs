@@ -432,7 +432,7 @@ internal sealed partial class FontCidWidths : PdfBasicFont
 		pdfDictionary2[PdfName.Supplement] = PdfInteger.Create(0);
 		pdfDictionary[PdfName.CIDSystemInfo] = pdfDictionary2;
 		PdfDictionary pdfDictionary3 = PdfDictionary.Create();
-		((PdfBasicContainer)pdfDictionary3).MakeIndirect(true);
+		pdfDictionary3.MakeIndirect(true);
 		pdfDictionary3[PdfName.Type] = PdfName.Font;
 		pdfDictionary3[PdfName.Subtype] = PdfName.Type0;
 		pdfDictionary3[PdfName.BaseFont] = PdfName.Create(subset.GetSource().GetPostScriptName());

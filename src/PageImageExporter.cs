@@ -100,7 +100,7 @@ internal static class PageImageExporter
             transform = PdfMatrix.Multiply(page.Transform, transform);
             var renderer = new ContentCanvasRenderer(canvas, cache);
             page.Content.Render(renderer, transform);
-            var document = ((PdfBasicContainer)page.GetBasicCollection()).GetDocument();
+            var document = page.GetBasicCollection().GetDocument();
             foreach (var annotation in page.Annotations)
             {
                 // Annotations without an appearance form are skipped.

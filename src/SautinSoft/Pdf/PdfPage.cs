@@ -209,7 +209,7 @@ namespace SautinSoft.Pdf
 		{
 			PdfForm form;
 
-			PdfDocument source = ((PdfBasicContainer)this.GetBasicCollection()).GetDocument();
+			PdfDocument source = this.GetBasicCollection().GetDocument();
 			// End initializing if document is initializing
 			if (source.GetAppearance()?.Z().Page == this)
 				source.GetAppearance().EndInit();

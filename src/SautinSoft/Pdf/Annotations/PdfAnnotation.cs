@@ -51,7 +51,7 @@ namespace SautinSoft.Pdf.Annotations
                 }
                 // The rectangle is adopted into this annotation's document before it is stored
                 // under Rect.
-                this.container[PdfName.Rect] = PdfObjectExtensions2.AdoptContainer((PdfBasicContainer)value.GetCollection(), ((PdfBasicContainer)this.GetCollection()).GetDocument()).MakeIndirect(false);
+                this.container[PdfName.Rect] = PdfObjectExtensions2.AdoptContainer(value.GetCollection(), this.GetCollection().GetDocument()).MakeIndirect(false);
                 // This runs after Rect is written, so the appearance starts again from the new
                 // rectangle.
                 this.appearance2.BeginInit();

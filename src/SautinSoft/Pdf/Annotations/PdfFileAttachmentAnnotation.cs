@@ -173,7 +173,7 @@ namespace SautinSoft.Pdf.Annotations
         /// </summary>
         internal override void OnPrepare()
         {
-            PdfDocument document1 = ((PdfBasicContainer)this.GetCollection()).GetDocument();
+            PdfDocument document1 = this.GetCollection().GetDocument();
             double quyh;
             double quyi;
             double quyj;

@@ -214,14 +214,14 @@ public sealed class PdfContent : PdfContentGroup
 
 	internal static PdfContent CreateFromForm(PdfForm form, ContentScope context, bool readOnly, PdfResources resources)
 	{
-		PdfContent pdfContent = ((!readOnly) ? new PdfContent(((PdfBasicContainer)form.GetCollection()).GetDocument(), context.Z(), new Func<Stream>[1] { () => form.GetDictionary().Stream.Open(PdfStreamDataMode.Read, PdfStreamDataState.Decoded) }, delegate(Stream source)
+		PdfContent pdfContent = ((!readOnly) ? new PdfContent(form.GetCollection().GetDocument(), context.Z(), new Func<Stream>[1] { () => form.GetDictionary().Stream.Open(PdfStreamDataMode.Read, PdfStreamDataState.Decoded) }, delegate(Stream source)
 		{
 			using Stream target = form.GetDictionary().Stream.Open(PdfStreamDataMode.Write, PdfStreamDataState.Decoded);
 			// The writer leaves the buffer positioned at its end, so rewind before copying. Form
 			// content is overwritten in place.
 			source.Seek(0L, SeekOrigin.Begin);
 			source.CopyTo(target);
-		}, resources) : new PdfContent(((PdfBasicContainer)form.GetCollection()).GetDocument(), context.Z(), null, null, resources));
+		}, resources) : new PdfContent(form.GetCollection().GetDocument(), context.Z(), null, null, resources));
 		using (Stream stream = form.GetDictionary().Stream.Open(PdfStreamDataMode.Read, PdfStreamDataState.Decoded))
 		{
 			ContentStreamInterpreter.Parse(stream, pdfContent, context);
@@ -232,7 +232,7 @@ public sealed class PdfContent : PdfContentGroup
 
 	internal static PdfContent CreateFromPattern(Patterns.PdfTilingPattern pattern, PdfResources resources)
 	{
-		PdfContent pdfContent = new PdfContent(((PdfBasicContainer)pattern.GetCollection()).GetDocument(), new ContentScope(), new Func<Stream>[1] { () => pattern.GetDictionary().Stream.Open(PdfStreamDataMode.Read, PdfStreamDataState.Decoded) }, delegate(Stream source)
+		PdfContent pdfContent = new PdfContent(pattern.GetCollection().GetDocument(), new ContentScope(), new Func<Stream>[1] { () => pattern.GetDictionary().Stream.Open(PdfStreamDataMode.Read, PdfStreamDataState.Decoded) }, delegate(Stream source)
 		{
 			using Stream target = pattern.GetDictionary().Stream.Open(PdfStreamDataMode.Write, PdfStreamDataState.Decoded);
 			source.Seek(0L, SeekOrigin.Begin);
@@ -275,7 +275,7 @@ public sealed class PdfContent : PdfContentGroup
 		PdfContent pdfContent;
 		if (pdfBasicObject is PdfArray array)
 		{
-			pdfContent = new PdfContent(((PdfBasicContainer)page.GetBasicCollection()).GetDocument(), new ContentScope(), array.Select<PdfBasicObject, Func<Stream>>((PdfBasicObject element) => () => ((PdfStream)element.GetParent()).Open(PdfStreamDataMode.Read, PdfStreamDataState.Decoded)), action, resources);
+			pdfContent = new PdfContent(page.GetBasicCollection().GetDocument(), new ContentScope(), array.Select<PdfBasicObject, Func<Stream>>((PdfBasicObject element) => () => ((PdfStream)element.GetParent()).Open(PdfStreamDataMode.Read, PdfStreamDataState.Decoded)), action, resources);
 			MemoryStream memoryStream = new MemoryStream();
 			// Array elements that are not streams are skipped here, although the reparse sources
 			// in CancelEdit cast every element.
@@ -291,14 +291,14 @@ public sealed class PdfContent : PdfContentGroup
 		}
 		else if (pdfBasicObject is PdfStream pdfStream)
 		{
-			pdfContent = new PdfContent(((PdfBasicContainer)page.GetBasicCollection()).GetDocument(), new ContentScope(), new Func<Stream>[1] { () => pdfStream.Open(PdfStreamDataMode.Read, PdfStreamDataState.Decoded) }, action, resources);
+			pdfContent = new PdfContent(page.GetBasicCollection().GetDocument(), new ContentScope(), new Func<Stream>[1] { () => pdfStream.Open(PdfStreamDataMode.Read, PdfStreamDataState.Decoded) }, action, resources);
 			using Stream input = pdfStream.Open(PdfStreamDataMode.Read, PdfStreamDataState.Decoded);
 			ContentStreamInterpreter.Parse(input, pdfContent, new ContentScope());
 		}
 		else
 		{
 			// A page without Contents starts with no elements and no sources.
-			pdfContent = new PdfContent(((PdfBasicContainer)page.GetBasicCollection()).GetDocument(), new ContentScope(), Array.Empty<Func<Stream>>(), action, resources);
+			pdfContent = new PdfContent(page.GetBasicCollection().GetDocument(), new ContentScope(), Array.Empty<Func<Stream>>(), action, resources);
 		}
 		pdfContent.SetHolder(page);
 		return pdfContent;

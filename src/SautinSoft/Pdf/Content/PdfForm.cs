@@ -70,7 +70,7 @@ namespace SautinSoft.Pdf.Content
                     throw new ArgumentNullException("BoundingBox");
 
                 this.GetDictionary()[PdfName.BBox] = PdfObjectExtensions2.AdoptContainer(
-                    (PdfBasicContainer)value.GetCollection(),
+                    value.GetCollection(),
                     ((PdfBasicContainer)GetBaseObject()).GetDocument()).MakeIndirect(false);
             }
         }

@@ -339,7 +339,7 @@ namespace SautinSoft.Pdf.Forms
 
         internal override void OnPrepare()
         {
-            var ap = new PdfForm(((PdfBasicContainer)this.GetCollection()).GetDocument(), new PdfSize(this.Bounds.Width, this.Bounds.Height));
+            var ap = new PdfForm(this.GetCollection().GetDocument(), new PdfSize(this.Bounds.Width, this.Bounds.Height));
             var appBuilder = ap.Content;
             appBuilder.BeginEdit();
 

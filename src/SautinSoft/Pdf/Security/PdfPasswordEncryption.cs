@@ -219,7 +219,7 @@ namespace SautinSoft.Pdf.Security
         internal static PdfPasswordEncryption CreateWithLevel(PdfEncryptionLevel level)
         {
             PdfDictionary dictionary = PdfDictionary.Create();
-            ((PdfBasicContainer)dictionary).MakeIndirect(true);
+            dictionary.MakeIndirect(true);
             return new PdfPasswordEncryption(dictionary) { encryptionLevel = level };
         }
 
