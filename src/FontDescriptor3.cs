@@ -521,13 +521,21 @@ internal sealed class FontDescriptor3
 
 	#region Character maps
 
+	/// <summary>
+	/// The map of a cmap subtable, read on first use and then kept. The lock guards the cache:
+	/// one font object is shared by every document that uses it (a standard face, a catalog font),
+	/// and documents may be handled on several threads at once.
+	/// </summary>
 	public ItemSource GetCMap(int platform, int encoding)
 	{
 		if (!this.cmapIds.Contains((platform, encoding)))
 			return null;
-		if (!this.cmaps.TryGetValue((platform, encoding), out ItemSource map))
-			this.cmaps[(platform, encoding)] = map = this.ReadCmap(platform, encoding);
-		return map;
+		lock (this.cmaps)
+		{
+			if (!this.cmaps.TryGetValue((platform, encoding), out ItemSource map))
+				this.cmaps[(platform, encoding)] = map = this.ReadCmap(platform, encoding);
+			return map;
+		}
 	}
 
 	public ItemSource FindCmap(int platform, int encoding) => this.GetCMap(platform, encoding);
