@@ -184,7 +184,11 @@ namespace SautinSoft.Pdf.Tests
                     var update = SaveAndReadAppended(document, path);
                     Assert.Contains("/Subject(Second)", update);
                     Assert.Contains("/Prev ", update);
+                    // Without the date stamp, a save with nothing changed writes Info no more (the
+                    // stamp is to the second, so it changes Info whenever the clock has moved on).
+                    document.SaveOptions.UpdateDateInformation = false;
                     Assert.DoesNotContain("/Subject(", SaveAndReadAppended(document, path));
+                    document.SaveOptions.UpdateDateInformation = true;
 
                     // Each update has one object stream and one cross-reference stream: the
                     // earlier ones are not written again.
