@@ -16,6 +16,8 @@ namespace SautinSoft.Pdf
 	/// </summary>
 	public sealed class PdfXmlMetadataStream : PdfObject, IEnumerable<XElement>
 	{
+		private const string RdfNamespace = "http://www.w3.org/1999/02/22-rdf-syntax-ns#";
+
 		private readonly Func<PdfDictionary> root_provider;
 
 		internal PdfXmlMetadataStream(Func<PdfDictionary> object_root) { root_provider = object_root; }
@@ -90,7 +92,7 @@ namespace SautinSoft.Pdf
 			// "no metadata".
 			if (stream != null)
 				using (var stream_data = stream.Open(PdfStreamDataMode.Read, PdfStreamDataState.Decoded))
-					try { return XDocument.Load(stream_data).Root.Descendants(XName.Get("Description", "http://www.w3.org/1999/02/22-rdf-syntax-ns#")).FirstOrDefault(); } catch { }
+					try { return XDocument.Load(stream_data).Root.Descendants(XName.Get("Description", RdfNamespace)).FirstOrDefault(); } catch { }
 
 			return null;
 		}
@@ -133,14 +135,14 @@ namespace SautinSoft.Pdf
 				// No XML declaration is kept, which matches OmitXmlDeclaration in the writer
 				// settings.
 				xmp_document.Declaration = null;
-				rdf_xml_element = xmp_document.Root.Descendants(XName.Get("Description", "http://www.w3.org/1999/02/22-rdf-syntax-ns#")).FirstOrDefault();
+				rdf_xml_element = xmp_document.Root.Descendants(XName.Get("Description", RdfNamespace)).FirstOrDefault();
 			}
 
 			// add a new property
-			var property_collection = new XElement(XName.Get("Seq", "http://www.w3.org/1999/02/22-rdf-syntax-ns#"));
+			var property_collection = new XElement(XName.Get("Seq", RdfNamespace));
 			// Each property gets its own rdf:Seq with an empty rdf:about, because enumeration,
 			// lookup and Remove only see children of Seq elements under the Description.
-			property_collection.SetAttributeValue(XName.Get("about", "http://www.w3.org/1999/02/22-rdf-syntax-ns#"), string.Empty);
+			property_collection.SetAttributeValue(XName.Get("about", RdfNamespace), string.Empty);
 			property_collection.Add(property);
 			// The whole loaded document is written back below, not just the new property.
 			rdf_xml_element.Add(property_collection);
@@ -220,7 +222,7 @@ namespace SautinSoft.Pdf
 			// saves it.
 			var rdf_xml_element = TryLoad(Stream);
 			if (rdf_xml_element != null)
-				foreach (var element in rdf_xml_element.Elements(XName.Get("Seq", "http://www.w3.org/1999/02/22-rdf-syntax-ns#")).SelectMany(seq => seq.Elements()))
+				foreach (var element in rdf_xml_element.Elements(XName.Get("Seq", RdfNamespace)).SelectMany(seq => seq.Elements()))
 					yield return element;
 		}
 
