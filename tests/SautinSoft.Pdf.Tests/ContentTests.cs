@@ -70,15 +70,7 @@ namespace SautinSoft.Pdf.Tests
             return dictionary;
         }
 
-        private static PdfArray Array(params PdfBasicObject[] items)
-        {
-            PdfArray array = PdfArray.Create();
-            foreach (PdfBasicObject item in items)
-            {
-                array.Add(item);
-            }
-            return array;
-        }
+        private static PdfArray Array(params PdfBasicObject[] items) => PdfArray.Create(items);
 
         [Fact]
         public void FormattedTextIsDrawnWithFontSizeColourAndWrapping()

@@ -270,13 +270,7 @@ namespace SautinSoft.Pdf.Tests
             return action;
         }
 
-        private static PdfArray Actions(params PdfBasicObject[] actions)
-        {
-            var array = PdfArray.Create();
-            foreach (var action in actions)
-                array.Add(action);
-            return array;
-        }
+        private static PdfArray Actions(params PdfBasicObject[] actions) => PdfArray.Create(actions);
 
         [Fact]
         public void RemovingTheFirstActionKeepsTheChainOfTheActionThatTakesItsPlace()
