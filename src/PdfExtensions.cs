@@ -174,7 +174,7 @@ internal static class PdfExtensions
             //shadows left top UPPER
             PdfPathContent upperArc = group.Elements.AddPath();
             upperArc.BeginSubpath(startX, startY);
-            upperArc.ArcTo(arcRadius, arcRadius, endX, endY, isLargeArc: true, isSweepDirectionClockwise: false, rotationAngle: 0.0);
+            upperArc.ArcTo(arcRadius, arcRadius, endX, endY, isLargeArc: true, isSweepDirectionClockwise: true, rotationAngle: 0.0);
             upperArc.Format.Stroke.Color = upperColor;
             upperArc.Format.Stroke.Width = borderWidth;
             upperArc.Format.Stroke.IsApplied = true;
