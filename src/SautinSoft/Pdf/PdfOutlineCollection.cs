@@ -111,12 +111,16 @@ namespace SautinSoft.Pdf
 
         private protected override void InsertItem(int index, PdfOutline item)
         {
-            // Index 0 goes through AddFirst because AddBefore needs an existing anchor, which an
-            // empty collection lacks. Otherwise the item goes before the current holder of the
-            // index: Insert(2, x) on A,B,C gives A,B,x,C.
+            // Index 0 goes through AddFirst and index Count through AddLast because AddBefore
+            // needs an existing anchor, which an empty collection lacks. Otherwise the item goes
+            // before the current holder of the index: Insert(2, x) on A,B,C gives A,B,x,C.
             if (index == 0)
             {
                 AddFirst(item);
+            }
+            else if (index == Count)
+            {
+                AddLast(item);
             }
             else
             {
