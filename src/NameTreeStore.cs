@@ -196,7 +196,7 @@ internal sealed class NameTreeStore<T0> : PdfTree<PdfString, T0>, IList, ICollec
         // already exists.
         var array = (mergeEntries
                 ? EnumerateEntries().Concat(entries).Distinct(new KeyEqualityComparer())
-                : EnumerateEntries())
+                : entries)
             .Select(entry => (text: entry.Key.ToString(PdfEncoding.Byte), key: entry.Key, value: entry.Value)).ToArray();
         Array.Sort(array, (first, second) => string.Compare(first.text, second.text, StringComparison.Ordinal));
         PdfDictionary pdfDictionary = GetCollection() as PdfDictionary;
