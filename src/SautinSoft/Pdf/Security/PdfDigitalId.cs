@@ -210,6 +210,35 @@ namespace SautinSoft.Pdf.Security
         }
 
         /// <summary>
+        /// The certificate joined with the private key, as a TLS client certificate needs it. A key
+        /// read from a PKCS #12 file is moved into a .NET key first; without a key (a token's ID)
+        /// the certificate comes alone.
+        /// </summary>
+        internal X509Certificate2 GetCertificateWithPrivateKey()
+        {
+            var certificate = X509CertificateLoader.LoadCertificate(Certificate.GetRawData());
+            object key = _privateKey;
+            if (key is AsymmetricKeyParameter bouncyKey)
+            {
+                AsymmetricAlgorithm algorithm = bouncyKey is ECPrivateKeyParameters ? ECDsa.Create() : bouncyKey is DsaPrivateKeyParameters ? DSA.Create() : (AsymmetricAlgorithm)RSA.Create();
+                algorithm.ImportPkcs8PrivateKey(PrivateKeyInfoFactory.CreatePrivateKeyInfo(bouncyKey).GetDerEncoded(), out _);
+                key = algorithm;
+            }
+
+            switch (key)
+            {
+                case RSA rsa:
+                    return certificate.CopyWithPrivateKey(rsa);
+                case ECDsa ecDsa:
+                    return certificate.CopyWithPrivateKey(ecDsa);
+                case DSA dsa:
+                    return certificate.CopyWithPrivateKey(dsa);
+                default:
+                    return certificate;
+            }
+        }
+
+        /// <summary>
         /// Signs using the hash algorithm and padding taken from the signer options.
         /// </summary>
         internal byte[] SignWithSigner(byte[] hash, PdfSigner signerOptions)

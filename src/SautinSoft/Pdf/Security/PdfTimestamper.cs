@@ -197,7 +197,7 @@ namespace SautinSoft.Pdf.Security
             // use a TLS client certificate if required by the TSA service   
             if (ClientId != null)
             {
-                clientHandler.ClientCertificates.Add(DotNetUtilities.ToX509Certificate(ClientId.Certificate.GetBouncyCertificate()));
+                clientHandler.ClientCertificates.Add(ClientId.GetCertificateWithPrivateKey());
             }
             using (var client = new HttpClient(clientHandler))
             {
