@@ -6,7 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using String = System.String;
 
-internal sealed class ContentGroup : ElementBase, IContentSource, IDocumentScope, IElement, ContentNode, IContentHost, IElementContainer, IParentNode, IElementOwner, IElementTarget, IElementAccessor
+internal sealed partial class ContentGroup : ElementBase, IContentSource, IDocumentScope, IElement, ContentNode, IContentHost, IElementContainer, IParentNode, IElementOwner, IElementTarget, IElementAccessor
 {
     private ElementCollection elements;
 

@@ -39,7 +39,7 @@ internal sealed class Dequantizer : NM
         bool derived = dequantizationInfo.dMFgZ(((vz)this).Z, component);
         cM steps = (cM)((Go)stepSizes).GoFgZ(((vz)this).Z, component);
         _ = (int)((Go)guardBits).GoFgZ(((vz)this).Z, component);
-        dataType = block.RzFgZ();
+        dataType = block.GetDataType();
         // The reversible path works only on int blocks (type 3); any other block type throws
         // ArgumentException.
         if (reversible && dataType != 3)
