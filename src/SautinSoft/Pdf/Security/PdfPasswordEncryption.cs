@@ -142,16 +142,17 @@ namespace SautinSoft.Pdf.Security
         }
 
         /// <summary>
-        /// Any nonzero handler result authenticates. Bit 1 stores the password as
-        /// DocumentOpenPassword and bit 2 as PermissionsPassword, and 0 leaves both untouched.
+        /// Any nonzero handler result authenticates. Bit 1 (the owner password matched) stores the
+        /// password as PermissionsPassword and bit 2 (the user password) as DocumentOpenPassword,
+        /// and 0 leaves both untouched.
         /// </summary>
         internal bool TryAuthenticate(string password)
         {
             int result = this.handler.CheckPassword(password);
             if ((result & 1) != 0)
-                this.documentOpenPassword = password;
-            if ((result & 2) != 0)
                 this.permissionsPassword = password;
+            if ((result & 2) != 0)
+                this.documentOpenPassword = password;
             this.isAuthenticated = result != 0;
 
             return this.isAuthenticated;
@@ -290,9 +291,9 @@ namespace SautinSoft.Pdf.Security
                     // The level is built directly here, so a parsed revision 3 file can carry an
                     // RC4 length the EncryptionLevel setter rejects, such as 64 bits.
                     encryption = new PdfPasswordEncryption(dictionary) { encryptionLevel = new PdfEncryptionLevel(PdfEncryptionAlgorithm.RC4, keyLength) };
-                    // Only exactly 40 bits uses the single-pass handler. Every other length uses
-                    // the 50-round derivation with a key of KeyLength / 8 bytes.
-                    encryption.handler = keyLength == 40 ? new PdfPasswordEncryption.Rc4Handler(encryption) : new PdfPasswordEncryption.Rc4128Handler(encryption);
+                    // Every length, 40 bits too, uses the 50-round derivation with a key of
+                    // KeyLength / 8 bytes.
+                    encryption.handler = new PdfPasswordEncryption.Rc4128Handler(encryption);
                     break;
                 case 4:
                 case 5:
@@ -400,10 +401,10 @@ namespace SautinSoft.Pdf.Security
                 byte[] digest = ComputeDigest(ownerPassword, 0, ownerPassword.Length);
                 key = new byte[this.Owner.EncryptionLevel.KeyLength / 8];
 
-                // The owner digest goes through the same 50 passes over key.Length bytes before it
-                // keys RC4.
+                // The owner digest goes through 50 passes over all its bytes (the file key's passes
+                // take only key.Length bytes) before its first key.Length bytes key RC4.
                 for (i = 0; i < 50; i++)
-                    System.Array.Copy(ComputeDigest(digest, 0, key.Length), digest, key.Length);
+                    System.Array.Copy(ComputeDigest(digest, 0, digest.Length), digest, digest.Length);
 
                 Array.Copy(data, 0, result, 0, 32);
                 // O gets 20 RC4 passes, each keyed by the owner digest bytes XOR the round number.
@@ -966,11 +967,11 @@ namespace SautinSoft.Pdf.Security
 
             private static readonly System.Text.Encoding Latin1 = System.Text.Encoding.GetEncoding("ISO-8859-1");
             /// <summary>
-            /// The cipher and MD5 digest are static and shared by every handler. Each use rekeys or
-            /// resets them first, so calls on different threads must not overlap.
+            /// Each handler has its own cipher and MD5 digest, so documents on different threads do
+            /// not share them. Each use rekeys or resets them first.
             /// </summary>
-            protected static Rc4Cipher Rc4Cipher = new Rc4Cipher();
-            protected static IDigest HashDigest = DigestUtilities.GetDigest("MD5");
+            protected Rc4Cipher Rc4Cipher = new Rc4Cipher();
+            protected IDigest HashDigest = DigestUtilities.GetDigest("MD5");
 
             protected static readonly byte[] PasswordPadding = new byte[] {
                 (byte) 0x28, (byte) 0xBF, (byte) 0x4E, (byte) 0x5E, (byte) 0x4E,
@@ -1001,7 +1002,7 @@ namespace SautinSoft.Pdf.Security
                 return result;
             }
 
-            protected static byte[] ComputeDigest(byte[] data, int offset, int count)
+            protected byte[] ComputeDigest(byte[] data, int offset, int count)
             {
                 HashDigest.Reset();
                 HashDigest.BlockUpdate(data, offset, count);
