@@ -312,6 +312,31 @@ namespace SautinSoft.Pdf.Tests
         }
 
         [Fact]
+        public void BeveledRadioButtonShadesTheUpperAndLowerHalvesOfItsRing()
+        {
+            var document = new PdfDocument();
+            var radio = document.Form.Fields.AddRadioButton(document.Pages.Add(), 100, 520, 20, 20);
+            radio.Appearance.BorderStyle = PdfBorderStyle.Beveled;
+            radio.Appearance.BorderWidth = 2;
+            // The save builds the appearances.
+            Save(document);
+            var form = radio.Appearance.Get(PdfAppearanceTrigger.Normal).Single(state => state.Key == PdfAppearanceState.Off).Value;
+            var arcs = form.Content.Elements.All().OfType<SautinSoft.Pdf.Content.PdfPathContent>().Where(path => path.Format.Stroke.IsApplied && path.Subpaths.Single().Segments.Count > 0).ToArray();
+            // Both arcs run from the 225 degree point to the 45 degree point: the light one over the
+            // upper left half, the dark one over the lower right half.
+            var light = arcs.Single(path => path.Format.Stroke.Color.Equals(SautinSoft.Pdf.Content.PdfColors.White));
+            var dark = arcs.Single(path => !path.Format.Stroke.Color.Equals(SautinSoft.Pdf.Content.PdfColors.White));
+            double Side(SautinSoft.Pdf.Content.PdfPathContent path)
+            {
+                var start = path.Subpaths.Single().StartPoint;
+                var middle = path.Subpaths.Single().Segments.First().EndPoint;
+                return middle.Y - start.Y - (middle.X - start.X);
+            }
+            Assert.True(Side(light) > 0);
+            Assert.True(Side(dark) < 0);
+        }
+
+        [Fact]
         public void OutlinesNestPointToPagesAndCountOpenItems()
         {
             var document = new PdfDocument();
@@ -346,6 +371,25 @@ namespace SautinSoft.Pdf.Tests
             Assert.Matches(@"/Dest\[\d+ 0 R/FitH 300\]", ObjWith(pdf, "/Title(Section)"));
             Assert.Contains("/Count -2", ObjWith(pdf, "/Title(Closed)"));
             Assert.DoesNotContain("(Removed)", pdf);
+
+            // Inserting at Count appends, as Add does.
+            var last = document.Outlines.AddFirst("Last");
+            document.Outlines.Remove(last);
+            document.Outlines.Insert(document.Outlines.Count, last);
+            Assert.Equal(new[] { "Chapter", "Closed", "Last" }, document.Outlines.Select(outline => outline.Title));
+        }
+
+        [Fact]
+        public void NamedDestinationsRebuiltWithoutMergingHoldOnlyTheGivenEntries()
+        {
+            var document = new PdfDocument();
+            document.Pages.Add();
+            var destinations = (NameTreeStore<PdfDestination>)document.Names.Destinations;
+            destinations.Add(PdfString.Create("Old"), PdfDestination.CreateDefault());
+
+            destinations.RebuildNames(new[] { new System.Collections.Generic.KeyValuePair<PdfString, PdfDestination>(PdfString.Create("New"), PdfDestination.CreateDefault()) }, false);
+
+            Assert.Equal(new[] { "New" }, destinations.Select(entry => entry.Key.ToString(SautinSoft.Pdf.Text.PdfEncoding.Byte)));
         }
 
         [Fact]

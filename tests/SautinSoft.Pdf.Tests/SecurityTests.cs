@@ -18,6 +18,7 @@ using Org.BouncyCastle.Tsp;
 using Net.Pkcs11Interop.Common;
 using Net.Pkcs11Interop.HighLevelAPI;
 using SautinSoft.Pdf.Forms;
+using SautinSoft.Pdf.Objects;
 using SautinSoft.Pdf.Security;
 using Xunit;
 
@@ -237,6 +238,76 @@ namespace SautinSoft.Pdf.Tests
             int info = int.Parse(Regex.Match(pdf, @"/Info (\d+) 0 R").Groups[1].Value);
             Assert.Equal("Secret title", Encoding.ASCII.GetString(AesDecrypt(fileKey, Literal(Body(pdf, info), "Title"))));
             CheckStreams(pdf, (number, data) => AesDecrypt(fileKey, data));
+        }
+
+        /// <summary>The parser makes the encryption from the Encrypt dictionary and the first ID, and checks the password at the first object.</summary>
+        private static PdfPasswordEncryption Open(PdfDictionary dictionary, byte[] id, string password)
+        {
+            var encryption = (PdfPasswordEncryption)PdfEncryption.Create(dictionary, new PdfLoadOptions { Password = password }, id);
+            encryption.Reset();
+            return encryption;
+        }
+
+        [Fact]
+        public void OpeningKeepsTheUserPasswordAsOpenPasswordAndTheOwnerPasswordAsPermissionsPassword()
+        {
+            PdfSaveOptions options = null;
+            string pdf = Save(o => { options = o; Encrypt(o, PdfEncryptionLevel.RC4_128, "user", "owner"); });
+            var dictionary = options.Encryption.GetDictionary();
+
+            var byUser = Open(dictionary, DocumentId(pdf), "user");
+            Assert.Equal("user", byUser.DocumentOpenPassword);
+            var byOwner = Open(dictionary, DocumentId(pdf), "owner");
+            Assert.Equal("", byOwner.DocumentOpenPassword);
+            Assert.Equal("owner", byOwner.PermissionsPassword);
+            Assert.Throws<InvalidPdfPasswordException>(() => Open(dictionary, DocumentId(pdf), "other"));
+        }
+
+        /// <summary>Revision 3 with the default Length of 40 bits, built from the PDF reference (Algorithms 2, 3 and 5).</summary>
+        [Fact]
+        public void Revision3FileWith40BitKeyOpensWithItsUserAndOwnerPasswords()
+        {
+            byte[] id = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+            byte[] Pad(string password) => Encoding.Latin1.GetBytes(password).Concat(Padding).Take(32).ToArray();
+            byte[] Rounds(byte[] key, byte[] data)
+            {
+                for (int round = 0; round < 20; round++)
+                    data = Rc4(key.Select(b => (byte)(b ^ round)).ToArray(), data);
+                return data;
+            }
+            // The owner key hashes the whole digest 50 times; the file key only its first 5 bytes.
+            byte[] ownerKey = MD5.HashData(Pad("owner"));
+            for (int i = 0; i < 50; i++)
+                ownerKey = MD5.HashData(ownerKey);
+            byte[] o = Rounds(ownerKey.Take(5).ToArray(), Pad("user"));
+            byte[] fileKey = MD5.HashData(Pad("user").Concat(o).Concat(BitConverter.GetBytes(-3904)).Concat(id).ToArray());
+            for (int i = 0; i < 50; i++)
+                fileKey = MD5.HashData(fileKey.AsSpan(0, 5));
+            byte[] u = Rounds(fileKey.Take(5).ToArray(), MD5.HashData(Padding.Concat(id).ToArray())).Concat(new byte[16]).ToArray();
+            var dictionary = PdfDictionary.Create();
+            dictionary[PdfName.Filter] = PdfName.Standard;
+            dictionary[PdfName.V] = PdfInteger.Create(2);
+            dictionary[PdfName.R] = PdfInteger.Create(3);
+            dictionary[PdfName.O] = PdfString.CreateFromBytes(o, PdfStringForm.Hexadecimal);
+            dictionary[PdfName.U] = PdfString.CreateFromBytes(u, PdfStringForm.Hexadecimal);
+            dictionary[PdfName.P] = PdfInteger.Create(-3904);
+
+            Assert.Equal("user", Open(dictionary, id, "user").DocumentOpenPassword);
+            Assert.Equal("owner", Open(dictionary, id, "owner").PermissionsPassword);
+        }
+
+        [Fact]
+        public void DocumentsSavedOnSeveralThreadsAreEachEncryptedWithTheirOwnKey()
+        {
+            System.Threading.Tasks.Parallel.For(0, 8, i =>
+            {
+                for (int n = 0; n < 5; n++)
+                {
+                    string pdf = Save(o => Encrypt(o, PdfEncryptionLevel.RC4_128, "user" + i, "owner"));
+                    byte[] fileKey = FileKey("user" + i, EncryptDictionary(pdf), DocumentId(pdf), 16, 3, true);
+                    Assert.Equal("Secret title", CheckRc4Family(pdf, fileKey, 3, false));
+                }
+            });
         }
 
         [Fact]
@@ -524,6 +595,45 @@ namespace SautinSoft.Pdf.Tests
             timestamper.HashAlgorithm = PdfHashAlgorithm.MD5;
             var rejected = Assert.Throws<InvalidOperationException>(() => timestamper.GetTimestampToken(new MemoryStream(new byte[] { 1 })));
             Assert.Contains("Status: 2", rejected.Message);
+        }
+
+        /// <summary>
+        /// The server asks for a client certificate and notes whether one comes; its own certificate
+        /// is not trusted, so the request fails after the handshake.
+        /// </summary>
+        [Fact]
+        public void TimestamperOffersItsClientIdAsTlsClientCertificate()
+        {
+            using var serverCertificate = CreateRsaCertificate();
+            using var clientCertificate = CreateRsaCertificate();
+            string pfx = CreatePfx(clientCertificate, "pfx password");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            bool presented = false;
+            var server = System.Threading.Tasks.Task.Run(() =>
+            {
+                using var connection = listener.AcceptTcpClient();
+                using var tls = new System.Net.Security.SslStream(connection.GetStream(), false, (sender, certificate, chain, errors) => presented = certificate != null);
+                try
+                {
+                    tls.AuthenticateAsServer(serverCertificate, true, false);
+                }
+                catch (Exception)
+                {
+                }
+            });
+            try
+            {
+                var timestamper = new PdfTimestamper("https://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/") { ClientId = new PdfDigitalId(pfx, "pfx password") };
+                Assert.ThrowsAny<Exception>(() => timestamper.GetTimestampToken(new MemoryStream(new byte[] { 1 })));
+                server.Wait();
+                Assert.True(presented);
+            }
+            finally
+            {
+                listener.Stop();
+                File.Delete(pfx);
+            }
         }
 
         [DllImport("libc")]
