@@ -179,7 +179,7 @@ namespace SautinSoft.Pdf.Tests
                 byte[] fileKey = FileKey(user, encrypt, DocumentId(pdf), keyBytes, revision, true);
                 byte[] ownerDigest = MD5.HashData(Encoding.ASCII.GetBytes("owner").Concat(Padding).Take(32).ToArray());
                 for (int i = 0; revision >= 3 && i < 50; i++)
-                    ownerDigest = MD5.HashData(ownerDigest.AsSpan(0, keyBytes));
+                    ownerDigest = MD5.HashData(ownerDigest);
                 byte[] recovered = Literal(encrypt, "O");
                 for (int round = revision == 2 ? 0 : 19; round >= 0; round--)
                     recovered = Rc4(ownerDigest.Take(keyBytes).Select(b => (byte)(b ^ round)).ToArray(), recovered);
